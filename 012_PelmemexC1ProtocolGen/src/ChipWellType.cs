@@ -1,0 +1,16 @@
+namespace Pelmemex.C1.ProtocolGen
+{
+	/// <summary>
+	/// The explicit values are kept because code may depend on the numbers.
+	/// </summary>
+	public enum ChipWellType
+	{
+		Undefined = 0,
+		CaptureInlet = 1,
+		ReagentInlet = 2,
+		HarvestOutput = 3,
+		HarvestInput = 4,
+		Accumulators = 5,
+		PrimeInlets = 6
+	}
+}

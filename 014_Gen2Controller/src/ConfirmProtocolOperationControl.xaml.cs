@@ -1,0 +1,78 @@
+using System;
+using System.Windows;
+using System.Windows.Controls;
+using System.Threading.Tasks;
+
+namespace Gen2Controller
+{
+    /// <summary>
+    /// Interaction logic for ConfirmProtocolOperationControl.xaml
+    /// </summary>
+    public partial class ConfirmProtocolOperationControl : UserControl
+    {
+        /// <summary>
+        /// Set to null by both AskProtocol overloads, so a question always starts with no pending
+        /// action.
+        /// </summary>
+        ProtocolEditor.Protocol pcl;
+        UIContext ui;
+        Action yesAction = null;
+        public ConfirmProtocolOperationControl(UIContext ui)            
+        {
+            this.ui = ui;
+            InitializeComponent();
+        }
+
+        /// <summary>
+        /// The message comes from the manager's CurrentProtocol, not from pi. The cast throws if
+        /// that protocol is not a ProtocolInfo. Modes other than Delete and Save show empty text.
+        /// </summary>
+        public void AskProtocol(ProtocolEditor.Protocol pi)
+        {
+            pcl = pi;
+            yesAction = null;
+            string psName = "";            
+            switch (ui.Runtime.PclManager.OperationMode)
+            {
+                case ProtocolOperationMode.Delete:
+                    psName = "Do you want to delete thermal protocol file " + ((ProtocolEditor.ProtocolInfo)ui.Runtime.PclManager.CurrentProtocol).Filename;
+                    break;
+                case ProtocolOperationMode.Save:
+                    psName = string.Format("Thermal protocol file {0} exists. Do you want to replace it?",((ProtocolEditor.ProtocolInfo)ui.Runtime.PclManager.CurrentProtocol).Filename);
+                    break;
+            }
+            this.NameTextBlock.Text = psName;
+        }
+
+        /// <summary>
+        /// A call with only a protocol binds to the overload above, so this one runs only when args
+        /// is passed. Its Content is shown verbatim.
+        /// </summary>
+        public void AskProtocol(ProtocolEditor.Protocol pi, ProtocolEditor.ProtocolOperateConfirmEventArgs args=null)
+        {
+            this.NameTextBlock.Text = args.Content;
+            yesAction = null;
+        }
+
+        private void YesButton_Click(object sender, RoutedEventArgs e)
+        {
+            // Hidden first, so the dialog is already closed when the action starts.
+            ui.HideProtocolOperationDialog();
+
+            if (yesAction != null)
+            {
+                // The action runs on a thread-pool task, off the UI thread, so any UI work inside
+                // it must go through the dispatcher.
+                Task.Factory.StartNew(() =>
+                {
+                    yesAction();
+                });
+            }
+        }
+
+        private void CancelButton_Click(object sender, RoutedEventArgs e)
+        {
+            ui.HideProtocolOperationDialog();
+        }
+    }
+}

@@ -1,0 +1,12 @@
+namespace Gen2Instrument
+{
+    /// <summary>
+    /// Off means no carrier state is reported.
+    /// </summary>
+    public enum CarrierLoadStates
+    {
+        Off,
+        CorrectOrientation,
+        WrongOrientation
+    }
+}

@@ -1,0 +1,21 @@
+namespace Gen2Instrument
+{
+    /// <summary>
+    /// Zero means no plate, so a default-initialised value reads as NotPresent.
+    /// </summary>
+    public enum InterfacePlateFlags
+    {
+        NotPresent = 0,
+        Gen2CarrierSpare,
+        RX,
+        TallerCarrierSpare,
+        Summit,
+        HX,
+        AXMX,
+        C1,
+        /// <summary>
+        /// Used for a plate whose type could not be identified, as distinct from NotPresent.
+        /// </summary>
+        TypeNotKnown
+    }
+}
