@@ -3,9 +3,7 @@ using Pelmemex.VelnoRia.Common;
 using System.Windows.Forms;
 using Pelmemex.VelnoRia;
 using System.Runtime.Serialization;
-using Pelmemex.VelnoRia.ErrorHandle;
 using System.Xml.Serialization;
-using Pelmemex.VelnoRia.DataModel.Images;
 using System.Xml;
 
 namespace Pelmemex.VelnoRia.DataModel.Protocol.Templates
@@ -38,6 +36,7 @@ namespace Pelmemex.VelnoRia.DataModel.Protocol.Templates
         {
             EndOfSlice,
             EndOfSegment,
+            EveryStep = EndOfSlice,
         }
 
         public override string ToString()

@@ -31,7 +31,7 @@ namespace Pelmemex.VelnoRia.DataModel.Protocol.Templates
         private string strDescription;
         private bool bConstrainedModel; 
         private bool bNeedCompensation; 
-        private ArrayList arSegments = new ArrayList();
+        private List<ProtocolSegmentTemplate> arSegments = new List<ProtocolSegmentTemplate>();
         private ProtocolModelRampRate[] arRampRates;
         private string strFilePath = "";
 
@@ -68,7 +68,7 @@ namespace Pelmemex.VelnoRia.DataModel.Protocol.Templates
         public bool ConstrainedModel { get { return bConstrainedModel; } set { bConstrainedModel = value; } }
         public bool ModelNeedsCompensation { get { return bNeedCompensation; } set { bNeedCompensation =value; } }
         [XmlArrayItem(typeof(ProtocolSegmentTemplate))]
-        public ArrayList Segments { get { return arSegments; } }
+        public List<ProtocolSegmentTemplate> Segments { get { return arSegments; } }
         // Ramp rates
         [XmlArrayItem(typeof(ProtocolModelRampRate))]
         public ProtocolModelRampRate[] RampRates{get{return arRampRates;} set { arRampRates = value; }}
@@ -239,6 +239,67 @@ namespace Pelmemex.VelnoRia.DataModel.Protocol.Templates
             }
 
             return false;
+        }
+
+        /// <summary>
+        /// True when a segment of the "Thermal Mix" step (by segment or group name) has a slice
+        /// that captures an image.
+        /// </summary>
+        public bool ContainImageCaptureInThermalMix()
+        {
+            foreach (ProtocolSegmentTemplate segment in arSegments)
+            {
+                if (string.Compare(segment.Name, "Thermal Mix", true) != 0 &&
+                    string.Compare(segment.SegmentGroupName, "Thermal Mix", true) != 0)
+                    continue;
+                foreach (ProtocolSliceTemplate slice in segment.Slices)
+                {
+                    if (slice.CaptureImage)
+                        return true;
+                }
+            }
+            return false;
+        }
+
+        /// <summary>
+        /// True when any one segment has more than one slice that captures an image.
+        /// </summary>
+        public bool ContainMultipleImageCaptureInOneSegment()
+        {
+            foreach (ProtocolSegmentTemplate segment in arSegments)
+            {
+                int nCaptures = 0;
+                foreach (ProtocolSliceTemplate slice in segment.Slices)
+                {
+                    if (slice.CaptureImage)
+                        nCaptures++;
+                }
+                if (nCaptures > 1)
+                    return true;
+            }
+            return false;
+        }
+
+        /// <summary>
+        /// Image sets a run of this protocol captures: one per end-of-segment capture, one per
+        /// repeat for the other captures.
+        /// </summary>
+        public int GetNumberOfImageSets()
+        {
+            int nImageSets = 0;
+            foreach (ProtocolSegmentTemplate segment in arSegments)
+            {
+                foreach (ProtocolSliceTemplate slice in segment.Slices)
+                {
+                    if (!slice.CaptureImage)
+                        continue;
+                    if (slice.CaptureImageType == ProtocolSliceTemplate.CaptureImageInterval.EndOfSegment)
+                        nImageSets++;
+                    else
+                        nImageSets += segment.Repeat;
+                }
+            }
+            return nImageSets;
         }
 
         /// <summary>
@@ -708,7 +769,9 @@ namespace Pelmemex.VelnoRia.DataModel.Protocol.Templates
         {
             Before, 
             After,
-            First
+            First,
+            Append,
+            NewName
         }
         public bool AddSegment(
             ProtocolSegmentTemplate anchorSeg, 

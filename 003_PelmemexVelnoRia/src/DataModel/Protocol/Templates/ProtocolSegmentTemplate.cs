@@ -30,7 +30,19 @@ namespace Pelmemex.VelnoRia.DataModel.Protocol.Templates
         {
             Before,
             After,
-            First
+            First,
+            Append,
+            NewName
+        }
+
+        /// <summary>
+        /// PCR for a PCR-cycle segment, MCA for one holding a melting (temperature increment) step.
+        /// </summary>
+        public enum SegmentTypeEnum
+        {
+            None,
+            PCR,
+            MCA
         }
 
         #region Member Variables
@@ -39,6 +51,7 @@ namespace Pelmemex.VelnoRia.DataModel.Protocol.Templates
         private int nMinRepeats = 1;
         private int nMaxRepeats = 100;
         private bool bPCRCycle = false;
+        private string strSegmentGroupName;
         private System.Collections.ArrayList arSlices = new System.Collections.ArrayList();
         #endregion Member Variables
 
@@ -56,6 +69,7 @@ namespace Pelmemex.VelnoRia.DataModel.Protocol.Templates
             MinRepeats = segment.MinRepeats;
             MaxRepeats = segment.MaxRepeats;
             PCRCycle = segment.PCRCycle;
+            SegmentGroupName = segment.SegmentGroupName;
             for (int i = 0; i < segment.Slices.Count; i++)
             {
                 ProtocolSliceTemplate slice = (ProtocolSliceTemplate)segment.Slices[i];
@@ -94,6 +108,26 @@ namespace Pelmemex.VelnoRia.DataModel.Protocol.Templates
         {
             get { return bPCRCycle; }
             set { bPCRCycle = value;}
+        }
+        /// <summary>
+        /// The step this segment belongs to when segments of several steps are shown together.
+        /// </summary>
+        public string SegmentGroupName
+        {
+            get { return strSegmentGroupName; }
+            set { strSegmentGroupName = value; }
+        }
+        public SegmentTypeEnum SegmentType
+        {
+            get
+            {
+                foreach (ProtocolSliceTemplate slice in arSlices)
+                {
+                    if (slice.TempIncrementEndSlice != null)
+                        return SegmentTypeEnum.MCA;
+                }
+                return bPCRCycle ? SegmentTypeEnum.PCR : SegmentTypeEnum.None;
+            }
         }
         /// <summary>
         /// The list is read-only as a property but its contents are mutable; callers add and remove
