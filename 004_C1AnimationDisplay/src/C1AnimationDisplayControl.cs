@@ -317,7 +317,7 @@ namespace C1AnimationDisplay
 		
 		public void FadeOut()
 		{
-			this.Opacity = 100.0;
+			this.Opacity = 1.0;
 			this.VerticalAlignment = VerticalAlignment.Center;
 			fadeOut.Begin(this);
 		}

@@ -36,9 +36,8 @@ namespace RalneRex
                 this.fadeIn.Children.Add(animation);
 
                 fadeOut = new Storyboard();
-                // This runs from 100 to 0 over 20 seconds. Opacity renders as fully opaque above
-                // 1, so visible dimming fills only the last 0.2 seconds.
-                DoubleAnimation available = new DoubleAnimation(100.0, 0.0, new Duration(new TimeSpan(0, 0, 0, 20, 0)), FillBehavior.HoldEnd);
+                // This runs from 1 to 0 over 20 seconds.
+                DoubleAnimation available = new DoubleAnimation(1.0, 0.0, new Duration(new TimeSpan(0, 0, 0, 20, 0)), FillBehavior.HoldEnd);
                 Storyboard.SetTargetProperty(available, new PropertyPath("Opacity"));
                 this.fadeOut.Children.Add(available);
             }
