@@ -206,7 +206,7 @@ namespace Pelmemex.VelnoRia.Common
         }
 
         /// <summary>
-        /// Letter then number, both 1-based. Example: "B12" gives row 2, column 12. A non-numeric
+        /// Letter (either case) then number, both 1-based. Example: "B12" gives row 2, column 12. A non-numeric
         /// tail is caught and returns false with -1 left in both outputs.
         /// </summary>
         public static bool ParsePlatePosition(string szPosition, out int nRow, out int nColumn)
@@ -220,7 +220,7 @@ namespace Pelmemex.VelnoRia.Common
                 string szNumber = "";
                 for (int i = 1; i < tokens.Length; i++)
                     szNumber += Convert.ToString(tokens[i]);
-                nRow = Convert.ToInt32(tokens[0] - 'A') + 1;
+                nRow = Convert.ToInt32(char.ToUpper(tokens[0]) - 'A') + 1;
                 nColumn = Convert.ToInt32(szNumber);
             }
             catch (Exception)
@@ -435,8 +435,8 @@ namespace Pelmemex.VelnoRia.Common
 
         /// <summary>
         /// Each quoted span becomes a fresh GUID string, and the table maps that Guid to the text
-        /// between the quotes. The pattern is greedy, so it runs from the first quote to the last
-        /// quote on the line.
+        /// between the quotes. A quoted span ends at the first single quote after it; doubled
+        /// quotes stay inside it.
         /// </summary>
         public static string CSVPreSplitLine(string line, Hashtable guidtable)
         {
@@ -444,7 +444,7 @@ namespace Pelmemex.VelnoRia.Common
             string revLine = line;
             if (guidtable == null)
                 return revLine;
-            System.Text.RegularExpressions.Regex re = new System.Text.RegularExpressions.Regex("\"(.*)\"");
+            System.Text.RegularExpressions.Regex re = new System.Text.RegularExpressions.Regex("\"((?:[^\"]|\"\")*)\"");
             System.Text.RegularExpressions.MatchCollection mc = re.Matches(revLine, 0);
             for (int i = 0; i < mc.Count; i++)
             {
@@ -491,6 +491,57 @@ namespace Pelmemex.VelnoRia.Common
 
                 }
             }
+        }
+
+        /// <summary>
+        /// The field delimiter of the CSV files the data model reads and writes.
+        /// </summary>
+        public static string CSVDelimitor()
+        {
+            return ",";
+        }
+
+        /// <summary>
+        /// A tagged name is "Name_TagID": the tag follows the last '_'. A name without '_' has no
+        /// tag. Several tagged names in one name are separated by ';'.
+        /// </summary>
+        public static string ExtractNameFromSingleTaggedName(string strTaggedName)
+        {
+            if (strTaggedName == null)
+                return null;
+            int index = strTaggedName.LastIndexOf('_');
+            return index < 0 ? strTaggedName : strTaggedName.Substring(0, index);
+        }
+
+        public static string ExtractTagIDFromSingleTaggedName(string strTaggedName)
+        {
+            if (strTaggedName == null)
+                return null;
+            int index = strTaggedName.LastIndexOf('_');
+            return index < 0 ? string.Empty : strTaggedName.Substring(index + 1);
+        }
+
+        public static void ExtractNamesAndTagIDs(string strTaggedNames, ref List<string> names, ref List<string> tagIDs)
+        {
+            names = new List<string>();
+            tagIDs = new List<string>();
+            if (strTaggedNames == null)
+                return;
+            foreach (string strTaggedName in strTaggedNames.Split(';'))
+            {
+                names.Add(ExtractNameFromSingleTaggedName(strTaggedName.Trim()));
+                tagIDs.Add(ExtractTagIDFromSingleTaggedName(strTaggedName.Trim()));
+            }
+        }
+
+        /// <summary>
+        /// Version is the product version text (the assembly version when there is none); build is
+        /// the assembly version's revision.
+        /// </summary>
+        public static void GetVersionAndBuild(string productVersion, Version assemblyVersion, out string version, out string build)
+        {
+            version = string.IsNullOrEmpty(productVersion) ? assemblyVersion.ToString(3) : productVersion;
+            build = assemblyVersion.Revision.ToString();
         }
     }
 }
