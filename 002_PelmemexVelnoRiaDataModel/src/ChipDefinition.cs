@@ -927,7 +927,8 @@ namespace Pelmemex.VelnoRia.DataModel
 			[Serializable]
 			public enum eMatchingMethod
 			{
-				Line
+				Line,
+				ProjectionCorrelation
 			};
 			/// <summary>
 			/// Specifies a referencing gradient.

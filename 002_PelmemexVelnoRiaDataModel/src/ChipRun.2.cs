@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using System.Security.Permissions;
 
 using Pelmemex.VelnoRia.Common;
-using Pelmemex.ErrorHandle;
 using Pelmemex.VelnoRia.DataModel.Images;
 using Pelmemex.VelnoRia.DataModel.Dispensing;
 

@@ -3,12 +3,10 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Drawing;
 
-using Pelmemex.VelnoRia.DataModel.PCR;
 using Pelmemex.VelnoRia.DataModel.Dispensing;
 using Pelmemex.VelnoRia.DataModel.Images;
-using Pelmemex.VelnoRia.DataModel.EmbeddedCameras;
-using Pelmemex.VelnoRia.Common.Threading;
-using Pelmemex.VelnoRia.Common.CSVReaderWriter;
+using Pelmemex.VelnoRia.Common;
+using static Pelmemex.VelnoRia.GeneralOperation.CSVReaderWriter;
 
 namespace Pelmemex.VelnoRia.DataModel
 {

@@ -7,7 +7,6 @@ using System.Windows.Forms;
 using Pelmemex;
 using Pelmemex.VelnoRia;
 using Pelmemex.VelnoRia.Common;
-using Pelmemex.VelnoRia.Drawing;
 using Pelmemex.VelnoRia.GeneralOperation;
 
 namespace Pelmemex.VelnoRia.DataModel
@@ -341,7 +340,7 @@ namespace Pelmemex.VelnoRia.DataModel
                     }
                     else
                     {
-                        if (!Utilities.ParsePlatePosition(strPlatePos, ref plateRow, ref plateCol))
+                        if (!Utilities.ParsePlatePosition(strPlatePos, out plateRow, out plateCol))
                         {
                             continue; //Ignore for now
                         }
@@ -603,7 +602,7 @@ namespace Pelmemex.VelnoRia.DataModel
                     {
                         int PlateRow = 0;
                         int PlateCol = 0;
-                        if (Pelmemex.VelnoRia.Common.Utilities.ParsePlatePosition(curImmunoWell.Location, ref PlateRow, ref PlateCol))
+                        if (Pelmemex.VelnoRia.Common.Utilities.ParsePlatePosition(curImmunoWell.Location, out PlateRow, out PlateCol))
                         {
                             ImmunoComponentSolutionMix ImmunoComponent = ImmunoColumnsContainer.GetImmunoComponentSolutionMix(PlateCol, PlateRow);
 
@@ -736,7 +735,7 @@ namespace Pelmemex.VelnoRia.DataModel
                     {
                         int PlateRow = 0;
                         int PlateCol = 0;
-                        if (Pelmemex.VelnoRia.Common.Utilities.ParsePlatePosition(curImmunoWell.Location, ref PlateRow, ref PlateCol))
+                        if (Pelmemex.VelnoRia.Common.Utilities.ParsePlatePosition(curImmunoWell.Location, out PlateRow, out PlateCol))
                         {
                             ImmunoComponentSolutionMix ImmunoComponent = ImmunoRowsContainer.GetImmunoComponentSolutionMix(PlateCol, PlateRow);
 
@@ -901,7 +900,7 @@ namespace Pelmemex.VelnoRia.DataModel
                             {
                                 int PlateRow = 0;
                                 int PlateCol = 0;
-                                if (Pelmemex.VelnoRia.Common.Utilities.ParsePlatePosition(curWell.Location, ref PlateRow, ref PlateCol))
+                                if (Pelmemex.VelnoRia.Common.Utilities.ParsePlatePosition(curWell.Location, out PlateRow, out PlateCol))
                                 {
                                     Sample CurSample = Sp.GetSample(PlateCol, PlateRow);
                                     if (CurSample == null)

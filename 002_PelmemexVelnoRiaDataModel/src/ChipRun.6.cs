@@ -5,12 +5,9 @@ using System.IO;
 using System.Drawing;
 using System.Xml.Serialization;
 using System.Runtime.Serialization;
-using DataModel.DataClasses;
 using Pelmemex.VelnoRia.Common;
 using Pelmemex.VelnoRia.DataModel.Images;
-using Pelmemex.VelnoRia.DataModel.Protocol.Steps;
 using Pelmemex.VelnoRia.DataModel.Protocol.Templates;
-using Pelmemex.VelnoRia.Common.ImageProcessing;
 
 namespace Pelmemex.VelnoRia.DataModel
 {

@@ -3,9 +3,7 @@ using System.Windows.Forms;
 using System.Drawing;
 using System.Xml.Serialization;
 using System.Runtime.Serialization.Formatters.Soap;
-using ErrorHandle;
 using Pelmemex.VelnoRia.Common;
-using WrapperFreeImageAPIs;
 
 namespace Pelmemex.VelnoRia.DataModel
 {

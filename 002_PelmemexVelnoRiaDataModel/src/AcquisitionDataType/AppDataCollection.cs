@@ -152,7 +152,7 @@ namespace Pelmemex.VelnoRia.DataModel.AcquisitionDataType
 
             // The counts come from attributes, not from counting elements. A count larger than the
             // number of elements fails the load on the first missing key.
-            if (m_XmlParser.GetAttributeValue(eChemistryData.Dyes.ToString(), eChemistryData.iNumOfDyes.ToString(), out nDyeSize) == false) 
+            if (m_XmlParser.GetAttributeValue(eChemistryData.Dyes.ToString(), eChemistryData.iNumOfDyes.ToString(), ref nDyeSize) == false) 
             {
                 ErrorHandlingManager.ErrorLog(eAcqERROR.AppDataFileRetrieveErr,
                     "Failed to retrieve " + eChemistryData.Dyes.ToString() + "->" + eChemistryData.iNumOfDyes.ToString());
@@ -162,28 +162,28 @@ namespace Pelmemex.VelnoRia.DataModel.AcquisitionDataType
             // These four values are required. They are stored on each dye, not kept separately.
             _DyeDefaultAutoExposure defaultAutoExposure = new _DyeDefaultAutoExposure();
 
-            if (m_XmlParser.GetAttributeValue(eChemistryData.DefaultAutoExposure.ToString(), eChemistryData.dPassiveReferenceDefaultExposureTime.ToString(), out defaultAutoExposure.dPassiveReferenceDefaultExposureTime) == false)
+            if (m_XmlParser.GetAttributeValue(eChemistryData.DefaultAutoExposure.ToString(), eChemistryData.dPassiveReferenceDefaultExposureTime.ToString(), ref defaultAutoExposure.dPassiveReferenceDefaultExposureTime) == false)
             {
                 ErrorHandlingManager.ErrorLog(eAcqERROR.AppDataFileRetrieveErr,
                     "Failed to retrieve " + eChemistryData.DefaultAutoExposure.ToString() + "->" + eChemistryData.dPassiveReferenceDefaultExposureTime.ToString());
                 return false;
             }
 
-            if (m_XmlParser.GetAttributeValue(eChemistryData.DefaultAutoExposure.ToString(), eChemistryData.dTargetInitialUpperIntensity.ToString(), out defaultAutoExposure.dTargetInitialUpperIntensity) == false)
+            if (m_XmlParser.GetAttributeValue(eChemistryData.DefaultAutoExposure.ToString(), eChemistryData.dTargetInitialUpperIntensity.ToString(), ref defaultAutoExposure.dTargetInitialUpperIntensity) == false)
             {
                 ErrorHandlingManager.ErrorLog(eAcqERROR.AppDataFileRetrieveErr,
                     "Failed to retrieve " + eChemistryData.DefaultAutoExposure.ToString() + "->" + eChemistryData.dTargetInitialUpperIntensity.ToString());
                 return false;
             }
 
-            if (m_XmlParser.GetAttributeValue(eChemistryData.DefaultAutoExposure.ToString(), eChemistryData.dTargetInitialDesiredIntensity.ToString(), out defaultAutoExposure.dTargetInitialDesiredIntensity) == false)
+            if (m_XmlParser.GetAttributeValue(eChemistryData.DefaultAutoExposure.ToString(), eChemistryData.dTargetInitialDesiredIntensity.ToString(), ref defaultAutoExposure.dTargetInitialDesiredIntensity) == false)
             {
                 ErrorHandlingManager.ErrorLog(eAcqERROR.AppDataFileRetrieveErr,
                     "Failed to retrieve " + eChemistryData.DefaultAutoExposure.ToString() + "->" + eChemistryData.dTargetInitialDesiredIntensity.ToString());
                 return false;
             }
 
-            if (m_XmlParser.GetAttributeValue(eChemistryData.DefaultAutoExposure.ToString(), eChemistryData.dTargetInitialLowerIntensity.ToString(), out defaultAutoExposure.dTargetInitialLowerIntensity) == false)
+            if (m_XmlParser.GetAttributeValue(eChemistryData.DefaultAutoExposure.ToString(), eChemistryData.dTargetInitialLowerIntensity.ToString(), ref defaultAutoExposure.dTargetInitialLowerIntensity) == false)
             {
                 ErrorHandlingManager.ErrorLog(eAcqERROR.AppDataFileRetrieveErr,
                     "Failed to retrieve " + eChemistryData.DefaultAutoExposure.ToString() + "->" + eChemistryData.dTargetInitialLowerIntensity.ToString());
@@ -202,77 +202,77 @@ namespace Pelmemex.VelnoRia.DataModel.AcquisitionDataType
                 // "Dye3", so the file must number its dyes from 1 to iNumOfDyes without gaps.
                 strKeyName = eChemistryData.Dye.ToString() + Convert.ToString(i + 1);
 
-                if (m_XmlParser.GetAttributeValue(strKeyName, eChemistryData.Name.ToString(), out ChemistryData.DyeArray[i].Name) == false)
+                if (m_XmlParser.GetAttributeValue(strKeyName, eChemistryData.Name.ToString(), ref ChemistryData.DyeArray[i].Name) == false)
                 {
                     ErrorHandlingManager.ErrorLog(eAcqERROR.AppDataFileRetrieveErr,
                         "Failed to retrieve " + strKeyName + "->" + eChemistryData.Name.ToString());
                     return false;
                 }
 
-                if (m_XmlParser.GetAttributeValue(strKeyName, eChemistryData.ReferenceID.ToString(), out ChemistryData.DyeArray[i].ReferenceID) == false)
+                if (m_XmlParser.GetAttributeValue(strKeyName, eChemistryData.ReferenceID.ToString(), ref ChemistryData.DyeArray[i].ReferenceID) == false)
                 {
                     ErrorHandlingManager.ErrorLog(eAcqERROR.AppDataFileRetrieveErr,
                         "Failed to retrieve " + strKeyName + "->" + eChemistryData.ReferenceID.ToString());
                     return false;
                 }
 
-                if (m_XmlParser.GetAttributeValue(strKeyName, eChemistryData.Description.ToString(), out ChemistryData.DyeArray[i].Description) == false)
+                if (m_XmlParser.GetAttributeValue(strKeyName, eChemistryData.Description.ToString(), ref ChemistryData.DyeArray[i].Description) == false)
                 {
                     ErrorHandlingManager.ErrorLog(eAcqERROR.AppDataFileRetrieveErr,
                         "Failed to retrieve " + strKeyName + "->" + eChemistryData.Description.ToString());
                     return false;
                 }
 
-                if (m_XmlParser.GetAttributeValue(strKeyName, eChemistryData.Barcode.ToString(), out ChemistryData.DyeArray[i].Barcode) == false)
+                if (m_XmlParser.GetAttributeValue(strKeyName, eChemistryData.Barcode.ToString(), ref ChemistryData.DyeArray[i].Barcode) == false)
                 {
                     ErrorHandlingManager.ErrorLog(eAcqERROR.AppDataFileRetrieveErr,
                         "Failed to retrieve " + strKeyName + "->" + eChemistryData.Barcode.ToString());
                     return false;
                 }
 
-                if (m_XmlParser.GetAttributeValue(strKeyName, eChemistryData.EmissionWaveLength.ToString(), out ChemistryData.DyeArray[i].dEmissionWaveLength) == false)
+                if (m_XmlParser.GetAttributeValue(strKeyName, eChemistryData.EmissionWaveLength.ToString(), ref ChemistryData.DyeArray[i].dEmissionWaveLength) == false)
                 {
                     ErrorHandlingManager.ErrorLog(eAcqERROR.AppDataFileRetrieveErr,
                         "Failed to retrieve " + strKeyName + "->" + eChemistryData.EmissionWaveLength.ToString());
                     return false;
                 }
 
-                if (m_XmlParser.GetAttributeValue(strKeyName, eChemistryData.ExcitationWaveLength.ToString(), out ChemistryData.DyeArray[i].dExcitationWaveLength) == false)
+                if (m_XmlParser.GetAttributeValue(strKeyName, eChemistryData.ExcitationWaveLength.ToString(), ref ChemistryData.DyeArray[i].dExcitationWaveLength) == false)
                 {
                     ErrorHandlingManager.ErrorLog(eAcqERROR.AppDataFileRetrieveErr,
                         "Failed to retrieve " + strKeyName + "->" + eChemistryData.ExcitationWaveLength.ToString());
                     return false;
                 }
 
-                if (m_XmlParser.GetAttributeValue(strKeyName, eChemistryData.EmissionFilterWaveLength.ToString(), out ChemistryData.DyeArray[i].dEmissionFilterWaveLength) == false)
+                if (m_XmlParser.GetAttributeValue(strKeyName, eChemistryData.EmissionFilterWaveLength.ToString(), ref ChemistryData.DyeArray[i].dEmissionFilterWaveLength) == false)
                 {
                     ErrorHandlingManager.ErrorLog(eAcqERROR.AppDataFileRetrieveErr,
                         "Failed to retrieve " + strKeyName + "->" + eChemistryData.EmissionFilterWaveLength.ToString());
                     return false;
                 }
 
-                if (m_XmlParser.GetAttributeValue(strKeyName, eChemistryData.ExcitationFilterWaveLength.ToString(), out ChemistryData.DyeArray[i].dExcitationFilterWaveLength) == false)
+                if (m_XmlParser.GetAttributeValue(strKeyName, eChemistryData.ExcitationFilterWaveLength.ToString(), ref ChemistryData.DyeArray[i].dExcitationFilterWaveLength) == false)
                 {
                     ErrorHandlingManager.ErrorLog(eAcqERROR.AppDataFileRetrieveErr,
                         "Failed to retrieve " + strKeyName + "->" + eChemistryData.ExcitationFilterWaveLength.ToString());
                     return false;
                 }
 
-                if (m_XmlParser.GetAttributeValue(strKeyName, eChemistryData.EmissionFilterBandwidth.ToString(), out ChemistryData.DyeArray[i].dEmissionFilterWaveBandwidth) == false)
+                if (m_XmlParser.GetAttributeValue(strKeyName, eChemistryData.EmissionFilterBandwidth.ToString(), ref ChemistryData.DyeArray[i].dEmissionFilterWaveBandwidth) == false)
                 {
                     ErrorHandlingManager.ErrorLog(eAcqERROR.AppDataFileRetrieveErr,
                         "Failed to retrieve " + strKeyName + "->" + eChemistryData.EmissionFilterBandwidth.ToString());
                     return false;
                 }
 
-                if (m_XmlParser.GetAttributeValue(strKeyName, eChemistryData.ExcitationFilterBandwidth.ToString(), out ChemistryData.DyeArray[i].dExcitationFilterWaveBandwidth) == false)
+                if (m_XmlParser.GetAttributeValue(strKeyName, eChemistryData.ExcitationFilterBandwidth.ToString(), ref ChemistryData.DyeArray[i].dExcitationFilterWaveBandwidth) == false)
                 {
                     ErrorHandlingManager.ErrorLog(eAcqERROR.AppDataFileRetrieveErr,
                         "Failed to retrieve " + strKeyName + "->" + eChemistryData.ExcitationFilterBandwidth.ToString());
                     return false;
                 }
 
-                if (m_XmlParser.GetAttributeValue(strKeyName, eChemistryData.bCanBeUsedAsPassiveReference.ToString(), out ChemistryData.DyeArray[i].bCanBeUsedAsPassiveReference) == false)
+                if (m_XmlParser.GetAttributeValue(strKeyName, eChemistryData.bCanBeUsedAsPassiveReference.ToString(), ref ChemistryData.DyeArray[i].bCanBeUsedAsPassiveReference) == false)
                 {
                     ErrorHandlingManager.ErrorLog(eAcqERROR.AppDataFileRetrieveErr,
                         "Failed to retrieve " + strKeyName + "->" + eChemistryData.bCanBeUsedAsPassiveReference.ToString());
@@ -281,7 +281,7 @@ namespace Pelmemex.VelnoRia.DataModel.AcquisitionDataType
 
                 // ExposureRatio60To20 is optional in the file. When it is absent the ratio is 1.0,
                 // meaning both exposures are treated alike rather than failing the whole load.
-                if (m_XmlParser.GetAttributeValue(strKeyName, eChemistryData.ExposureRatio60To20.ToString(), out ChemistryData.DyeArray[i].d60To20ExposureRatio) == false)
+                if (m_XmlParser.GetAttributeValue(strKeyName, eChemistryData.ExposureRatio60To20.ToString(), ref ChemistryData.DyeArray[i].d60To20ExposureRatio) == false)
                 {
                     ChemistryData.DyeArray[i].d60To20ExposureRatio = 1.0;
                 }
@@ -299,7 +299,7 @@ namespace Pelmemex.VelnoRia.DataModel.AcquisitionDataType
             if (bRetrieveDyeInformationOnly)
                 return true;
 
-            if (m_XmlParser.GetAttributeValue(eChemistryData.Quenchers.ToString(), eChemistryData.iNumOfQuenchers.ToString(), out nQuencherSize) == false)
+            if (m_XmlParser.GetAttributeValue(eChemistryData.Quenchers.ToString(), eChemistryData.iNumOfQuenchers.ToString(), ref nQuencherSize) == false)
             {
                 ErrorHandlingManager.ErrorLog(eAcqERROR.AppDataFileRetrieveErr,
                     "Failed to retrieve " + eChemistryData.Quenchers.ToString() + "->" + eChemistryData.iNumOfQuenchers.ToString());
@@ -315,77 +315,77 @@ namespace Pelmemex.VelnoRia.DataModel.AcquisitionDataType
                 // "Quencher1".
                 strKeyName = eChemistryData.Quencher.ToString() + Convert.ToString(i + 1);
 
-                if (m_XmlParser.GetAttributeValue(strKeyName, eChemistryData.Name.ToString(), out ChemistryData.QuencherArray[i].Name) == false)
+                if (m_XmlParser.GetAttributeValue(strKeyName, eChemistryData.Name.ToString(), ref ChemistryData.QuencherArray[i].Name) == false)
                 {
                     ErrorHandlingManager.ErrorLog(eAcqERROR.AppDataFileRetrieveErr,
                         "Failed to retrieve " + strKeyName + "->" + eChemistryData.Name.ToString());
                     return false;
                 }
 
-                if (m_XmlParser.GetAttributeValue(strKeyName, eChemistryData.ReferenceID.ToString(), out ChemistryData.QuencherArray[i].ReferenceID) == false)
+                if (m_XmlParser.GetAttributeValue(strKeyName, eChemistryData.ReferenceID.ToString(), ref ChemistryData.QuencherArray[i].ReferenceID) == false)
                 {
                     ErrorHandlingManager.ErrorLog(eAcqERROR.AppDataFileRetrieveErr,
                         "Failed to retrieve " + strKeyName + "->" + eChemistryData.ReferenceID.ToString());
                     return false;
                 }
 
-                if (m_XmlParser.GetAttributeValue(strKeyName, eChemistryData.Description.ToString(), out ChemistryData.QuencherArray[i].Description) == false)
+                if (m_XmlParser.GetAttributeValue(strKeyName, eChemistryData.Description.ToString(), ref ChemistryData.QuencherArray[i].Description) == false)
                 {
                     ErrorHandlingManager.ErrorLog(eAcqERROR.AppDataFileRetrieveErr,
                         "Failed to retrieve " + strKeyName + "->" + eChemistryData.Description.ToString());
                     return false;
                 }
 
-                if (m_XmlParser.GetAttributeValue(strKeyName, eChemistryData.Barcode.ToString(), out ChemistryData.QuencherArray[i].Barcode) == false)
+                if (m_XmlParser.GetAttributeValue(strKeyName, eChemistryData.Barcode.ToString(), ref ChemistryData.QuencherArray[i].Barcode) == false)
                 {
                     ErrorHandlingManager.ErrorLog(eAcqERROR.AppDataFileRetrieveErr,
                         "Failed to retrieve " + strKeyName + "->" + eChemistryData.Barcode.ToString());
                     return false;
                 }
 
-                if (m_XmlParser.GetAttributeValue(strKeyName, eChemistryData.bEmissionType.ToString(), out ChemistryData.QuencherArray[i].bEmissionType) == false)
+                if (m_XmlParser.GetAttributeValue(strKeyName, eChemistryData.bEmissionType.ToString(), ref ChemistryData.QuencherArray[i].bEmissionType) == false)
                 {
                     ErrorHandlingManager.ErrorLog(eAcqERROR.AppDataFileRetrieveErr,
                         "Failed to retrieve " + strKeyName + "->" + eChemistryData.bEmissionType.ToString());
                     return false;
                 }
 
-                if (m_XmlParser.GetAttributeValue(strKeyName, eChemistryData.EmissionWaveLength.ToString(), out ChemistryData.QuencherArray[i].dEmissionWaveLength) == false)
+                if (m_XmlParser.GetAttributeValue(strKeyName, eChemistryData.EmissionWaveLength.ToString(), ref ChemistryData.QuencherArray[i].dEmissionWaveLength) == false)
                 {
                     ErrorHandlingManager.ErrorLog(eAcqERROR.AppDataFileRetrieveErr,
                         "Failed to retrieve " + strKeyName + "->" + eChemistryData.EmissionWaveLength.ToString());
                     return false;
                 }
 
-                if (m_XmlParser.GetAttributeValue(strKeyName, eChemistryData.ExcitationWaveLength.ToString(), out ChemistryData.QuencherArray[i].dExcitationWaveLength) == false)
+                if (m_XmlParser.GetAttributeValue(strKeyName, eChemistryData.ExcitationWaveLength.ToString(), ref ChemistryData.QuencherArray[i].dExcitationWaveLength) == false)
                 {
                     ErrorHandlingManager.ErrorLog(eAcqERROR.AppDataFileRetrieveErr,
                         "Failed to retrieve " + strKeyName + "->" + eChemistryData.ExcitationWaveLength.ToString());
                     return false;
                 }
 
-                if (m_XmlParser.GetAttributeValue(strKeyName, eChemistryData.EmissionFilterWaveLength.ToString(), out ChemistryData.QuencherArray[i].dEmissionFilterWaveLength) == false)
+                if (m_XmlParser.GetAttributeValue(strKeyName, eChemistryData.EmissionFilterWaveLength.ToString(), ref ChemistryData.QuencherArray[i].dEmissionFilterWaveLength) == false)
                 {
                     ErrorHandlingManager.ErrorLog(eAcqERROR.AppDataFileRetrieveErr,
                         "Failed to retrieve " + strKeyName + "->" + eChemistryData.EmissionFilterWaveLength.ToString());
                     return false;
                 }
 
-                if (m_XmlParser.GetAttributeValue(strKeyName, eChemistryData.ExcitationFilterWaveLength.ToString(), out ChemistryData.QuencherArray[i].dExcitationFilterWaveLength) == false)
+                if (m_XmlParser.GetAttributeValue(strKeyName, eChemistryData.ExcitationFilterWaveLength.ToString(), ref ChemistryData.QuencherArray[i].dExcitationFilterWaveLength) == false)
                 {
                     ErrorHandlingManager.ErrorLog(eAcqERROR.AppDataFileRetrieveErr,
                         "Failed to retrieve " + strKeyName + "->" + eChemistryData.ExcitationFilterWaveLength.ToString());
                     return false;
                 }
 
-                if (m_XmlParser.GetAttributeValue(strKeyName, eChemistryData.EmissionFilterBandwidth.ToString(), out ChemistryData.QuencherArray[i].dEmissionFilterWaveBandwidth) == false)
+                if (m_XmlParser.GetAttributeValue(strKeyName, eChemistryData.EmissionFilterBandwidth.ToString(), ref ChemistryData.QuencherArray[i].dEmissionFilterWaveBandwidth) == false)
                 {
                     ErrorHandlingManager.ErrorLog(eAcqERROR.AppDataFileRetrieveErr,
                         "Failed to retrieve " + strKeyName + "->" + eChemistryData.EmissionFilterBandwidth.ToString());
                     return false;
                 }
 
-                if (m_XmlParser.GetAttributeValue(strKeyName, eChemistryData.ExcitationFilterBandwidth.ToString(), out ChemistryData.QuencherArray[i].dExcitationFilterWaveBandwidth) == false)
+                if (m_XmlParser.GetAttributeValue(strKeyName, eChemistryData.ExcitationFilterBandwidth.ToString(), ref ChemistryData.QuencherArray[i].dExcitationFilterWaveBandwidth) == false)
                 {
                     ErrorHandlingManager.ErrorLog(eAcqERROR.AppDataFileRetrieveErr,
                         "Failed to retrieve " + strKeyName + "->" + eChemistryData.ExcitationFilterBandwidth.ToString());
@@ -393,7 +393,7 @@ namespace Pelmemex.VelnoRia.DataModel.AcquisitionDataType
                 }
             }
 
-            if (m_XmlParser.GetAttributeValue(eChemistryData.ProbeTypes.ToString(), eChemistryData.iNumOfProbeTypes.ToString(), out nProbeTypeSize) == false)
+            if (m_XmlParser.GetAttributeValue(eChemistryData.ProbeTypes.ToString(), eChemistryData.iNumOfProbeTypes.ToString(), ref nProbeTypeSize) == false)
             {
                 ErrorHandlingManager.ErrorLog(eAcqERROR.AppDataFileRetrieveErr,
                     "Failed to retrieve " + eChemistryData.ProbeTypes.ToString() + "->" + eChemistryData.iNumOfProbeTypes.ToString());
@@ -409,56 +409,56 @@ namespace Pelmemex.VelnoRia.DataModel.AcquisitionDataType
                 // "ProbeType1".
                 strKeyName = eChemistryData.ProbeType.ToString() + Convert.ToString(i + 1);
 
-                if (m_XmlParser.GetAttributeValue(strKeyName, eChemistryData.Name.ToString(), out ChemistryData.ProbeTypeArray[i].Name) == false)
+                if (m_XmlParser.GetAttributeValue(strKeyName, eChemistryData.Name.ToString(), ref ChemistryData.ProbeTypeArray[i].Name) == false)
                 {
                     ErrorHandlingManager.ErrorLog(eAcqERROR.AppDataFileRetrieveErr,
                         "Failed to retrieve " + strKeyName + "->" + eChemistryData.Name.ToString());
                     return false;
                 }
 
-                if (m_XmlParser.GetAttributeValue(strKeyName, eChemistryData.ReferenceID.ToString(), out ChemistryData.ProbeTypeArray[i].ReferenceID) == false)
+                if (m_XmlParser.GetAttributeValue(strKeyName, eChemistryData.ReferenceID.ToString(), ref ChemistryData.ProbeTypeArray[i].ReferenceID) == false)
                 {
                     ErrorHandlingManager.ErrorLog(eAcqERROR.AppDataFileRetrieveErr,
                         "Failed to retrieve " + strKeyName + "->" + eChemistryData.ReferenceID.ToString());
                     return false;
                 }
 
-                if (m_XmlParser.GetAttributeValue(strKeyName, eChemistryData.Description.ToString(), out ChemistryData.ProbeTypeArray[i].Description) == false)
+                if (m_XmlParser.GetAttributeValue(strKeyName, eChemistryData.Description.ToString(), ref ChemistryData.ProbeTypeArray[i].Description) == false)
                 {
                     ErrorHandlingManager.ErrorLog(eAcqERROR.AppDataFileRetrieveErr,
                         "Failed to retrieve " + strKeyName + "->" + eChemistryData.Description.ToString());
                     return false;
                 }
 
-                if (m_XmlParser.GetAttributeValue(strKeyName, eChemistryData.Barcode.ToString(), out ChemistryData.ProbeTypeArray[i].Barcode) == false)
+                if (m_XmlParser.GetAttributeValue(strKeyName, eChemistryData.Barcode.ToString(), ref ChemistryData.ProbeTypeArray[i].Barcode) == false)
                 {
                     ErrorHandlingManager.ErrorLog(eAcqERROR.AppDataFileRetrieveErr,
                         "Failed to retrieve " + strKeyName + "->" + eChemistryData.Barcode.ToString());
                     return false;
                 }
 
-                if (m_XmlParser.GetAttributeValue(strKeyName, eChemistryData.dDefaultExposureTime.ToString(), out ChemistryData.ProbeTypeArray[i].dDefaultExposureTime) == false)
+                if (m_XmlParser.GetAttributeValue(strKeyName, eChemistryData.dDefaultExposureTime.ToString(), ref ChemistryData.ProbeTypeArray[i].dDefaultExposureTime) == false)
                 {
                     ErrorHandlingManager.ErrorLog(eAcqERROR.AppDataFileRetrieveErr,
                         "Failed to retrieve " + strKeyName + "->" + eChemistryData.dDefaultExposureTime.ToString());
                     return false;
                 }
 
-                if (m_XmlParser.GetAttributeValue(strKeyName, eChemistryData.dTargetInitialUpperIntensity.ToString(), out ChemistryData.ProbeTypeArray[i].dTargetInitialUpperIntensity) == false)
+                if (m_XmlParser.GetAttributeValue(strKeyName, eChemistryData.dTargetInitialUpperIntensity.ToString(), ref ChemistryData.ProbeTypeArray[i].dTargetInitialUpperIntensity) == false)
                 {
                     ErrorHandlingManager.ErrorLog(eAcqERROR.AppDataFileRetrieveErr,
                         "Failed to retrieve " + strKeyName + "->" + eChemistryData.dTargetInitialUpperIntensity.ToString());
                     return false;
                 }
 
-                if (m_XmlParser.GetAttributeValue(strKeyName, eChemistryData.dTargetInitialDesiredIntensity.ToString(), out ChemistryData.ProbeTypeArray[i].dTargetInitialDesiredIntensity) == false)
+                if (m_XmlParser.GetAttributeValue(strKeyName, eChemistryData.dTargetInitialDesiredIntensity.ToString(), ref ChemistryData.ProbeTypeArray[i].dTargetInitialDesiredIntensity) == false)
                 {
                     ErrorHandlingManager.ErrorLog(eAcqERROR.AppDataFileRetrieveErr,
                         "Failed to retrieve " + strKeyName + "->" + eChemistryData.dTargetInitialDesiredIntensity.ToString());
                     return false;
                 }
 
-                if (m_XmlParser.GetAttributeValue(strKeyName, eChemistryData.dTargetInitialLowerIntensity.ToString(), out ChemistryData.ProbeTypeArray[i].dTargetInitialLowerIntensity) == false)
+                if (m_XmlParser.GetAttributeValue(strKeyName, eChemistryData.dTargetInitialLowerIntensity.ToString(), ref ChemistryData.ProbeTypeArray[i].dTargetInitialLowerIntensity) == false)
                 {
                     ErrorHandlingManager.ErrorLog(eAcqERROR.AppDataFileRetrieveErr,
                         "Failed to retrieve " + strKeyName + "->" + eChemistryData.dTargetInitialLowerIntensity.ToString());
@@ -470,7 +470,7 @@ namespace Pelmemex.VelnoRia.DataModel.AcquisitionDataType
                 ChemistryData.ProbeTypeArray[i].ReporterDye = new Dye();
                 // This Dye is a placeholder holding only the name from the file. It is replaced by
                 // the matching entry of DyeArray at 445.
-                if (m_XmlParser.GetAttributeValue(strKeyName, eChemistryData.ReporterDye.ToString(), out ChemistryData.ProbeTypeArray[i].ReporterDye.Name) == false)
+                if (m_XmlParser.GetAttributeValue(strKeyName, eChemistryData.ReporterDye.ToString(), ref ChemistryData.ProbeTypeArray[i].ReporterDye.Name) == false)
                 {
                     ErrorHandlingManager.ErrorLog(eAcqERROR.AppDataFileRetrieveErr,
                         "Failed to retrieve " + strKeyName + "->" + eChemistryData.ReporterDye.ToString());
@@ -480,7 +480,7 @@ namespace Pelmemex.VelnoRia.DataModel.AcquisitionDataType
                 ChemistryData.ProbeTypeArray[i].quencher = new Quencher();
                 // Like the reporter dye, this quencher holds only its name until it is resolved
                 // against QuencherArray.
-                if (m_XmlParser.GetAttributeValue(strKeyName, eChemistryData.Quencher.ToString(), out ChemistryData.ProbeTypeArray[i].quencher.Name) == false)
+                if (m_XmlParser.GetAttributeValue(strKeyName, eChemistryData.Quencher.ToString(), ref ChemistryData.ProbeTypeArray[i].quencher.Name) == false)
                 {
                     ErrorHandlingManager.ErrorLog(eAcqERROR.AppDataFileRetrieveErr,
                         "Failed to retrieve " + strKeyName + "->" + eChemistryData.Quencher.ToString());
@@ -508,7 +508,7 @@ namespace Pelmemex.VelnoRia.DataModel.AcquisitionDataType
             int i = 0;
 
             #region Dye
-            if (m_XmlAppendParser.GetAttributeValue(eChemistryData.Dyes.ToString(), eChemistryData.iNumOfDyes.ToString(), out nDyeSize) == false)
+            if (m_XmlAppendParser.GetAttributeValue(eChemistryData.Dyes.ToString(), eChemistryData.iNumOfDyes.ToString(), ref nDyeSize) == false)
             {
                 ErrorHandlingManager.ErrorLog(eAcqERROR.AppDataFileRetrieveErr,
                     "Failed to retrieve " + eChemistryData.Dyes.ToString() + "->" + eChemistryData.iNumOfDyes.ToString());
@@ -522,84 +522,84 @@ namespace Pelmemex.VelnoRia.DataModel.AcquisitionDataType
                 ChemistryData.Appending_DyeArray[i] = new Dye();
                 strKeyName = eChemistryData.Dye.ToString() + Convert.ToString(i + 1);
 
-                if (m_XmlAppendParser.GetAttributeValue(strKeyName, eChemistryData.Name.ToString(), out ChemistryData.Appending_DyeArray[i].Name) == false)
+                if (m_XmlAppendParser.GetAttributeValue(strKeyName, eChemistryData.Name.ToString(), ref ChemistryData.Appending_DyeArray[i].Name) == false)
                 {
                     ErrorHandlingManager.ErrorLog(eAcqERROR.AppDataFileRetrieveErr,
                         "Failed to retrieve " + strKeyName + "->" + eChemistryData.Name.ToString());
                     return false;
                 }
 
-                if (m_XmlAppendParser.GetAttributeValue(strKeyName, eChemistryData.ReferenceID.ToString(), out ChemistryData.Appending_DyeArray[i].ReferenceID) == false)
+                if (m_XmlAppendParser.GetAttributeValue(strKeyName, eChemistryData.ReferenceID.ToString(), ref ChemistryData.Appending_DyeArray[i].ReferenceID) == false)
                 {
                     ErrorHandlingManager.ErrorLog(eAcqERROR.AppDataFileRetrieveErr,
                         "Failed to retrieve " + strKeyName + "->" + eChemistryData.ReferenceID.ToString());
                     return false;
                 }
 
-                if (m_XmlAppendParser.GetAttributeValue(strKeyName, eChemistryData.Description.ToString(), out ChemistryData.Appending_DyeArray[i].Description) == false)
+                if (m_XmlAppendParser.GetAttributeValue(strKeyName, eChemistryData.Description.ToString(), ref ChemistryData.Appending_DyeArray[i].Description) == false)
                 {
                     ErrorHandlingManager.ErrorLog(eAcqERROR.AppDataFileRetrieveErr,
                         "Failed to retrieve " + strKeyName + "->" + eChemistryData.Description.ToString());
                     return false;
                 }
 
-                if (m_XmlAppendParser.GetAttributeValue(strKeyName, eChemistryData.Barcode.ToString(), out ChemistryData.Appending_DyeArray[i].Barcode) == false)
+                if (m_XmlAppendParser.GetAttributeValue(strKeyName, eChemistryData.Barcode.ToString(), ref ChemistryData.Appending_DyeArray[i].Barcode) == false)
                 {
                     ErrorHandlingManager.ErrorLog(eAcqERROR.AppDataFileRetrieveErr,
                         "Failed to retrieve " + strKeyName + "->" + eChemistryData.Barcode.ToString());
                     return false;
                 }
 
-                if (m_XmlAppendParser.GetAttributeValue(strKeyName, eChemistryData.EmissionWaveLength.ToString(), out ChemistryData.Appending_DyeArray[i].dEmissionWaveLength) == false)
+                if (m_XmlAppendParser.GetAttributeValue(strKeyName, eChemistryData.EmissionWaveLength.ToString(), ref ChemistryData.Appending_DyeArray[i].dEmissionWaveLength) == false)
                 {
                     ErrorHandlingManager.ErrorLog(eAcqERROR.AppDataFileRetrieveErr,
                         "Failed to retrieve " + strKeyName + "->" + eChemistryData.EmissionWaveLength.ToString());
                     return false;
                 }
 
-                if (m_XmlAppendParser.GetAttributeValue(strKeyName, eChemistryData.ExcitationWaveLength.ToString(), out ChemistryData.Appending_DyeArray[i].dExcitationWaveLength) == false)
+                if (m_XmlAppendParser.GetAttributeValue(strKeyName, eChemistryData.ExcitationWaveLength.ToString(), ref ChemistryData.Appending_DyeArray[i].dExcitationWaveLength) == false)
                 {
                     ErrorHandlingManager.ErrorLog(eAcqERROR.AppDataFileRetrieveErr,
                         "Failed to retrieve " + strKeyName + "->" + eChemistryData.ExcitationWaveLength.ToString());
                     return false;
                 }
 
-                if (m_XmlAppendParser.GetAttributeValue(strKeyName, eChemistryData.EmissionFilterWaveLength.ToString(), out ChemistryData.Appending_DyeArray[i].dEmissionFilterWaveLength) == false)
+                if (m_XmlAppendParser.GetAttributeValue(strKeyName, eChemistryData.EmissionFilterWaveLength.ToString(), ref ChemistryData.Appending_DyeArray[i].dEmissionFilterWaveLength) == false)
                 {
                     ErrorHandlingManager.ErrorLog(eAcqERROR.AppDataFileRetrieveErr,
                         "Failed to retrieve " + strKeyName + "->" + eChemistryData.EmissionFilterWaveLength.ToString());
                     return false;
                 }
 
-                if (m_XmlAppendParser.GetAttributeValue(strKeyName, eChemistryData.ExcitationFilterWaveLength.ToString(), out ChemistryData.Appending_DyeArray[i].dExcitationFilterWaveLength) == false)
+                if (m_XmlAppendParser.GetAttributeValue(strKeyName, eChemistryData.ExcitationFilterWaveLength.ToString(), ref ChemistryData.Appending_DyeArray[i].dExcitationFilterWaveLength) == false)
                 {
                     ErrorHandlingManager.ErrorLog(eAcqERROR.AppDataFileRetrieveErr,
                         "Failed to retrieve " + strKeyName + "->" + eChemistryData.ExcitationFilterWaveLength.ToString());
                     return false;
                 }
 
-                if (m_XmlAppendParser.GetAttributeValue(strKeyName, eChemistryData.EmissionFilterBandwidth.ToString(), out ChemistryData.Appending_DyeArray[i].dEmissionFilterWaveBandwidth) == false)
+                if (m_XmlAppendParser.GetAttributeValue(strKeyName, eChemistryData.EmissionFilterBandwidth.ToString(), ref ChemistryData.Appending_DyeArray[i].dEmissionFilterWaveBandwidth) == false)
                 {
                     ErrorHandlingManager.ErrorLog(eAcqERROR.AppDataFileRetrieveErr,
                         "Failed to retrieve " + strKeyName + "->" + eChemistryData.EmissionFilterBandwidth.ToString());
                     return false;
                 }
 
-                if (m_XmlAppendParser.GetAttributeValue(strKeyName, eChemistryData.ExcitationFilterBandwidth.ToString(), out ChemistryData.Appending_DyeArray[i].dExcitationFilterWaveBandwidth) == false)
+                if (m_XmlAppendParser.GetAttributeValue(strKeyName, eChemistryData.ExcitationFilterBandwidth.ToString(), ref ChemistryData.Appending_DyeArray[i].dExcitationFilterWaveBandwidth) == false)
                 {
                     ErrorHandlingManager.ErrorLog(eAcqERROR.AppDataFileRetrieveErr,
                         "Failed to retrieve " + strKeyName + "->" + eChemistryData.ExcitationFilterBandwidth.ToString());
                     return false;
                 }
 
-                if (m_XmlAppendParser.GetAttributeValue(strKeyName, eChemistryData.bCanBeUsedAsPassiveReference.ToString(), out ChemistryData.Appending_DyeArray[i].bCanBeUsedAsPassiveReference) == false)
+                if (m_XmlAppendParser.GetAttributeValue(strKeyName, eChemistryData.bCanBeUsedAsPassiveReference.ToString(), ref ChemistryData.Appending_DyeArray[i].bCanBeUsedAsPassiveReference) == false)
                 {
                     ErrorHandlingManager.ErrorLog(eAcqERROR.AppDataFileRetrieveErr,
                         "Failed to retrieve " + strKeyName + "->" + eChemistryData.bCanBeUsedAsPassiveReference.ToString());
                     return false;
                 }
 
-                if (m_XmlAppendParser.GetAttributeValue(strKeyName, eChemistryData.ExposureRatio60To20.ToString(), out ChemistryData.Appending_DyeArray[i].d60To20ExposureRatio) == false)
+                if (m_XmlAppendParser.GetAttributeValue(strKeyName, eChemistryData.ExposureRatio60To20.ToString(), ref ChemistryData.Appending_DyeArray[i].d60To20ExposureRatio) == false)
                 {
                     // The ratio is optional here too and defaults to 1.0, as on the main load.
                     ChemistryData.Appending_DyeArray[i].d60To20ExposureRatio = 1.0;
@@ -617,7 +617,7 @@ namespace Pelmemex.VelnoRia.DataModel.AcquisitionDataType
 
             #region Quencher
 
-            if (m_XmlAppendParser.GetAttributeValue(eChemistryData.Quenchers.ToString(), eChemistryData.iNumOfQuenchers.ToString(), out nQuencherSize) == false)
+            if (m_XmlAppendParser.GetAttributeValue(eChemistryData.Quenchers.ToString(), eChemistryData.iNumOfQuenchers.ToString(), ref nQuencherSize) == false)
             {
                 ErrorHandlingManager.ErrorLog(eAcqERROR.AppDataFileRetrieveErr,
                     "Failed to retrieve " + eChemistryData.Quenchers.ToString() + "->" + eChemistryData.iNumOfQuenchers.ToString());
@@ -631,77 +631,77 @@ namespace Pelmemex.VelnoRia.DataModel.AcquisitionDataType
                 ChemistryData.Appending_QuencherArray[i] = new Quencher();
                 strKeyName = eChemistryData.Quencher.ToString() + Convert.ToString(i + 1);
 
-                if (m_XmlAppendParser.GetAttributeValue(strKeyName, eChemistryData.Name.ToString(), out ChemistryData.Appending_QuencherArray[i].Name) == false)
+                if (m_XmlAppendParser.GetAttributeValue(strKeyName, eChemistryData.Name.ToString(), ref ChemistryData.Appending_QuencherArray[i].Name) == false)
                 {
                     ErrorHandlingManager.ErrorLog(eAcqERROR.AppDataFileRetrieveErr,
                         "Failed to retrieve " + strKeyName + "->" + eChemistryData.Name.ToString());
                     return false;
                 }
 
-                if (m_XmlAppendParser.GetAttributeValue(strKeyName, eChemistryData.ReferenceID.ToString(), out ChemistryData.Appending_QuencherArray[i].ReferenceID) == false)
+                if (m_XmlAppendParser.GetAttributeValue(strKeyName, eChemistryData.ReferenceID.ToString(), ref ChemistryData.Appending_QuencherArray[i].ReferenceID) == false)
                 {
                     ErrorHandlingManager.ErrorLog(eAcqERROR.AppDataFileRetrieveErr,
                         "Failed to retrieve " + strKeyName + "->" + eChemistryData.ReferenceID.ToString());
                     return false;
                 }
 
-                if (m_XmlAppendParser.GetAttributeValue(strKeyName, eChemistryData.Description.ToString(), out ChemistryData.Appending_QuencherArray[i].Description) == false)
+                if (m_XmlAppendParser.GetAttributeValue(strKeyName, eChemistryData.Description.ToString(), ref ChemistryData.Appending_QuencherArray[i].Description) == false)
                 {
                     ErrorHandlingManager.ErrorLog(eAcqERROR.AppDataFileRetrieveErr,
                         "Failed to retrieve " + strKeyName + "->" + eChemistryData.Description.ToString());
                     return false;
                 }
 
-                if (m_XmlAppendParser.GetAttributeValue(strKeyName, eChemistryData.Barcode.ToString(), out ChemistryData.Appending_QuencherArray[i].Barcode) == false)
+                if (m_XmlAppendParser.GetAttributeValue(strKeyName, eChemistryData.Barcode.ToString(), ref ChemistryData.Appending_QuencherArray[i].Barcode) == false)
                 {
                     ErrorHandlingManager.ErrorLog(eAcqERROR.AppDataFileRetrieveErr,
                         "Failed to retrieve " + strKeyName + "->" + eChemistryData.Barcode.ToString());
                     return false;
                 }
 
-                if (m_XmlAppendParser.GetAttributeValue(strKeyName, eChemistryData.bEmissionType.ToString(), out ChemistryData.Appending_QuencherArray[i].bEmissionType) == false)
+                if (m_XmlAppendParser.GetAttributeValue(strKeyName, eChemistryData.bEmissionType.ToString(), ref ChemistryData.Appending_QuencherArray[i].bEmissionType) == false)
                 {
                     ErrorHandlingManager.ErrorLog(eAcqERROR.AppDataFileRetrieveErr,
                         "Failed to retrieve " + strKeyName + "->" + eChemistryData.bEmissionType.ToString());
                     return false;
                 }
 
-                if (m_XmlAppendParser.GetAttributeValue(strKeyName, eChemistryData.EmissionWaveLength.ToString(), out ChemistryData.Appending_QuencherArray[i].dEmissionWaveLength) == false)
+                if (m_XmlAppendParser.GetAttributeValue(strKeyName, eChemistryData.EmissionWaveLength.ToString(), ref ChemistryData.Appending_QuencherArray[i].dEmissionWaveLength) == false)
                 {
                     ErrorHandlingManager.ErrorLog(eAcqERROR.AppDataFileRetrieveErr,
                         "Failed to retrieve " + strKeyName + "->" + eChemistryData.EmissionWaveLength.ToString());
                     return false;
                 }
 
-                if (m_XmlAppendParser.GetAttributeValue(strKeyName, eChemistryData.ExcitationWaveLength.ToString(), out ChemistryData.Appending_QuencherArray[i].dExcitationWaveLength) == false)
+                if (m_XmlAppendParser.GetAttributeValue(strKeyName, eChemistryData.ExcitationWaveLength.ToString(), ref ChemistryData.Appending_QuencherArray[i].dExcitationWaveLength) == false)
                 {
                     ErrorHandlingManager.ErrorLog(eAcqERROR.AppDataFileRetrieveErr,
                         "Failed to retrieve " + strKeyName + "->" + eChemistryData.ExcitationWaveLength.ToString());
                     return false;
                 }
 
-                if (m_XmlAppendParser.GetAttributeValue(strKeyName, eChemistryData.EmissionFilterWaveLength.ToString(), out ChemistryData.Appending_QuencherArray[i].dEmissionFilterWaveLength) == false)
+                if (m_XmlAppendParser.GetAttributeValue(strKeyName, eChemistryData.EmissionFilterWaveLength.ToString(), ref ChemistryData.Appending_QuencherArray[i].dEmissionFilterWaveLength) == false)
                 {
                     ErrorHandlingManager.ErrorLog(eAcqERROR.AppDataFileRetrieveErr,
                         "Failed to retrieve " + strKeyName + "->" + eChemistryData.EmissionFilterWaveLength.ToString());
                     return false;
                 }
 
-                if (m_XmlAppendParser.GetAttributeValue(strKeyName, eChemistryData.ExcitationFilterWaveLength.ToString(), out ChemistryData.Appending_QuencherArray[i].dExcitationFilterWaveLength) == false)
+                if (m_XmlAppendParser.GetAttributeValue(strKeyName, eChemistryData.ExcitationFilterWaveLength.ToString(), ref ChemistryData.Appending_QuencherArray[i].dExcitationFilterWaveLength) == false)
                 {
                     ErrorHandlingManager.ErrorLog(eAcqERROR.AppDataFileRetrieveErr,
                         "Failed to retrieve " + strKeyName + "->" + eChemistryData.ExcitationFilterWaveLength.ToString());
                     return false;
                 }
 
-                if (m_XmlAppendParser.GetAttributeValue(strKeyName, eChemistryData.EmissionFilterBandwidth.ToString(), out ChemistryData.Appending_QuencherArray[i].dEmissionFilterWaveBandwidth) == false)
+                if (m_XmlAppendParser.GetAttributeValue(strKeyName, eChemistryData.EmissionFilterBandwidth.ToString(), ref ChemistryData.Appending_QuencherArray[i].dEmissionFilterWaveBandwidth) == false)
                 {
                     ErrorHandlingManager.ErrorLog(eAcqERROR.AppDataFileRetrieveErr,
                         "Failed to retrieve " + strKeyName + "->" + eChemistryData.EmissionFilterBandwidth.ToString());
                     return false;
                 }
 
-                if (m_XmlAppendParser.GetAttributeValue(strKeyName, eChemistryData.ExcitationFilterBandwidth.ToString(), out ChemistryData.Appending_QuencherArray[i].dExcitationFilterWaveBandwidth) == false)
+                if (m_XmlAppendParser.GetAttributeValue(strKeyName, eChemistryData.ExcitationFilterBandwidth.ToString(), ref ChemistryData.Appending_QuencherArray[i].dExcitationFilterWaveBandwidth) == false)
                 {
                     ErrorHandlingManager.ErrorLog(eAcqERROR.AppDataFileRetrieveErr,
                         "Failed to retrieve " + strKeyName + "->" + eChemistryData.ExcitationFilterBandwidth.ToString());
@@ -712,7 +712,7 @@ namespace Pelmemex.VelnoRia.DataModel.AcquisitionDataType
 
             #region ProbeType
 
-            if (m_XmlAppendParser.GetAttributeValue(eChemistryData.ProbeTypes.ToString(), eChemistryData.iNumOfProbeTypes.ToString(), out nProbeTypeSize) == false)
+            if (m_XmlAppendParser.GetAttributeValue(eChemistryData.ProbeTypes.ToString(), eChemistryData.iNumOfProbeTypes.ToString(), ref nProbeTypeSize) == false)
             {
                 ErrorHandlingManager.ErrorLog(eAcqERROR.AppDataFileRetrieveErr,
                     "Failed to retrieve " + eChemistryData.ProbeTypes.ToString() + "->" + eChemistryData.iNumOfProbeTypes.ToString());
@@ -726,56 +726,56 @@ namespace Pelmemex.VelnoRia.DataModel.AcquisitionDataType
                 ChemistryData.Appending_ProbeTypeArray[i] = new ProbeType();
                 strKeyName = eChemistryData.ProbeType.ToString() + Convert.ToString(i + 1);
 
-                if (m_XmlAppendParser.GetAttributeValue(strKeyName, eChemistryData.Name.ToString(), out ChemistryData.Appending_ProbeTypeArray[i].Name) == false)
+                if (m_XmlAppendParser.GetAttributeValue(strKeyName, eChemistryData.Name.ToString(), ref ChemistryData.Appending_ProbeTypeArray[i].Name) == false)
                 {
                     ErrorHandlingManager.ErrorLog(eAcqERROR.AppDataFileRetrieveErr,
                         "Failed to retrieve " + strKeyName + "->" + eChemistryData.Name.ToString());
                     return false;
                 }
 
-                if (m_XmlAppendParser.GetAttributeValue(strKeyName, eChemistryData.ReferenceID.ToString(), out ChemistryData.Appending_ProbeTypeArray[i].ReferenceID) == false)
+                if (m_XmlAppendParser.GetAttributeValue(strKeyName, eChemistryData.ReferenceID.ToString(), ref ChemistryData.Appending_ProbeTypeArray[i].ReferenceID) == false)
                 {
                     ErrorHandlingManager.ErrorLog(eAcqERROR.AppDataFileRetrieveErr,
                         "Failed to retrieve " + strKeyName + "->" + eChemistryData.ReferenceID.ToString());
                     return false;
                 }
 
-                if (m_XmlAppendParser.GetAttributeValue(strKeyName, eChemistryData.Description.ToString(), out ChemistryData.Appending_ProbeTypeArray[i].Description) == false)
+                if (m_XmlAppendParser.GetAttributeValue(strKeyName, eChemistryData.Description.ToString(), ref ChemistryData.Appending_ProbeTypeArray[i].Description) == false)
                 {
                     ErrorHandlingManager.ErrorLog(eAcqERROR.AppDataFileRetrieveErr,
                         "Failed to retrieve " + strKeyName + "->" + eChemistryData.Description.ToString());
                     return false;
                 }
 
-                if (m_XmlAppendParser.GetAttributeValue(strKeyName, eChemistryData.Barcode.ToString(), out ChemistryData.Appending_ProbeTypeArray[i].Barcode) == false)
+                if (m_XmlAppendParser.GetAttributeValue(strKeyName, eChemistryData.Barcode.ToString(), ref ChemistryData.Appending_ProbeTypeArray[i].Barcode) == false)
                 {
                     ErrorHandlingManager.ErrorLog(eAcqERROR.AppDataFileRetrieveErr,
                         "Failed to retrieve " + strKeyName + "->" + eChemistryData.Barcode.ToString());
                     return false;
                 }
 
-                if (m_XmlAppendParser.GetAttributeValue(strKeyName, eChemistryData.dDefaultExposureTime.ToString(), out ChemistryData.Appending_ProbeTypeArray[i].dDefaultExposureTime) == false)
+                if (m_XmlAppendParser.GetAttributeValue(strKeyName, eChemistryData.dDefaultExposureTime.ToString(), ref ChemistryData.Appending_ProbeTypeArray[i].dDefaultExposureTime) == false)
                 {
                     ErrorHandlingManager.ErrorLog(eAcqERROR.AppDataFileRetrieveErr,
                         "Failed to retrieve " + strKeyName + "->" + eChemistryData.dDefaultExposureTime.ToString());
                     return false;
                 }
 
-                if (m_XmlAppendParser.GetAttributeValue(strKeyName, eChemistryData.dTargetInitialUpperIntensity.ToString(), out ChemistryData.Appending_ProbeTypeArray[i].dTargetInitialUpperIntensity) == false)
+                if (m_XmlAppendParser.GetAttributeValue(strKeyName, eChemistryData.dTargetInitialUpperIntensity.ToString(), ref ChemistryData.Appending_ProbeTypeArray[i].dTargetInitialUpperIntensity) == false)
                 {
                     ErrorHandlingManager.ErrorLog(eAcqERROR.AppDataFileRetrieveErr,
                         "Failed to retrieve " + strKeyName + "->" + eChemistryData.dTargetInitialUpperIntensity.ToString());
                     return false;
                 }
 
-                if (m_XmlAppendParser.GetAttributeValue(strKeyName, eChemistryData.dTargetInitialDesiredIntensity.ToString(), out ChemistryData.Appending_ProbeTypeArray[i].dTargetInitialDesiredIntensity) == false)
+                if (m_XmlAppendParser.GetAttributeValue(strKeyName, eChemistryData.dTargetInitialDesiredIntensity.ToString(), ref ChemistryData.Appending_ProbeTypeArray[i].dTargetInitialDesiredIntensity) == false)
                 {
                     ErrorHandlingManager.ErrorLog(eAcqERROR.AppDataFileRetrieveErr,
                         "Failed to retrieve " + strKeyName + "->" + eChemistryData.dTargetInitialDesiredIntensity.ToString());
                     return false;
                 }
 
-                if (m_XmlAppendParser.GetAttributeValue(strKeyName, eChemistryData.dTargetInitialLowerIntensity.ToString(), out ChemistryData.Appending_ProbeTypeArray[i].dTargetInitialLowerIntensity) == false)
+                if (m_XmlAppendParser.GetAttributeValue(strKeyName, eChemistryData.dTargetInitialLowerIntensity.ToString(), ref ChemistryData.Appending_ProbeTypeArray[i].dTargetInitialLowerIntensity) == false)
                 {
                     ErrorHandlingManager.ErrorLog(eAcqERROR.AppDataFileRetrieveErr,
                         "Failed to retrieve " + strKeyName + "->" + eChemistryData.dTargetInitialLowerIntensity.ToString());
@@ -786,7 +786,7 @@ namespace Pelmemex.VelnoRia.DataModel.AcquisitionDataType
                 //these asscoiations later
                 ChemistryData.Appending_ProbeTypeArray[i].ReporterDye = new Dye();
                 // This is a name-only placeholder, resolved at 748 against the appended dyes only.
-                if (m_XmlAppendParser.GetAttributeValue(strKeyName, eChemistryData.ReporterDye.ToString(), out ChemistryData.Appending_ProbeTypeArray[i].ReporterDye.Name) == false)
+                if (m_XmlAppendParser.GetAttributeValue(strKeyName, eChemistryData.ReporterDye.ToString(), ref ChemistryData.Appending_ProbeTypeArray[i].ReporterDye.Name) == false)
                 {
                     ErrorHandlingManager.ErrorLog(eAcqERROR.AppDataFileRetrieveErr,
                         "Failed to retrieve " + strKeyName + "->" + eChemistryData.ReporterDye.ToString());
@@ -794,7 +794,7 @@ namespace Pelmemex.VelnoRia.DataModel.AcquisitionDataType
                 }
 
                 ChemistryData.Appending_ProbeTypeArray[i].quencher = new Quencher();
-                if (m_XmlAppendParser.GetAttributeValue(strKeyName, eChemistryData.Quencher.ToString(), out ChemistryData.Appending_ProbeTypeArray[i].quencher.Name) == false)
+                if (m_XmlAppendParser.GetAttributeValue(strKeyName, eChemistryData.Quencher.ToString(), ref ChemistryData.Appending_ProbeTypeArray[i].quencher.Name) == false)
                 {
                     ErrorHandlingManager.ErrorLog(eAcqERROR.AppDataFileRetrieveErr,
                         "Failed to retrieve " + strKeyName + "->" + eChemistryData.Quencher.ToString());
