@@ -1,3 +1,4 @@
+using Gen2Core;
 using System;
 using System.Windows;
 using System.Windows.Controls;

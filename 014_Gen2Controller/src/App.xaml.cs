@@ -6,7 +6,8 @@ using System.Windows.Threading;
 
 using Microsoft.Win32;
 using Microsoft.Practices.EnterpriseLibrary.Logging;
-using Microsoft.Practices.Unity;
+using Unity;
+using Unity.Lifetime;
 using Gen2Core;
 using System.Windows.Media;
 using System.Windows.Input;
@@ -21,7 +22,7 @@ namespace Gen2Controller
         MainWindow mainWindow;
         UIContext ui;
         RuntimeContext runtime;
-        static Gen2Container container;
+        static IUnityContainer container;
 
         bool simulation;
         bool customizedFont;
@@ -29,7 +30,7 @@ namespace Gen2Controller
         IDEMainWindow ideWindow;
 
 
-        public static Gen2Container Container
+        public static IUnityContainer Container
         {
             get
             {

@@ -1,6 +1,6 @@
 using Gen2Instrument;
 using Gen2UI;
-using Microsoft.Practices.Unity;
+using Unity;
 using System.Collections.Generic;
 namespace Gen2Controller
 {

@@ -259,7 +259,7 @@ namespace Gen2Controller
             }
         }
 
-        public void SaveConfiguration(string fileName)
+        public void SaveConfiguration(string fileName = null)
         {
             // This default path must match the one in LoadConfiguration.
             if (fileName == null)

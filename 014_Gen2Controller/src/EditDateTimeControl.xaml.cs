@@ -5,7 +5,7 @@ using System.Windows.Controls;
 using Gen2Core;
 using Gen2UI;
 using Gen2Data;
-using Microsoft.Practices.Unity;
+using Unity;
 using System.Runtime.InteropServices;
 
 namespace Gen2Controller

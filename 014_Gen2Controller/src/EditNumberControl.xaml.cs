@@ -7,7 +7,7 @@ using System.Windows.Input;
 using Gen2Core;
 using Gen2UI;
 using Gen2Data;
-using Microsoft.Practices.Unity;
+using Unity;
 using System.Threading.Tasks;
 
 namespace Gen2Controller

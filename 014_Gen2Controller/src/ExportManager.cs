@@ -36,3 +36,112 @@ namespace Gen2Controller
         ExporingIOError,
     }
 }
+
+namespace Gen2Controller
+{
+    public class ExportManagerEventArgs : System.EventArgs
+    {
+        public ExportManagerEvents Type { get; set; }
+    }
+
+    /// <summary>
+    /// Writes to the removable drive the diagnostics screen chose (usbDrive): the log files, and
+    /// the system key file C1SystemKey.txt (one line per instrument, naming it) that goes with a
+    /// licence request. State and the events report progress to the UI.
+    /// </summary>
+    public class ExportManager
+    {
+        private readonly RuntimeContext runtime;
+
+        public System.IO.DriveInfo usbDrive;
+
+        public ExportState State { get; set; }
+
+        public SystemKeyFileState UpdateKey { get; private set; }
+
+        public event System.EventHandler<ExportManagerEventArgs> EventTriggered;
+
+        public ExportManager(RuntimeContext runtime)
+        {
+            this.runtime = runtime;
+            State = ExportState.None;
+            UpdateKey = SystemKeyFileState.None;
+        }
+
+        private void OnEventTriggered(ExportManagerEvents type)
+        {
+            if (EventTriggered != null)
+                EventTriggered(this, new ExportManagerEventArgs { Type = type });
+        }
+
+        /// <summary>
+        /// Copies the program's *.log files to Logs\&lt;system id&gt;_&lt;date-time&gt; on the drive.
+        /// </summary>
+        public void ExportLog()
+        {
+            State = ExportState.ExportingLog;
+            OnEventTriggered(ExportManagerEvents.ExportingLog);
+            try
+            {
+                string dest = System.IO.Path.Combine(usbDrive.RootDirectory.FullName, "Logs",
+                    runtime.SystemID + "_" + System.DateTime.Now.ToString("yyyyMMdd_HHmmss"));
+                System.IO.Directory.CreateDirectory(dest);
+                foreach (string file in System.IO.Directory.GetFiles(System.AppDomain.CurrentDomain.BaseDirectory, "*.log"))
+                {
+                    // The log may be open for writing, so it is read shared.
+                    using (var source = new System.IO.FileStream(file, System.IO.FileMode.Open, System.IO.FileAccess.Read, System.IO.FileShare.ReadWrite))
+                    using (var target = System.IO.File.Create(System.IO.Path.Combine(dest, System.IO.Path.GetFileName(file))))
+                    {
+                        source.CopyTo(target);
+                    }
+                }
+                State = ExportState.CompletedExportingLog;
+                OnEventTriggered(ExportManagerEvents.ExportingLogDone);
+            }
+            catch (System.Exception ex)
+            {
+                Gen2Container.CurrentLog.Write(ex, 0);
+                State = ExportState.ExportLogError;
+                OnEventTriggered(ExportManagerEvents.ExporingIOError);
+            }
+        }
+
+        /// <summary>
+        /// Adds this instrument (its MAC address, or the system id when the MAC is unknown) to
+        /// C1SystemKey.txt at the root of the drive: New when the file is created, Update when the
+        /// line is added, None when it is there already.
+        /// </summary>
+        public void CreateSystemKey()
+        {
+            State = ExportState.GeneratingKey;
+            OnEventTriggered(ExportManagerEvents.GeneratingKey);
+            try
+            {
+                string file = System.IO.Path.Combine(usbDrive.RootDirectory.FullName, "C1SystemKey.txt");
+                string id = string.IsNullOrEmpty(runtime.InstrumentMac) ? runtime.SystemID : runtime.InstrumentMac;
+                if (!System.IO.File.Exists(file))
+                {
+                    System.IO.File.WriteAllText(file, id + System.Environment.NewLine);
+                    UpdateKey = SystemKeyFileState.New;
+                }
+                else if (System.Array.Exists(System.IO.File.ReadAllLines(file), l => string.Compare(l.Trim(), id, true) == 0))
+                {
+                    UpdateKey = SystemKeyFileState.None;
+                }
+                else
+                {
+                    System.IO.File.AppendAllText(file, id + System.Environment.NewLine);
+                    UpdateKey = SystemKeyFileState.Update;
+                }
+                State = ExportState.CompletedGeneratingKey;
+                OnEventTriggered(ExportManagerEvents.GeneratingKeyDone);
+            }
+            catch (System.Exception ex)
+            {
+                Gen2Container.CurrentLog.Write(ex, 0);
+                State = ExportState.GenerateKeyError;
+                OnEventTriggered(ExportManagerEvents.ExporingIOError);
+            }
+        }
+    }
+}

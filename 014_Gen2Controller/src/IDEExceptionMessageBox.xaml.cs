@@ -2,7 +2,7 @@ using System;
 using System.Diagnostics.CodeAnalysis;
 using System.Windows;
 using Gen2Core;
-using Microsoft.Practices.Unity;
+using Unity;
 using System.ComponentModel;
 using System.Windows.Controls;
 using System.Collections.Generic;

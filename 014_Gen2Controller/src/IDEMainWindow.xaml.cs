@@ -16,11 +16,10 @@ using FirmwareInterface;
 using Gen2Core;
 using Gen2Data;
 using Gen2Instrument;
-using Microsoft.Practices.Unity;
+using Unity;
 using Microsoft.Scripting.Hosting;
 using Microsoft.Win32;
 using ProtocolEditor;
-using ProtocolModel;
 
 namespace Gen2Controller
 {
@@ -248,7 +247,7 @@ namespace Gen2Controller
                 case ProtocolModuleEvents.Started:
                     // Acts on the control assigned by the last run, stop, pause or resume command,
                     // not on the editor now in focus.
-                    this.targetProtocolModule.CurrentProtocolCtrl.SwitchZoomMode(ProtocolEditor.ProtocolControl.ZoomMode.Fit);
+                    this.targetProtocolModule.CurrentProtocolCtrl.SwitchZoomMode(ProtocolEditor.ProtocolControl.ZoomMode.FitScreen);
                     break;
 
                 case ProtocolModuleEvents.UpdateActiveSlice:

@@ -28,7 +28,8 @@ namespace Gen2Controller
         /// <summary>
         /// Create a protocol control with <paramref>protocol</paramref> being its data context
         /// </summary>
-        ProtocolControl CreateProtocolRunningView( Protocol protocol);
+        // ProtocolManager.CreateProtocolRunningView(Protocol) is kept out of the interface: a WPF type in an
+        // interface member stops the implementing class from loading where WPF is absent (Mono).
 
         /// <summary>
         /// The currently active protocol on the runtime

@@ -1,3 +1,4 @@
+using Gen2Core;
 using System.Collections.ObjectModel;
 
 namespace Gen2Controller

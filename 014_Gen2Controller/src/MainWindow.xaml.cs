@@ -1,6 +1,4 @@
 using System.Windows;
-using Gen2Core.ProtocolTemplates;
-using Gen2Core.Protocols;
 using Gen2UI.Profiling;
 using Gen2UI.Profiling.Forms;
 using Gen2UI.Protocols;
@@ -8,7 +6,7 @@ using Gen2UI.Protocols.Forms;
 using Gen2UI.Settings;
 using Gen2UI.Templates;
 using Gen2UI.Updating;
-using Microsoft.Practices.Unity;
+using Unity;
 
 namespace Gen2Controller {
     /// <summary>

@@ -2,7 +2,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media.Animation;
 using Gen2Core;
-using Microsoft.Practices.Unity;
+using Unity;
 
 namespace Gen2Controller
 {

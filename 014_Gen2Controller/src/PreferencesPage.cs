@@ -1,7 +1,6 @@
 using Gen2Core;
 using Gen2UI;
 using Gen2Instrument;
-using ProtocolModel;
 using ProtocolEditor;
 using Gen2Controller.Properties;
 

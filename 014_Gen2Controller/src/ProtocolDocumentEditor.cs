@@ -5,7 +5,7 @@ using Gen2Data;
 using ProtocolEditor;
 using System.Windows;
 using Gen2Core;
-using Microsoft.Practices.Unity;
+using Unity;
 
 namespace Gen2Controller
 {

@@ -273,10 +273,11 @@ namespace Gen2Controller
             set { currentProtocol = value; }
         }
 
-        private ProtocolControl currentProtocolCtrl;
+        // Held as object so that this class loads where WPF is absent (Mono runs the runtime).
+        private object currentProtocolCtrl;
         public ProtocolControl CurrentProtocolCtrl
         {
-            get { return currentProtocolCtrl; }
+            get { return (ProtocolControl)currentProtocolCtrl; }
             set { currentProtocolCtrl = value; RaisePropertyChanged("CurrentProtocolCtrl"); }
         }
         /// <summary>

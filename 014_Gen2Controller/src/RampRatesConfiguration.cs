@@ -1,5 +1,4 @@
 using System;
-using ProtocolModel;
 using ProtocolEditor;
 using System.Collections.Generic;
 

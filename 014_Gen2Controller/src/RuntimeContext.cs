@@ -12,7 +12,7 @@ using Gen2Core;
 using Gen2Instrument;
 using IronPython.Hosting;
 using IronPython.Runtime;
-using Microsoft.Practices.Unity;
+using Unity;
 using Microsoft.Scripting.Hosting;
 using Microsoft.WindowsAPICodePack.ApplicationServices;
 

@@ -7,7 +7,6 @@ using Gen2Core;
 using Microsoft.Scripting;
 using Microsoft.Scripting.Hosting;
 using IronPython.Hosting;
-using Gen2Core.Instruments;
 using System.IO;
 using System.Windows;
 

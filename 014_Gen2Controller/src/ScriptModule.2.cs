@@ -13,7 +13,7 @@ using System.Windows.Forms;
 using Gen2Instrument;
 using ProtocolEditor;
 using FirmwareInterface;
-using Microsoft.Practices.Unity;
+using Unity;
 using Gen2Core;
 using IronPython.Compiler;
 using IronPython.Runtime.Types;

@@ -2,7 +2,6 @@ using Gen2UI;
 using Gen2Core;
 using Gen2Instrument;
 using ProtocolEditor;
-using ProtocolModel;
 using IronPython.Hosting;
 using Microsoft.Scripting.Hosting;
 using System.Windows;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Security.Cryptography;
 using Gen2Core;
-using ProtocolModel;
 using Ionic.Zip;
 
 

@@ -1,10 +1,9 @@
+using Gen2Core;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media.Animation;
 
-using Gen2Core.Common;
-using Gen2Core.Situation;
 
 using Gen2UI;
 

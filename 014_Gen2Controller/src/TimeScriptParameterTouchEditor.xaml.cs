@@ -4,7 +4,6 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using Gen2Instrument;
-using Gen2Controller.ViewModel;
 
 namespace Gen2Controller
 {

@@ -8,7 +8,7 @@ using System.Threading;
 
 
 using Microsoft.Practices.EnterpriseLibrary.Logging;
-using Microsoft.Practices.Unity;
+using Unity;
 
 using Gen2Core;
 using Gen2Instrument;

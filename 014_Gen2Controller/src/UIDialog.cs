@@ -10,7 +10,7 @@ using System.Windows.Media;
 using System.Linq;
 
 using Microsoft.Practices.EnterpriseLibrary.Logging;
-using Microsoft.Practices.Unity;
+using Unity;
 
 using Gen2Core;
 using Gen2Instrument;

@@ -1,3 +1,4 @@
+using Gen2Core;
 using System.Windows;
 using System.Windows.Controls;
 

@@ -1,6 +1,6 @@
 using Gen2Core;
 using Gen2Instrument;
-using Microsoft.Practices.Unity;
+using Unity;
 using System.Windows;
 using System.Windows.Controls;
 

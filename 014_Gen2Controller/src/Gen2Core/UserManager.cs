@@ -3,7 +3,8 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Collections.ObjectModel;
 using System.IO;
-using Microsoft.Practices.Unity;
+using Unity;
+using Gen2Controller;
 using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
 

@@ -1,0 +1,42 @@
+using System.ComponentModel;
+using System.Linq;
+using System.Windows.Controls;
+
+namespace Gen2Controller
+{
+    /// <summary>
+    /// Root of the IDE's instrument explorer tree: the instrument, with its interface plates, chip
+    /// carriers, scripts and script libraries as child nodes.
+    /// </summary>
+    public class InstrumentExplorerRoot : TreeViewItem, IInstrumentExplorerParentItem
+    {
+        public event PropertyChangedEventHandler PropertyChanged;
+
+        public string DisplayName { get { return "Instrument"; } }
+
+        public InstrumentExplorerRoot()
+        {
+            Header = DisplayName;
+            IsExpanded = true;
+        }
+
+        public void UpdateFromRuntimeContext(RuntimeContext context)
+        {
+            Items.Clear();
+            Items.Add(Node("Interface Plates", context.InterfacePlateManager.InterfacePlates.Select(p => p.DisplayName)));
+            Items.Add(Node("Chip Carriers", context.ChipCarrierManager.ChipCarriers.Select(c => c.DisplayName)));
+            Items.Add(Node("Scripts", context.ScriptManager.Scripts.Select(s => s.DisplayName)));
+            Items.Add(Node("Script Libraries", context.ScriptManager.CommonScripts.Select(s => s.DisplayName)));
+            if (PropertyChanged != null)
+                PropertyChanged(this, new PropertyChangedEventArgs(null));
+        }
+
+        private static TreeViewItem Node(string header, System.Collections.Generic.IEnumerable<string> children)
+        {
+            TreeViewItem node = new TreeViewItem { Header = header };
+            foreach (string child in children)
+                node.Items.Add(new TreeViewItem { Header = child });
+            return node;
+        }
+    }
+}
