@@ -17,8 +17,9 @@ namespace Gen2UI {
   public class GraphItem {
     /** Name displayed in the legend */
     protected string name;
-    /** Color of the graph */
-    protected Color color;
+    /** Color of the graph (held as object, so that the data side of a graph item loads where WPF
+     *  is absent: Mono runs the controller's data acquisition without it); null means White */
+    protected object color;
     /** True if the graph should be displayed */
     protected bool visible;
     /** Height of the graph */
@@ -32,14 +33,13 @@ namespace Gen2UI {
     /** Name displayed in the legend; public accessor */
     public string Name { get { return name; } set { name = value; } }
     /** Color of the graph; public accessor */
-    public Color Color { get { return color; } set { color = value; } }
+    public Color Color { get { return color == null ? Colors.White : (Color)color; } set { color = value; } }
     /** True if the graph should be displayed; public accessor */
     public bool Visible { get { return visible; } set { visible = value; } }
     /** Height of the graph; public accessor */
     public double DisplayHeight { get { return displayHeight; } set { displayHeight = value; } }
     /** Constructor */
     public GraphItem() {
-      color = Colors.White;
       visible = true;
       displayHeight = 100;
       // Starts inverted so the first appended time replaces both bounds; while no record has been
