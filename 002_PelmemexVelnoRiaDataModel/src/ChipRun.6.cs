@@ -630,6 +630,7 @@ namespace Pelmemex.VelnoRia.DataModel
 
             string newDataDirPath = szOutputDirectory + "\\Data";
 
+            bool bOutputCreated = bRet;
             if( bRet )
             {
                 if( !Directory.Exists( szOutputDirectory ) )
@@ -671,11 +672,11 @@ namespace Pelmemex.VelnoRia.DataModel
             }
 
             // Try to clean up output folder on failure
-            if( !bRet )
+            if( !bRet && bOutputCreated )
             {
-                // Cleanup runs for every false result, including the early "already exists" ones.
-                // It deletes only the files it knows about and removes the output folder only when
-                // no files are left in it.
+                // Cleanup runs only when this call got as far as writing the output, so an
+                // existing ChipRun.bml that made the call refuse is left alone. It deletes only the
+                // files it knows about and removes the output folder only when no files are left in it.
                 CleanOutputDirectory( szOutputDirectory, newDataDirPath );
             }
 

@@ -352,8 +352,7 @@ namespace Pelmemex.VelnoRia.DataModel
 				}
 				iad.ImmunoRowsContainer = value;
 			}
-			// The getter replaces any non-immuno application data with a new ImmunoAppData,
-			// discarding that data, and returns null.
+			// Without immuno application data the getter returns null and leaves the data as it is.
 			get
 			{
 				ImmunoAppData iad = this.ApplicationData as ImmunoAppData;
@@ -361,7 +360,6 @@ namespace Pelmemex.VelnoRia.DataModel
 					return (iad.ImmunoRowsContainer as ImmunoRowsContainer);
 				else
 				{
-					this.ApplicationData = new ImmunoAppData();
 					return null;
 				}
 			}

@@ -170,14 +170,8 @@ namespace Pelmemex.VelnoRia.DataModel
                     {
                         for (int j = 0; j < tempReagentLength; j++)
                         {
-                            // This branch writes from index 0 rather than from begining, so it
-                            // overwrites the start of the first run's slice instead of filling the
-                            // current run's slice.
-                            combinedBlockInfoArray[0].SampeToChamberMapping[j] = blockInfoArray[0].SampeToChamberMapping[j] + begining;
+                            combinedBlockInfoArray[0].SampeToChamberMapping[begining + j] = blockInfoArray[0].SampeToChamberMapping[j] + begining;
                         }
-                        // In this branch offset is advanced here and again after the if/else, so
-                        // each pass moves it by both amounts.
-                        offset += tempReagentLength;
                     }
                     else
                     {

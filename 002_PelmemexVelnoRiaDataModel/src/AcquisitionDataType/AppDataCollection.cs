@@ -117,8 +117,7 @@ namespace Pelmemex.VelnoRia.DataModel.AcquisitionDataType
                 return false;
             }
 
-            // The header check here reads m_XmlParser, not m_XmlAppendParser.
-            m_HeaderInfo = m_XmlParser.ReadHeaderInfo();
+            m_HeaderInfo = m_XmlAppendParser.ReadHeaderInfo();
             if (m_HeaderInfo.Company == null)
             {
                 ErrorHandlingManager.ErrorLog(eAcqERROR.AppDataLogicErr,

@@ -184,7 +184,7 @@ namespace Pelmemex.VelnoRia.DataModel.AcquisitionDataType
 			}
 			set
 			{
-				if(value > m_iNumOfChips)
+				if(value < 0 || value >= m_iNumOfChips)
 					throw new IndexOutOfRangeException("Out of range of available CHIPs");
 				m_iCurrentSelectChipIdx = value;
 			}

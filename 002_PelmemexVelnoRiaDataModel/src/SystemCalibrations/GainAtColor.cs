@@ -55,17 +55,16 @@ namespace Pelmemex.VelnoRia.DataModel.SystemCalibrations
 			}
 		}
 		/// <summary>
-		/// Null check is on this map's own dye, not on d; wavelengths are rounded to the nearest
-		/// integer.
+		/// A null d gives 0; wavelengths are rounded to the nearest integer.
 		/// </summary>
 		public int GetDyeEmWaveLength(Dye d)
 		{
-			if(dye != null) return (int)(d.dEmissionFilterWaveLength+0.5);
+			if(d != null) return (int)(d.dEmissionFilterWaveLength+0.5);
 			return 0;
 		}
 		public int GetDyeExWaveLength(Dye d)
 		{
-			if(dye != null) return (int)(d.dExcitationFilterWaveLength+0.5);
+			if(d != null) return (int)(d.dExcitationFilterWaveLength+0.5);
 			return 0;				
 		}
 		

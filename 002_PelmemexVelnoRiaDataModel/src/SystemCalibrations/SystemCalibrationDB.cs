@@ -178,7 +178,7 @@ namespace Pelmemex.VelnoRia.DataModel.SystemCalibrations
 		// It may export more than one chip based on the chipBarcode is "ALL" or not
 		public bool ExportRatios(string chipBarcode, string PassiveRef, string Reporter, string FileName)
 		{
-			// Nothing ever sets this, so the method returns false even after writing a file.
+			// True once the CSV file is written.
 			bool ok = false;
 			List<GainAtColor> l_gacs = null;
 			GainAtColor gac0 = null;
@@ -281,6 +281,7 @@ namespace Pelmemex.VelnoRia.DataModel.SystemCalibrations
 					sw.WriteLine(line);
 				}
 				sw.Close();	fs.Close();
+				ok = true;
 			}
 			return ok;
 		}
