@@ -914,7 +914,7 @@ namespace FirmwareInterface
             // cleared.
             lastValveRunningStates &= ~tstate;
             // removed any cycling
-            ValveSetup vsOut = null;
+            ValveSetup vsOut;
             lastValveSetups.TryRemove(index, out vsOut);
 
             ExecuteCommand(cm);
@@ -953,7 +953,7 @@ namespace FirmwareInterface
                 tstate <<= i;
                 if ((mask & tstate) > 0 )
                 {
-                    ValveSetup vsOut = null;
+                    ValveSetup vsOut;
                     lastValveSetups.TryRemove(i, out vsOut);
                 }
             }
@@ -1081,7 +1081,7 @@ namespace FirmwareInterface
                 // Bits are collected so one start command starts every valve given. An empty array
                 // sends a start with a zero mask.
                 mask |= 1UL << setup.Index;
-                ValveSetup vsOut = null;
+                ValveSetup vsOut;
                 // remove first or a duplicate entry might throw an exception
                 lastValveSetups.TryRemove(setup.Index, out vsOut);
                 lastValveSetups.TryAdd(setup.Index, setup);
@@ -1133,7 +1133,7 @@ namespace FirmwareInterface
             lastValveStates &= ~mask;
             foreach (int index in indexes)
             {
-                ValveSetup vsOut = null;
+                ValveSetup vsOut;
                 lastValveSetups.TryRemove(index, out vsOut);
             }
             ExecuteCommand(cm2);
