@@ -741,6 +741,8 @@ namespace Pelmemex.VelnoRia.UIControls.ProtocolViewerEditor
             ZoomToFit = 5,
             StaticSlice = 6,
             StaticSegment = 7,
+            FixedSliceSize = StaticSlice,
+            FixedSegmentSize = StaticSegment,
         }
 
         private int slicesizeMin = 50;
