@@ -3,6 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Globalization;
+using System.IO;
 using System.Xml;
 
 namespace Pelmemex.VelnoRia.Common
@@ -47,7 +48,8 @@ namespace Pelmemex.VelnoRia.Common
                 settings.DtdProcessing = DtdProcessing.Prohibit;
                 settings.IgnoreComments = true;
                 XmlDocument doc = new XmlDocument();
-                using (XmlReader reader = XmlReader.Create(strFileName, settings))
+                using (FileStream stream = new FileStream(strFileName, FileMode.Open, FileAccess.Read))
+                using (XmlReader reader = XmlReader.Create(stream, settings))
                 {
                     doc.Load(reader);
                 }

@@ -34,9 +34,8 @@ namespace Logger
       Directory.CreateDirectory(logdir);
       try
       {
-        // A relative filename here is opened against the current directory, which can differ from
-        // the directory that was created.
-        sw = new StreamWriter(filename, append);
+        // A relative filename is opened in the directory created for it.
+        sw = new StreamWriter(Path.Combine(logdir, Path.GetFileName(filename)), append);
             }
       catch
       {
@@ -47,7 +46,7 @@ namespace Logger
         Directory.CreateDirectory(logdir);
         try
         {
-          sw = new StreamWriter(filename, append);
+          sw = new StreamWriter(Path.Combine(logdir, Path.GetFileName(filename)), append);
         }
         catch 
         { 

@@ -1293,9 +1293,9 @@ namespace Logger
                     string format = null;
                     if (tagName.Contains(":"))
                     {
-                        // Only the first colon separates tag from format, and anything after a
-                        // second colon is dropped. So "time:HH:mm" gives the format "HH".
-                        string[] split = tagName.Split(':');
+                        // Only the first colon separates tag from format; the format keeps any
+                        // later colons. So "time:HH:mm" gives the format "HH:mm".
+                        string[] split = tagName.Split(new char[] { ':' }, 2);
                         tag = split[0];
                         format = split[1].Trim();
                     }

@@ -130,7 +130,8 @@ namespace Logger
   }
 
   /// <summary>
-  /// Equality is loose: two values are equal if either the IDs or the names match.
+  /// Two values are equal if their IDs match (other than the -1 of a name-only entry) or their
+  /// names match (other than null).
   /// </summary>
   internal struct LogThreadID : IEquatable<LogThreadID>
   {
@@ -163,9 +164,8 @@ namespace Logger
 
     public bool Equals(LogThreadID other)
     {
-      // Because of this OR, a name entry with ID -1 equals any other entry that has ID -1, and Any
-      // (ID 0) equals any entry whose ID is 0.
-      return (other.ID == this.ID || other.Name == this.Name);
+      // Any (ID 0) equals any entry whose ID is 0.
+      return (other.ID == this.ID && this.ID != -1) || (other.Name != null && other.Name == this.Name);
     }
 
     #endregion

@@ -5,8 +5,8 @@ using System.IO;
 namespace Logger
 {
   /// <summary>
-  /// Writes one line per event, for example "[2024-01-02@03:04:05]; Ctx.A.B:Other; Src; Name; 12;
-  /// k; v".
+  /// Writes one line per event, for example "[2024-01-02@03:04:05]; Error; Code; Ctx.A.B:Other; Src;
+  /// Name; 12; k; v" (the code only when the event has one).
   /// </summary>
   public class StreamLogWriter : LogWriter
   {
@@ -26,6 +26,13 @@ namespace Logger
       // they are.
       buffer.Append(ev.Time.ToString("[yyyy-MM-dd@HH:mm:ss]"));
       buffer.Append(separator);
+      buffer.Append(ev.Level);
+      buffer.Append(separator);
+      if (ev.Code != null)
+      {
+        buffer.Append(ev.Code);
+        buffer.Append(separator);
+      }
 
       for (int i = 0; i < ev.Contexts.Count; i++)
       {

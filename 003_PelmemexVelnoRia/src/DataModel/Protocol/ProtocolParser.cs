@@ -12,7 +12,7 @@ namespace Pelmemex.VelnoRia.DataModel.Protocol
 {
     /// <summary>
     /// Holds one parsed run protocol and the numbered instrument command list built from it.
-    /// Parsing again replaces the segments but appends to ScriptsMappingList.
+    /// Parsing again replaces the segments and the command list.
     /// </summary>
     public class ProtocolParser
     {
@@ -161,7 +161,6 @@ namespace Pelmemex.VelnoRia.DataModel.Protocol
             lock (syncLock)
             {
                 instance = null;
-                syncLock = null;
             }
         }
 
@@ -247,7 +246,7 @@ namespace Pelmemex.VelnoRia.DataModel.Protocol
 
         /// <summary>
         /// Works on a copy adjusted for the image capture time and then compensated. The translator
-        /// is expected to fill this parser's segments before the commands are built.
+        /// fills this parser's segments before the commands are built.
         /// </summary>
         public bool ParseNewProtocol(ProtocolModelTemplate protocolModel, double imageCaptureTime)
         {
@@ -261,7 +260,7 @@ namespace Pelmemex.VelnoRia.DataModel.Protocol
             if (CompensatedModel == null)
                 return false;
 
-            ProtocolModelTranslator.TranslateModelToParser(CompensatedModel);
+            ProtocolModelTranslator.TranslateModelToParser(CompensatedModel, this);
 
             TranslateToScripts_Modified();
             return true;
@@ -315,6 +314,7 @@ namespace Pelmemex.VelnoRia.DataModel.Protocol
         private bool TranslateToScripts_Modified()
         {
             Scripts = "";
+            ScriptsMappingList.Clear();
 
             int iTotal_Num_Slice = 0;
             for (int iSegIndex = 0; iSegIndex < NumOfSegments; iSegIndex++)

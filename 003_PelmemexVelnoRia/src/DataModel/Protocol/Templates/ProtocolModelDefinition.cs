@@ -1243,12 +1243,13 @@ namespace Pelmemex.VelnoRia.DataModel.Protocol.Templates
         //
         // The target is ProtocolParser, so open it for writing
         //
-        public static bool TranslateModelToParser(ProtocolModelTemplate protocolModel)
+        public static bool TranslateModelToParser(ProtocolModelTemplate protocolModel, ProtocolParser protocolParser = null)
         {
             if (protocolModel == null) return false;
 
-            // Get the original source control representation of the protocol
-            ProtocolParser protocolParser = ProtocolParser.GetSingleton();
+            // Get the original source control representation of the protocol (the shared one
+            // unless a parser is given)
+            if (protocolParser == null) protocolParser = ProtocolParser.GetSingleton();
             if (protocolParser == null) return false;
 
             // Setup our control data
@@ -1290,7 +1291,7 @@ namespace Pelmemex.VelnoRia.DataModel.Protocol.Templates
                 }
             }
 
-            // Replaces the shared parser's segments with this model's segments, exactly as given.
+            // Replaces the parser's segments with this model's segments, exactly as given.
             // Pass a compensated model when repeats should already be expanded.
             protocolParser.Segments = protocol;
             protocolParser.NumOfSegments = protocolModel.Segments.Count;

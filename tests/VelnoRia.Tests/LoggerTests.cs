@@ -1,0 +1,37 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using Logger;
+using Xunit;
+
+public class LoggerTests
+{
+    enum TestCode { E42 }
+
+    [Fact]
+    public void ConfiguredFromXml_FileWriterWritesEventsWithLevelAndCode()
+    {
+        string dir = Path.Combine(Path.GetTempPath(), "velnoria-log-" + Guid.NewGuid().ToString("N"));
+        string xml =
+            "<LogConfiguration><Level>Information</Level>" +
+            "<Contexts><LogContextConfiguration><Name>Main</Name><ThreadActivations><string>*</string></ThreadActivations></LogContextConfiguration></Contexts>" +
+            "<Writers><LogWriterConfiguration><WriterType>Logger.FileLogWriter, Pelmemex.VelnoRia</WriterType>" +
+            "<ConfigurationTrigger>Once</ConfigurationTrigger><Configurations>" +
+            "<Entry><Name><string>path</string></Name><Value><string>" + dir + "/run_%%processid%%.log</string></Value></Entry>" +
+            "<Entry><Name><string>mode</string></Name><Value><string>overwrite</string></Value></Entry></Configurations>" +
+            "<ActivationSections><LogActivationConfiguration><Name>None</Name></LogActivationConfiguration></ActivationSections>" +
+            "<ThreadActivations><string>*</string></ThreadActivations></LogWriterConfiguration></Writers></LogConfiguration>";
+
+        Log.ActiveLog.LoadConfigurationFromString(xml);
+        Log.ActiveLog.Start();
+        Log.Append(LogEventLevel.Warning, "warn-event", Log.FormatContent("k", 5));
+        Log.AppendError(TestCode.E42, "err-event");
+        Log.Append(LogEventLevel.Verbose, "verbose-event");
+        Log.ActiveLog.Stop();
+
+        string[] lines = File.ReadAllLines(Path.Combine(dir, "run_" + Process.GetCurrentProcess().Id + ".log"));
+        Assert.Equal(2, lines.Length);
+        Assert.Matches(@"^\[\d{4}-\d\d-\d\d@\d\d:\d\d:\d\d\]; Warning; Main; warn-event; [^;]+; k; 5$", lines[0]);
+        Assert.Matches(@"; Error; E42; Main; err-event; ", lines[1]);
+    }
+}
