@@ -162,10 +162,19 @@ namespace DevExpress.XtraLayout
 
         internal Rectangle CaptionBounds { get; set; }
 
+        private bool HasCaption => TextVisible && !string.IsNullOrEmpty(Text);
+
+        private int OwnCaptionWidth(Graphics g) =>
+            TextSize.Width > 0 ? TextSize.Width : (int)Math.Ceiling(g.MeasureString(Text, Owner?.Font ?? Control.DefaultFont).Width);
+
+        /// <summary>Caption width plus gap; captions of a group line up at the widest one.</summary>
         internal int CaptionWidth(Graphics g)
         {
-            if (!TextVisible || string.IsNullOrEmpty(Text)) return 0;
-            int w = TextSize.Width > 0 ? TextSize.Width : (int)Math.Ceiling(g.MeasureString(Text, Owner?.Font ?? Control.DefaultFont).Width);
+            if (!HasCaption) return 0;
+            int w = OwnCaptionWidth(g);
+            if (Parent != null && Parent.LayoutMode != LayoutMode.Table)
+                foreach (BaseLayoutItem i in Parent.Items)
+                    if (i is LayoutControlItem other && other.IsVisible && other.HasCaption) w = Math.Max(w, other.OwnCaptionWidth(g));
             return w + TextToControlDistance;
         }
 

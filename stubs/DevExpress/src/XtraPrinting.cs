@@ -183,7 +183,7 @@ namespace DevExpress.XtraPrinting.Export.Pdf
             {
                 if (c == '\\' || c == '(' || c == ')') sb.Append('\\').Append(c);
                 else if (c < 32) sb.Append(' ');
-                else if (c > 255) sb.Append('?');
+                else if (c > 255 || (c >= 127 && c < 160)) sb.Append('?');
                 else sb.Append(c);
             }
             return sb.ToString();
