@@ -135,8 +135,9 @@ namespace Pelmemex.VelnoRia.Common
                 else
                 {
                     // This reads DATA_FILE_PATH's application folder, not this class's, so
-                    // DATA_FILE_PATH must be initialised for this branch.
-                    return DATA_FILE_PATH.ApplicationFolderPath + strLogPrefixPath;
+                    // DATA_FILE_PATH must be initialised for this branch. That folder has no
+                    // trailing backslash, so one is put before "Log\\".
+                    return DATA_FILE_PATH.ApplicationFolderPath + "\\" + strLogPrefixPath;
                 }
             }
         }
