@@ -176,10 +176,10 @@ namespace Gen2Controller
                 this.DialogContainer.Children.Add(control);
             }
 
-            this.DialogOverlay.Opacity = 0;
+            this.DialogOverlay.Opacity = 1;
             this.DialogOverlay.Visibility = Visibility.Visible;
 
-            fadeIn.Begin(this.DialogOverlay);
+            fadeOut.Begin(this.DialogOverlay);
 
             this.isBackgroundAnimationDisabled = false;
         }

@@ -2,7 +2,6 @@ using Gen2Instrument;
 using Microsoft.WindowsAPICodePack.DirectX.Graphics;
 using System.Windows;
 using System.Windows.Controls;
-using Gen2Core.Common;
 
 namespace Gen2UI
 {
