@@ -483,10 +483,9 @@ namespace Pelmemex.VelnoRia.DataModel.Protocol.Templates
                 {
                     for (int k = 0; k < segment.Slices.Count; k++)
                     {
-                        // All three indices must reach their start values on their own, so this is
-                        // not a running position. With start (1, 2, 0), repeats 0 and 1 of every
-                        // later segment are skipped as well.
-                        if( (i >= startSegmentIndex) && (j >= startRepeatIndex) && (k >= startSliceIndex))
+                        // Counts from the start position on: later segments count whole, and in
+                        // the start segment later repeats count whole.
+                        if( (i > startSegmentIndex) || (i == startSegmentIndex && (j > startRepeatIndex || (j == startRepeatIndex && k >= startSliceIndex))))
                         {
                             ProtocolSliceTemplate sliceTemplate = (ProtocolSliceTemplate)segment.Slices[k];
                             time += sliceTemplate.Duration;
