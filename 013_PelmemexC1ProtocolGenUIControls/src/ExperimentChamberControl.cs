@@ -34,7 +34,11 @@ namespace Pelmemex.C1.ProtocolGen.UI.Controls
 		public enum ExperimentChamberType 
 		{
 			Capture,
-			Reagent
+			Reagent,
+			// Names the chamber assignment view uses: cells are loaded into the capture chamber,
+			// bulk fluids go to the reagent chambers.
+			DX9 = Capture,
+			DX10 = Reagent
 		}
 
 		/// <summary>

@@ -1,6 +1,5 @@
 using System;
 using System.Drawing;
-using ProtocolViewer;
 
 namespace Pelmemex.C1.ProtocolGen.UI.Controls
 {

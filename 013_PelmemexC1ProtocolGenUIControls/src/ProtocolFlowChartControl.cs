@@ -1,5 +1,4 @@
 using DevExpress.LookAndFeel;
-using Pelmemex.C1.ProtocolGen.DM;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -150,7 +149,8 @@ namespace Pelmemex.C1.ProtocolGen.UI.Controls
         {
             small,
             medium,
-            large
+            large,
+            Medium = medium,
         }
 
         public RenderSize DisplaySize
@@ -691,7 +691,7 @@ namespace Pelmemex.C1.ProtocolGen.UI.Controls
 
                 if (this.showCompleteness)
                 {
-                    if (step.StepState == Pelmemex.C1.ProtocolGen.DM.ScriptStepState.Complete)
+                    if (step.StepState == ScriptStepState.Complete)
                     {
                         // Index 0 of imageCollectionStepStates is the completed mark, drawn in the
                         // bottom-right corner of the fill.
@@ -759,8 +759,8 @@ namespace Pelmemex.C1.ProtocolGen.UI.Controls
 
             if (this.showCompleteness)
             {
-                var state = Pelmemex.C1.ProtocolGen.DM.ScriptStepState.New;
-                if (state == Pelmemex.C1.ProtocolGen.DM.ScriptStepState.Complete)
+                var state = ScriptStepState.New;
+                if (state == ScriptStepState.Complete)
                 {
                     Image img = imageCollectionStepStates.Images[0];
                     gc.DrawImage(img, new Point(rc.Right - img.Width, rc.Bottom - img.Height));
