@@ -286,5 +286,77 @@ namespace Pelmemex.C1.ProtocolGen {
                 return ResourceManager.GetString("VersionSubmissionCannotContinueError", resourceCulture);
             }
         }
+        
+        internal static string COMPLETENESS_CHIP_INLETS {
+            get {
+                return ResourceManager.GetString("COMPLETENESS_CHIP_INLETS", resourceCulture);
+            }
+        }
+        
+        internal static string COMPLETENESS_CHIP_INLETS_NEUTRALIZE {
+            get {
+                return ResourceManager.GetString("COMPLETENESS_CHIP_INLETS_NEUTRALIZE", resourceCulture);
+            }
+        }
+        
+        internal static string COMPLETENESS_CHIP_INLETS_VOLUME {
+            get {
+                return ResourceManager.GetString("COMPLETENESS_CHIP_INLETS_VOLUME", resourceCulture);
+            }
+        }
+        
+        internal static string COMPLETENESS_EXPERIMENT_CHAMBERS {
+            get {
+                return ResourceManager.GetString("COMPLETENESS_EXPERIMENT_CHAMBERS", resourceCulture);
+            }
+        }
+        
+        internal static string COMPLETENESS_THERMAL_PROTOCOL {
+            get {
+                return ResourceManager.GetString("COMPLETENESS_THERMAL_PROTOCOL", resourceCulture);
+            }
+        }
+        
+        internal static string COMPLETENESS_TOO_MANY_CHIP_INLETS {
+            get {
+                return ResourceManager.GetString("COMPLETENESS_TOO_MANY_CHIP_INLETS", resourceCulture);
+            }
+        }
+        
+        internal static string NEUTRALIZE_ASSIGNMENT_ERROR {
+            get {
+                return ResourceManager.GetString("NEUTRALIZE_ASSIGNMENT_ERROR", resourceCulture);
+            }
+        }
+        
+        internal static string NEUTRALIZE_ERROR_NOCHAMBER {
+            get {
+                return ResourceManager.GetString("NEUTRALIZE_ERROR_NOCHAMBER", resourceCulture);
+            }
+        }
+        
+        internal static string NEUTRALIZE_ERROR_NOINLET {
+            get {
+                return ResourceManager.GetString("NEUTRALIZE_ERROR_NOINLET", resourceCulture);
+            }
+        }
+        
+        internal static string NEUTRALIZE_ERROR_SINGLECINLET {
+            get {
+                return ResourceManager.GetString("NEUTRALIZE_ERROR_SINGLECINLET", resourceCulture);
+            }
+        }
+        
+        internal static string QRC_ASPIRATEC2 {
+            get {
+                return ResourceManager.GetString("QRC_ASPIRATEC2", resourceCulture);
+            }
+        }
+        
+        internal static string QRC_ASPIRATE_MESSAGE {
+            get {
+                return ResourceManager.GetString("QRC_ASPIRATE_MESSAGE", resourceCulture);
+            }
+        }
     }
 }

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Pelmemex.C1.ProtocolGen.Utility;
 using System.Diagnostics;
 
 namespace Pelmemex.C1.ProtocolGen

@@ -1,4 +1,3 @@
-using Pelmemex.C1.ProtocolGen.DataModel;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -6,11 +6,7 @@ namespace Pelmemex.C1.ProtocolGen {
     using System.Collections.Generic;
     using System.Drawing;
     using System.Linq;
-    using Pelmemex.C1.ProtocolGen.DM;
-    using Pelmemex.C1.ProtocolGen.Properties;
-    using Pelmemex.C1.ProtocolGen.Seq;
     using Newtonsoft.Json;
-    using Utilities;
 
     public static class ControllerScript {
 
@@ -169,9 +165,9 @@ namespace Pelmemex.C1.ProtocolGen {
             if (neutralizingStep == null) {
                 return;
             }
-            // The calculator is forced to recalculate because chamber and inlet assignments may
+            // The calculator enforces the inlet minimum volumes; chamber and inlet assignments may
             // just have changed.
-            var calc = new VolumeCalculator(step.Script.Version.ChipDefinition, step.Script, forceRecalculate: true);
+            var calc = new VolumeCalculator(step.Script.Version.ChipDefinition, step.Script, enforceMinimums: true);
             int neutralizerVolume = calc.ReagentRequiredInlets(step.Reagent);
             try {
                 List<string> inletsToNeutralize = neutralizingStep.GetReagentNeutralizingInlets(neutralizerVolume);

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using Pelmemex.C1.ProtocolGen.DM;
 using System.Xml.Serialization;
 
 namespace Pelmemex.C1.ProtocolGen {

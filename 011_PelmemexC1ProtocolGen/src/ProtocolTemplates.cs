@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
 using System.Xml.Linq;
-using C1ProtocolGen;
 using Pelmemex.VelnoRia.Common;
 using System.Threading;
 using System.IO;

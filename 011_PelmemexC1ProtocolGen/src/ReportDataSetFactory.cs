@@ -11,15 +11,12 @@ namespace Pelmemex.C1.ProtocolGen
     using System.Linq;
     using System.Reflection;
     using System.Text;
-    using DataModel;
-    using DataModel.Protocol;
     using Pelmemex.VelnoRia.DataModel.Protocol.Templates;
     using DevExpress.XtraPrinting;
     using DevExpress.XtraPrinting.Export.Pdf;
     using DevExpress.XtraReports.UI;
     using Pelmemex.VelnoRia.Common;
     using Pelmemex.C1.ProtocolGen.ScriptGenerator;
-    using ProgramFiles;
 
     /// <summary>
     /// Collects protocol data into a QRCReportDS and renders it as a worksheet report or PDF.

@@ -1,10 +1,7 @@
 using System;
 using Pelmemex.VelnoRia.Common;
-using Pelmemex.VelnoRia.Instrument;
-using Pelmemex.VelnoRia.DataModel.Results;
 using Pelmemex.C1.ProtocolGen.ScriptGenerator;
 using System.IO;
-using Pelmemex.VelnoRia.Utilities;
 
 namespace Pelmemex.C1.ProtocolGen
 {
@@ -61,7 +58,7 @@ namespace Pelmemex.C1.ProtocolGen
                     throw new ScriptValidatorException("All steps in the script must be completed");
 
                 //save the script to a temp file
-                ControllerSecurity cts = ControllerLicensing.GetSystemSecurity();
+                Programmability.C1Licensing cts = ControllerLicensing.GetSystemSecurity();
                 // The generator is built from the script's own version and chip definition, so the
                 // output matches what the design check just accepted.
                 C1ScriptGenerator scriptGenerator = new C1ScriptGenerator(cts, script.Version.ChipDefinition, script.Version, "FAKE");

@@ -3,7 +3,6 @@ using System.Linq;
 using Pelmemex.VelnoRia.DataModel;
 using Pelmemex.VelnoRia.DataModel.Protocol;
 using Pelmemex.VelnoRia.DataModel.Protocol.Templates;
-using Pelmemex.VelnoRia.DataModel.Comments;
 using Pelmemex.VelnoRia.Common;
 
 namespace Pelmemex.C1.ProtocolGen

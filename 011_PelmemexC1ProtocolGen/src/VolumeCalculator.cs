@@ -1,5 +1,3 @@
-using DataModel;
-using Pelmemex.C1.ProtocolGen.Logics;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -83,9 +81,9 @@ namespace Pelmemex.C1.ProtocolGen
         private float? ReagentRequiredVolume(C1ProtocolReagent reagent)
         {
             // Wash, incubate and custom steps never report a volume, so callers get null for them.
-            if (reagent.StepType == DataModel.C1ProtocolStepType.Wash ||
-                reagent.StepType == DataModel.C1ProtocolStepType.Incubate ||
-                reagent.StepType == DataModel.C1ProtocolStepType.Custom)
+            if (reagent.StepType == C1ProtocolStepType.Wash ||
+                reagent.StepType == C1ProtocolStepType.Incubate ||
+                reagent.StepType == C1ProtocolStepType.Custom)
             {
                 return null;
             }
@@ -179,17 +177,17 @@ namespace Pelmemex.C1.ProtocolGen
                     requiredStepVolume += chipInletVolume.StepOffset;
 
 
-                    if (reagent.StepType == DataModel.C1ProtocolStepType.Mix)
+                    if (reagent.StepType == C1ProtocolStepType.Mix)
                     {
                         requiredStepVolume += chipInletVolume.MixOffset;
                     }
 
-                    if (reagent.StepType == DataModel.C1ProtocolStepType.FlowthroughWash)
+                    if (reagent.StepType == C1ProtocolStepType.FlowthroughWash)
                     {
                         requiredStepVolume += chipInletVolume.FlowthroughOffset;
                     }
 
-                    if (reagent.StepType == DataModel.C1ProtocolStepType.Neutralize)
+                    if (reagent.StepType == C1ProtocolStepType.Neutralize)
                     {
                         requiredStepVolume += chipInletVolume.NeutralizerOffset;
                     }
@@ -277,8 +275,8 @@ namespace Pelmemex.C1.ProtocolGen
             int numInletsRequired = 0;
             try
             {
-                if (reagent.StepType == DataModel.C1ProtocolStepType.Mix ||
-                    reagent.StepType == DataModel.C1ProtocolStepType.Neutralize)
+                if (reagent.StepType == C1ProtocolStepType.Mix ||
+                    reagent.StepType == C1ProtocolStepType.Neutralize)
                 {
                     var steps = from x in script.Steps where x.Reagent.GUID == reagent.GUID select x;
                     if (steps.Count() == 0)

@@ -8,6 +8,13 @@ namespace Pelmemex.C1.ProtocolGen
 		SingleStep,
 		RoomTemperature,
 		Protocol,
-		None
+		None,
+
+		// Names other files use for the members above, and the hold between split experiments.
+		CycleAt = RoomTemperature,
+		TemperatureProfile = Protocol,
+		ThermalProfile = Protocol,
+		NoIncubation = None,
+		WaitAndHold = 4
 	}
 }

@@ -11,6 +11,11 @@ namespace Pelmemex.C1.ProtocolGen
 		HarvestOutput = 3,
 		HarvestInput = 4,
 		Accumulators = 5,
-		PrimeInlets = 6
+		PrimeInlets = 6,
+		Backload = 7,
+
+		// Names other files use for the reagent inlet.
+		REAGENT_INLET = ReagentInlet,
+		Reagent = ReagentInlet
 	}
 }

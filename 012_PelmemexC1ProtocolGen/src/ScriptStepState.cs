@@ -8,5 +8,12 @@ namespace Pelmemex.C1.ProtocolGen
 		None = 0,
 		Completed,
 		Incomplete,
+		ready,
+		ERROR,
+
+		// Names other files use for the members above.
+		New = None,
+		Complete = Completed,
+		Configured = Completed,
 	}
 }

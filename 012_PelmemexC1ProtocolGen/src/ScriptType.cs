@@ -7,6 +7,10 @@ namespace Pelmemex.C1.ProtocolGen
 	{
 		Eject,
 		Script,
-		Prime
+		Prime,
+		Globalstage,
+
+		// Name the generator uses for Prime.
+		C1Prime = Prime
 	}
 }

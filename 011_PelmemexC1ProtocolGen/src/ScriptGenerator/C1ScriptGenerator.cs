@@ -4,7 +4,6 @@ using System.IO;
 using System.Linq;
 using System.Text;
 using Pelmemex.VelnoRia.DataModel.Protocol.Templates;
-using Pelmemex.C1.ProtocolGen.vBeta5;
 using System.Windows.Forms;
 using DevExpress.XtraReports.UI;
 using Pelmemex.VelnoRia.Common;

@@ -9,8 +9,7 @@ using System.Text.RegularExpressions;
 using Pelmemex.VelnoRia.DataModel.Protocol;
 using Pelmemex.VelnoRia.DataModel.Protocol.Templates;
 using Pelmemex.VelnoRia.Common;
-using Pelmemex.C1.ProtocolGen.DataModel;
-using Pelmemex.C1.Programmability.C1Licensing;
+using static Pelmemex.C1.Programmability.C1Licensing;
 using System.Reflection;
 using System.Diagnostics;
 

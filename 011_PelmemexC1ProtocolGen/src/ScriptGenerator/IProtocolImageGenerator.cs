@@ -1,4 +1,3 @@
-using DataModel;
 using System.Drawing;
 
 namespace Pelmemex.C1.ProtocolGen.ScriptGenerator
