@@ -47,6 +47,8 @@ namespace FirmwareInterface
         void SetDO(int index, bool v);
 
         void CloseAllValves();
+        void SetValves(int[] indexes, bool on);
+        void StartValves(ValveSetup[] valves);
         void SetRegulator(int index, double v);
         void SetPump(bool isActive);
         void SetVacuum(bool isActive);

@@ -109,6 +109,11 @@ namespace Gen2Instrument
                     }
                 }
             }
+            catch ( NotImplementedException )
+            {
+                // Where WMI is not implemented (Mono) the cache stays empty, so the domain checks
+                // answer false.
+            }
             catch ( Exception e )
             {
                 // Wraps the error with its full text, including the stack trace, in a general

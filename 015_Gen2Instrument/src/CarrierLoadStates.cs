@@ -7,6 +7,7 @@ namespace Gen2Instrument
     {
         Off,
         CorrectOrientation,
-        WrongOrientation
+        WrongOrientation,
+        NoCarrier = Off
     }
 }

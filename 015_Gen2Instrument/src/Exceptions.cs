@@ -33,5 +33,13 @@ namespace Gen2Instrument
         {
             logger.Write(error.Exception, error.Code);
         }
+
+        /// <summary>
+        /// The same as the Gen2Core extension logger.Write(exception, code), called by name.
+        /// </summary>
+        public static void Write(LogWriter logger, Exception exception, int code)
+        {
+            LogWriterExceptionExtension.Write(logger, exception, code);
+        }
     }
 }

@@ -1,11 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Standard.BSP.AutomatedMedical.Core;
-using Standard.BSP.AutomatedMedical.Core.Fluidics;
 using EM = Microsoft.Practices.EnterpriseLibrary.Logging;
-using BRPropertyBag = DTK.BarReader.PropertyBag;
-using CapPropertyBag = Standard.BSP.AutomatedMedical.VideologyCapture.CaptureModel.PropertyBag;
 
 namespace Gen2Instrument
 {

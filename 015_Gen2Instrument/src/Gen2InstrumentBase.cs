@@ -409,9 +409,9 @@ namespace Gen2Instrument
                     pneumaticStatus.TankPressure = message.GetDouble(2);
                     pneumaticStatus.VacuumPressure = message.GetDouble(1);
                     for (int i = 0; i < 4; ++i)
-                        pneumaticStatus.PressureSensors[i] = message.GetDouble(i + 3);
+                        pneumaticStatus.PressureSensors.elements[i] = message.GetDouble(i + 3);
                     for (int i = 0; i < 5; ++i)
-                        pneumaticStatus.RegulatorSensors[i] = message.GetDouble(7 + i);
+                        pneumaticStatus.RegulatorSensors.elements[i] = message.GetDouble(7 + i);
                     uint state = (message.Parameters[12] as Hex32Parameter).Value;
                     // Bit flags in the state word: 64 is bit 6, 128 is bit 7, 65536 is bit 16. For
                     // example, 0x000100C0 sets compressor running, compressor timeout and vacuum

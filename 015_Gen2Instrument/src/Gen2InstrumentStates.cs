@@ -9,7 +9,14 @@ namespace Gen2Instrument
 		Booting,
 		ShuttingDown,
 		Ready,
-		MajorError
+		MajorError,
+		// Names the controller uses for the same states.
+		Normal = Ready,
+		Error = MajorError,
+		Failed = MajorError,
+		Startup = Booting,
+		SelfCalibrating = Booting,
+		Connecting = Booting
 	}
 
 	public enum Gen2InstrumentEvents
@@ -17,6 +24,12 @@ namespace Gen2Instrument
 		BootDone,
 		WakeUp,
 		ShutdownDone,
-		MajorError
+		MajorError,
+		/// <summary>
+		/// The instrument is shutting itself down.
+		/// </summary>
+		AutoShuttingDown,
+		// The touch button woke the instrument.
+		UserInputStart = WakeUp
 	}
 }

@@ -1,7 +1,6 @@
 using System;
 using FirmwareInterface;
 using Gen2Core;
-using DTK.BarReader.Barcode;
 
 namespace Gen2Instrument
 {

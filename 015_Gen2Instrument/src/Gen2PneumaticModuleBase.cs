@@ -5,7 +5,6 @@ namespace Gen2Instrument
     using System.ComponentModel;
     using System.Linq;
 
-    using DTK.BarReader;
 
     using Gen2Core;
 
@@ -268,7 +267,7 @@ namespace Gen2Instrument
                 InterfacePlate ip = null;
                 foreach (var iplate in ips)
                 {
-                    if (iplate.TypeFlags == (int)ipflag)
+                    if ((int)iplate.TypeFlags == (int)ipflag)
                     {
                         ip = iplate;
                         InstallInterfacePlate(ip);

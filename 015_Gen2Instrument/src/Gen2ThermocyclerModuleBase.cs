@@ -1,5 +1,4 @@
 using System;
-using DTK.BarReader;
 using System.Threading;
 using System.IO;
 using System.Xml.Serialization;

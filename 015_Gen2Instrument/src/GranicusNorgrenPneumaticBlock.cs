@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Windows;
 
-using Gen2Core.Common;
 
 namespace Gen2Instrument
 {

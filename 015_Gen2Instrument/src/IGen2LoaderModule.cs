@@ -77,7 +77,15 @@ namespace Gen2Instrument
         LoadDownDone,
         EjectError,
         LoadError,
-        MajorError
+        MajorError,
+        // Names the controller uses for the same events.
+        ErrorOccurred = LoadError,
+        MajorErrorOccurred = MajorError,
+        FullyEjected = EjectDone,
+        FullyLoaded = LoadDone,
+        FailedMoving = LoadError,
+        FailedLocking = LoadError,
+        FailedUnlocking = LoadError
     }
 
     public enum LoaderModuleStates
@@ -90,7 +98,18 @@ namespace Gen2Instrument
         LoadedDown,
         Unknown,
         MajorError,
-        Off
+        Off,
+        // Names the controller uses for the same states.
+        CheckingVacuum = VacuumChecking,
+        ManualMoving = VacuumChecking,
+        ErrorOnLoading = Unknown,
+        ErrorOnEjecting = Unknown,
+        InMajorError = MajorError,
+        FailedMoving = MajorError,
+        READY = Loaded,
+        IdleOpen = Ejected,
+        Opening = Ejecting,
+        Closing = Loading
     }
 
     /// <summary>

@@ -86,7 +86,11 @@ namespace Gen2Instrument
         Regulated = 0,
         Accumulated = 1,
         Isolated = 2,
-        Pulsed = 3
+        Pulsed = 3,
+        /// <summary>
+        /// A measured pressure.
+        /// </summary>
+        None = 4
     }
 
     public enum PneumaticModuleEvents
@@ -95,7 +99,14 @@ namespace Gen2Instrument
         ShutdownDone,
         MajorError,
         ConfigurationChanged,
-        InstallIPError
+        InstallIPError,
+        /// <summary>
+        /// The vacuum is too low.
+        /// </summary>
+        FailedLowVacuum,
+        // Names the controller uses for the same events.
+        ErrorOccurred = MajorError,
+        CarrierPlugStateChanged = ConfigurationChanged
     }
 
     public enum PneumaticModuleStates
@@ -103,6 +114,9 @@ namespace Gen2Instrument
         Ready,
         InstallingIP,
         MajorError,
-        Off
+        Off,
+        // Names the controller uses for the same states.
+        Idle = Ready,
+        Failed = MajorError
     }
 }

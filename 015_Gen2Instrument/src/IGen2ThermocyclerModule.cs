@@ -51,12 +51,16 @@ namespace Gen2Instrument
     {
         Ready,
         MajorError,
-		Off
+		Off,
+        // Names the controller uses for the same states.
+        Error = MajorError,
+        FailedUnknown = MajorError
     }
 
 	public enum ThermocyclerModes
 	{
 		Off,
-		Full
+		Full,
+		Running = Full
 	}
 }

@@ -16,6 +16,14 @@ namespace Gen2Instrument
         /// <summary>
         /// Used for a plate whose type could not be identified, as distinct from NotPresent.
         /// </summary>
-        TypeNotKnown
+        TypeNotKnown,
+        // Names the controller uses for the same plates.
+        None = NotPresent,
+        NO_INTERFACE_PLATE_INSTALLED = NotPresent,
+        Unrecognized = TypeNotKnown,
+        DecappingSeriesIDs = C1,
+        AddingSeriesIDs = HX,
+        DecappingAndAddingSeriesIDs = AXMX,
+        MovingBack = RX
     }
 }

@@ -45,7 +45,7 @@ namespace Gen2StemCell
         }
     }
 
-    public enum LoadBlockModes { PrepLoad, Direct }
+    public enum LoadBlockModes { PrepLoad, Direct, Batched = PrepLoad }
 
     public class LoadBlock : Gen2Core.ObservableObject
     {
