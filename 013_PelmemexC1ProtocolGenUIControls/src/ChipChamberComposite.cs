@@ -62,6 +62,12 @@ namespace Pelmemex.C1.ProtocolGen.UI.Controls
 		{
 			ImageOverlay topLeft = imageOverlayControl1.Overlays.FirstOrDefault(x=>x.Name == "cornerTL");
 			ImageOverlay bottomRight = imageOverlayControl1.Overlays.FirstOrDefault(x=>x.Name == "cornerBR");
+			// Auto-scaling at any DPI but 96 (and under Mono) resizes the control inside
+			// InitializeComponent, before the constructor has added the two corners.
+			if (topLeft == null || bottomRight == null)
+			{
+				return;
+			}
 			experimentChamberControl1.Location = new Point(topLeft.HitRect.Left, topLeft.HitRect.Top);
 			experimentChamberControl1.Size = new Size(bottomRight.HitRect.Left - topLeft.HitRect.Left, bottomRight.HitRect.Top - topLeft.HitRect.Top );
 		}
