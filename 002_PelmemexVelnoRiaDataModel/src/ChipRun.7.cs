@@ -222,6 +222,7 @@ namespace Pelmemex.VelnoRia.DataModel
                 oFileStream = new FileStream(strFileName, FileMode.Open, FileAccess.Read);
                 SoapFormatter soapFormatter = new SoapFormatter();
                 soapFormatter.Binder = new ChipRunSerializationBinder();
+                soapFormatter.SurrogateSelector = SoapReadSurrogates.Selector();
                 objChipRun = soapFormatter.Deserialize(oFileStream) as ChipRun;
                 if (objChipRun != null)
                 {

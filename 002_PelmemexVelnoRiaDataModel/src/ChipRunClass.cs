@@ -487,8 +487,8 @@ namespace Pelmemex.VelnoRia.DataModel
             int[] axialChipRunChamberToInletMapping = null;
             int[] currentChipRunChamberToInletMapping = null;
             int subArrayIndex = 0;
-            // subArrayIndex stays 0 unless reagents use MatrixColumn mapping, in which case the
-            // result goes to side 1.
+            // The result goes to the side that holds this run's matched chambers: side 1 for
+            // reagents in matrix rows or samples with reagents in matrix columns, else side 0.
             GetChipRunChamberMappingInfo(axialChipRunBlockInfo, currentBlockInfo, annotationMatchType, reagentMappingMethod, cameraRotated, ref axialChipRunChamberToInletMapping, ref currentChipRunChamberToInletMapping, ref subArrayIndex);
             SetChipRunChamberMappings(axialChipRunChamberToInletMapping, currentChipRunChamberToInletMapping, currentChipRunChabmerToChabmerMapping[subArrayIndex]);
         }
@@ -499,9 +499,9 @@ namespace Pelmemex.VelnoRia.DataModel
             {
                 axialChipRunChamberToInletMapping = axialChipRunBlockInfo.ReagentToChamberMapping;
                 currentChipRunChamberToInletMapping = currentBlockInfo.ReagentToChamberMapping;
-                if (reagentMappingMethod == ChipDefinition.ChamberInfo.eMappingMethod.MatrixColumn)
+                if (reagentMappingMethod != ChipDefinition.ChamberInfo.eMappingMethod.MatrixColumn)
                 {
-                    subArrayIndex = 1; // For reagents, the first block is the sample and the second is the reagent.
+                    subArrayIndex = 1; // For reagents in matrix rows, the first block is the sample and the second is the reagent.
                 }
             }
             else if (annotationMatchType == AnnotationMatchType.Sample)

@@ -18,8 +18,7 @@ namespace Pelmemex.VelnoRia.DataModel
 		public enum eIndexedMethod
 		{
 			RowByRow,
-			ColumnByColumn,
-			RowMajor = RowByRow
+			ColumnByColumn
 		}
 
 		public eContainerType ContainerType = eContainerType.FICC;
@@ -130,6 +129,7 @@ namespace Pelmemex.VelnoRia.DataModel
 				{
 					SoapFormatter formatter = new SoapFormatter();
 					formatter.Binder = new ChipRunSerializationBinder();
+					formatter.SurrogateSelector = SoapReadSurrogates.Selector();
 					return formatter.Deserialize(fs) as ContainerBase;
 				}
 			}
