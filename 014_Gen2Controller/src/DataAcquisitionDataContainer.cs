@@ -543,7 +543,7 @@ namespace Gen2Controller
                             subitem.DisplayHeight = 60; // 60 pixels high
                             subitem.MinAxisValue = info.MinAxis;
                             subitem.MaxAxisValue = info.MaxAxis;
-                            subitem.Color = Color.FromRgb(130, 213, 110);
+                            GraphColor.FromRgb(subitem, 130, 213, 110);
                             subitems.Add(subitem);
                         }
 

@@ -502,13 +502,12 @@ namespace Gen2Controller
 
                 for (int i = 0; i < names.Count; i++)
                 {
-                    instrumentGraphItem.Subitems.Add(new MultiFloatSubGraphItem(i) {
+                    instrumentGraphItem.Subitems.Add(GraphColor.LightGreen(new MultiFloatSubGraphItem(i) {
                         Name = names[i],
                         DisplayHeight = 60,
                         MinAxisValue = 0,
-                        MaxAxisValue = 110,
-                        Color = System.Windows.Media.Colors.LightGreen
-                    });
+                        MaxAxisValue = 110
+                    }));
                 }
 
                 recordingContainer.MultiFloatDataItems.Add(instrumentGraphItem);
@@ -534,14 +533,13 @@ namespace Gen2Controller
 
                 for (int i = 0; i < sP.Count; i++)
                 {
-                    pressureGraphItem.Subitems.Add(new MultiFloatSubGraphItem(i)
+                    pressureGraphItem.Subitems.Add(GraphColor.LightGreen(new MultiFloatSubGraphItem(i)
                     {
                         Name = sP[i],
                         DisplayHeight = 60,
                         MinAxisValue = 0,
-                        MaxAxisValue = 50,
-                        Color = System.Windows.Media.Colors.LightGreen
-                    });
+                        MaxAxisValue = 50
+                    }));
                 }
 
                 recordingContainer.MultiFloatDataItems.Add(pressureGraphItem);
@@ -567,14 +565,13 @@ namespace Gen2Controller
 
                 for (int i = 0; i < names.Count; i++)
                 {
-                    tempGraphItem.Subitems.Add(new MultiFloatSubGraphItem(i)
+                    tempGraphItem.Subitems.Add(GraphColor.LightGreen(new MultiFloatSubGraphItem(i)
                     {
                         Name = names[i],
                         DisplayHeight = 60,
                         MinAxisValue = 0,
-                        MaxAxisValue = 110,
-                        Color = System.Windows.Media.Colors.LightGreen
-                    });
+                        MaxAxisValue = 110
+                    }));
                 }
 
                 recordingContainer.MultiFloatDataItems.Add(tempGraphItem);
@@ -620,14 +617,13 @@ namespace Gen2Controller
 
                 for (int i = 0; i < carrierNames.Count; i++)
                 {
-                    carrierGraphItem.Subitems.Add(new MultiFloatSubGraphItem(i)
+                    carrierGraphItem.Subitems.Add(GraphColor.LightGreen(new MultiFloatSubGraphItem(i)
                     {
                         Name = carrierNames[i],
                         DisplayHeight = 60,
                         MinAxisValue = 0,
-                        MaxAxisValue = 50,
-                        Color = System.Windows.Media.Colors.LightGreen
-                    });
+                        MaxAxisValue = 50
+                    }));
 
                     // Dictionary.Add throws on a duplicate carrier name, which aborts Start after
                     // State is already Recording.

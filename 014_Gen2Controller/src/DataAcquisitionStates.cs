@@ -1,7 +1,6 @@
 using Microsoft.Practices.EnterpriseLibrary.Logging;
 using System.Windows.Controls;
 
-using Gen2UI.Controls;
 using System.Windows.Threading;
 using Gen2Core;
 

@@ -247,7 +247,7 @@ namespace Gen2Controller
                 case ProtocolModuleEvents.Started:
                     // Acts on the control assigned by the last run, stop, pause or resume command,
                     // not on the editor now in focus.
-                    this.targetProtocolModule.CurrentProtocolCtrl.SwitchZoomMode(ProtocolEditor.ProtocolControl.ZoomMode.FitScreen);
+                    this.targetProtocolModule.CurrentProtocolCtrl.SwitchZoomMode(ProtocolEditor.ProtocolControl.ZoomMode.Fit);
                     break;
 
                 case ProtocolModuleEvents.UpdateActiveSlice:

@@ -1,11 +1,4 @@
 using System.Windows;
-using Gen2UI.Profiling;
-using Gen2UI.Profiling.Forms;
-using Gen2UI.Protocols;
-using Gen2UI.Protocols.Forms;
-using Gen2UI.Settings;
-using Gen2UI.Templates;
-using Gen2UI.Updating;
 using Unity;
 
 namespace Gen2Controller {

@@ -13,5 +13,6 @@ namespace Gen2Controller
 		,CopyAll
 		,Save
 		,Refresh
+		,Idle = None
 	}
 }

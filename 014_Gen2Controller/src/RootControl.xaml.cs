@@ -14,9 +14,8 @@ namespace Gen2Controller
 
     using Gen2UI;
     using HelixToolkit;
-    using Microsoft.Practices.Unity;
+    using Unity;
     using System.Threading.Tasks;
-    using Gen2Core.UI;
 
     /// <summary>
     /// Interaction logic for RootControl.xaml

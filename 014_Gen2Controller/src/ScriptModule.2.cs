@@ -7,6 +7,7 @@ using Microsoft.Scripting.Runtime;
 using Microsoft.Scripting.Hosting;
 using Microsoft.Scripting.Hosting.Providers;
 using IronPython;
+using IronPython.Runtime;
 using IronPython.Runtime.Exceptions;
 using IronPython.Compiler.Ast;
 using System.Windows.Forms;

@@ -21,7 +21,7 @@ namespace Gen2Controller
         /// </summary>
         public static List<ScriptSyncStep> CreateAllScriptSynStpes(UIContext ui)
         {
-            List<ScriptInformation> scripts = ui.Runtime.AllScripts[0].Scripts;
+            List<ScriptInformation> scripts = new List<ScriptInformation>(ui.Runtime.AllScripts[0].Scripts);
 
             string desPath = null;
             string desProtocolPath = null, srcProtocolPath = null;

@@ -23,8 +23,8 @@ namespace Gen2Controller
         public string DefaultBarcode { get; set; }
         public string DefaultInterfacePlate { get; set; }
         public bool TurnOffLCDBackLightWhenIdle { get; set; }
-        public int NormalLedLightRed { get; set; }
-        public int NormalLedLightGreen { get; set; }
-        public int NormalLedLightBlue { get; set; }
+        public byte NormalLedLightRed { get; set; }
+        public byte NormalLedLightGreen { get; set; }
+        public byte NormalLedLightBlue { get; set; }
     }
 }

@@ -1,4 +1,5 @@
 using System.ComponentModel;
+using System.Runtime.CompilerServices;
 
 namespace Gen2Core
 {
@@ -11,9 +12,10 @@ namespace Gen2Core
         public event PropertyChangedEventHandler PropertyChanged;
 
         /// <summary>
-        /// A null or empty name tells listeners that every property changed.
+        /// A null or empty name tells listeners that every property changed. Without an argument,
+        /// the name of the calling property is used.
         /// </summary>
-        protected virtual void RaisePropertyChanged(string propertyName)
+        protected virtual void RaisePropertyChanged([CallerMemberName] string propertyName = null)
         {
             PropertyChangedEventHandler handler = PropertyChanged;
             if (handler != null)

@@ -1,0 +1,231 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using FirmwareInterface;
+using Gen2Controller;
+using Gen2Core;
+using Gen2Instrument;
+using Unity;
+using Unity.Lifetime;
+using Xunit;
+
+namespace Gen2Controller.Tests
+{
+    /// <summary>Answers the simulated loader as the operator would: a normal load.</summary>
+    class OperatorAnswers : ISimulationHelper
+    {
+        public bool? AskBooleanQuestion(string question, bool canCancel = false) { return true; }
+        public void ShowMessage(string message, bool synchronized = true) { }
+        public int? AskMultipleChoiceQuestion(string[] choices, bool canCancel = false) { return 0; }
+        public string AskQuestion(string question) { return string.Empty; }
+    }
+
+    /// <summary>
+    /// The runtime as App builds it with the "simulation" switch (the same container
+    /// registrations), over a data folder made from Inputs/, booted once for all the tests.
+    /// </summary>
+    public class RuntimeFixture
+    {
+        public readonly string Root;
+        public readonly RuntimeContext Runtime;
+
+        public RuntimeFixture()
+        {
+            Root = Path.Combine(Path.GetTempPath(), "gen2controller-" + Guid.NewGuid().ToString("N"));
+            FolderManager.rootPath = Root;
+            FolderManager.InternalScript = Path.Combine(Root, "Scripts");
+            FolderManager.LibScript = Path.Combine(FolderManager.InternalScript, "Common");
+            FolderManager.ScriptThermalProtocol = FolderManager.InternalScript;
+            FolderManager.UserFolder = Path.Combine(Root, "Users");
+            FolderManager.ProtocolPath = Path.Combine(Root, "Protocols");
+            FolderManager.RampRatesConfigurationFile = Path.Combine(Root, "RampRates.xml");
+            Directory.CreateDirectory(FolderManager.UserFolder);
+
+            // Scripts are stored encoded, as the instrument keeps them.
+            string inputs = Path.Combine(Path.GetDirectoryName(typeof(RuntimeFixture).Assembly.Location), "Inputs", "Scripts");
+            foreach (string file in Directory.GetFiles(inputs, "*", SearchOption.AllDirectories))
+            {
+                string dest = Path.Combine(FolderManager.InternalScript, file.Substring(inputs.Length + 1));
+                Directory.CreateDirectory(Path.GetDirectoryName(dest));
+                if (file.EndsWith(".py"))
+                    Cipher.WriteEncodedFile(File.ReadAllText(file), dest + "c", Cipher.Scheme.VelnoriaScheme);
+                else
+                    File.Copy(file, dest);
+            }
+
+            var container = Gen2Container.Current;
+            container.RegisterType<RuntimeContext>(new ContainerControlledLifetimeManager());
+            container.RegisterInstance<ISimulationHelper>(new OperatorAnswers());
+            container.RegisterType<IGen2Device, SimulatedGen2Device>(new ContainerControlledLifetimeManager());
+            container.RegisterType<IGen2PneumaticModule, Gen2PneumaticModuleSimulation>(new ContainerControlledLifetimeManager());
+            container.RegisterType<IGen2ThermocyclerModule, Gen2ThermocyclerModuleSimulation>(new ContainerControlledLifetimeManager());
+            container.RegisterType<IGen2LoaderModule, Gen2LoaderModuleSimulation>(new ContainerControlledLifetimeManager());
+            container.RegisterType<IGen2Instrument, Gen2InstrumentSimulation>(new ContainerControlledLifetimeManager());
+
+            Runtime = container.Resolve<RuntimeContext>();
+            Runtime.ScriptModule.ResultOutputWriter = new StringWriter();
+            Runtime.Startup();
+            WaitFor(() => Runtime.State == RuntimeContextStates.Idle, 60);
+        }
+
+        public static bool WaitFor(Func<bool> condition, int seconds)
+        {
+            var watch = Stopwatch.StartNew();
+            while (!condition())
+            {
+                if (watch.Elapsed.TotalSeconds > seconds)
+                    return false;
+                Thread.Sleep(50);
+            }
+            return true;
+        }
+
+        public void LoadCarrier()
+        {
+            Runtime.Load();
+            Assert.True(WaitFor(() => Runtime.CanRunScript && Runtime.Instrument.PneumaticModule.ChipCarrier != null, 60), "carrier not loaded");
+        }
+
+        public void EjectCarrier()
+        {
+            Runtime.Eject();
+            Assert.True(WaitFor(() => Runtime.Instrument.LoaderModule.State == LoaderModuleStates.Ejected && Runtime.Instrument.PneumaticModule.ChipCarrier == null, 60), "carrier not ejected");
+        }
+    }
+
+    public class RuntimeTests : IClassFixture<RuntimeFixture>
+    {
+        private readonly RuntimeFixture f;
+        private RuntimeContext Runtime { get { return f.Runtime; } }
+
+        public RuntimeTests(RuntimeFixture fixture)
+        {
+            f = fixture;
+        }
+
+        [Fact]
+        public void StartsBootsAndListsItsScripts()
+        {
+            Assert.Equal(RuntimeContextStates.Idle, Runtime.State);
+            Assert.Equal(Gen2InstrumentStates.Ready, Runtime.Instrument.State);
+            var script = Runtime.ScriptManager.Scripts.Single(s => s.Name == "Short run");
+            Assert.True(script.IsValid, script.LoadException == null ? null : script.LoadException.Message);
+            Assert.Equal(new[] { "testlib" }, script.Script.CommonScripts.Select(c => c.Name));
+            Assert.Contains(Runtime.ScriptManager.CommonScripts, s => s.Name == "testlib");
+        }
+
+        [Fact]
+        public void LoadsAndEjectsAChipCarrier()
+        {
+            f.LoadCarrier();
+            Assert.Equal(LoaderModuleStates.Loaded, Runtime.Instrument.LoaderModule.State);
+            Assert.NotNull(Runtime.Instrument.PneumaticModule.InterfacePlate);
+            f.EjectCarrier();
+            Assert.False(Runtime.CanRunScript);
+        }
+
+        [Fact]
+        public void RunsAShortScriptToItsEndWithItsElapsedTime()
+        {
+            f.LoadCarrier();
+            try
+            {
+                Runtime.SelectedScript = Runtime.ScriptManager.Scripts.Single(s => s.Name == "Short run");
+
+                // The estimate runs the script on the timeless instrument: its sleeps and ramp.
+                Runtime.RunScriptSimulation();
+                Assert.True(RuntimeFixture.WaitFor(() => Runtime.SimulatedScriptModule.LastScriptElapsedTime > TimeSpan.Zero, 30), "no estimate");
+                TimeSpan estimate = Runtime.SimulatedScriptModule.LastScriptElapsedTime;
+                Assert.True(estimate >= TimeSpan.FromSeconds(3), estimate.ToString());
+
+                var watch = Stopwatch.StartNew();
+                Runtime.RunScript();
+                Assert.True(RuntimeFixture.WaitFor(() => Runtime.ScriptModule.State == ScriptModuleStates.Finished
+                                                     || Runtime.ScriptModule.State == ScriptModuleStates.Error, 60), "script did not end");
+                Assert.Equal(ScriptModuleStates.Finished, Runtime.ScriptModule.State);
+                Assert.True(watch.Elapsed >= TimeSpan.FromSeconds(3), watch.Elapsed.ToString());
+                Assert.Equal("Heat", Runtime.ScriptModule.CurrentStepDescription);
+                Assert.Contains(Runtime.ScriptModule.ScriptResults, r => r.Content == "done");
+            }
+            finally
+            {
+                f.EjectCarrier();
+            }
+        }
+
+        [Fact]
+        public void RefusesAScriptThatBreaksTheRules()
+        {
+            var module = Runtime.SimulatedScriptModule;
+            var libraries = Runtime.ScriptManager.Storage.GetCommonScripts();
+            Assert.Throws<ScriptInvalidCallException>(() => module.ValidateFull("x = len('abc')\ndef main():\n    pass\n", libraries));
+            Assert.Throws<ScriptMissingMainFunctionException>(() => module.ValidateFull("def info():\n    script.Name = 'x'\n", libraries));
+            Assert.Throws<ScriptMissingRequiredFileException>(() => module.ValidateFull(
+                "def info():\n    script.RequiredFiles.Add('ThermalProtocols/missing.pclc')\ndef main():\n    pass\n", libraries));
+            Assert.Throws<InvalidOperationException>(() => module.ValidateFull(
+                "def info():\n    script.CommonScriptNames.Add('nolib')\ndef main():\n    pass\n", libraries));
+        }
+
+        [Fact]
+        public void RefusesToRunAScriptLicensedToAnotherInstrument()
+        {
+            var info = Runtime.ScriptManager.Scripts.Single(s => s.Name == "Licensed elsewhere");
+            Runtime.ScriptModule.Script = info.Script;
+            Runtime.ScriptModule.Run(false);
+            Assert.Equal(ScriptModuleStates.Error, Runtime.ScriptModule.State);
+            Assert.Contains("license", Runtime.ScriptModule.LastError.Exception.Message);
+        }
+
+        [Fact]
+        public void ReadsAThermalProtocol()
+        {
+            var protocol = Runtime.PclManager.LoadProtocol("ThermalProtocols/pcr_short");
+            Assert.Equal("pcr_short", protocol.Name);
+            Assert.Equal(new[] { "Hot start", "Cycle" }, protocol.Segments.Select(s => s.Name));
+            Assert.Equal(3, protocol.Segments[1].Repeats);
+            Assert.Equal(new[] { 94.0, 60.0 }, protocol.Segments[1].Slices.Select(s => s.Temperature));
+            // Slice rates 10, 10 and 20 average to 13, nearest to the stored rate 10.
+            Assert.Equal(10, protocol.RampRate.StoredRampRate);
+        }
+
+        [Fact]
+        public void RecordsADataAcquisitionFileAndExportsItToCsv()
+        {
+            string data = Path.Combine(f.Root, "run.dat");
+            string csv = Path.Combine(f.Root, "run.csv");
+            Runtime.ScriptModule.StartDataAcquisition(data, recordInstrument: true);
+            Thread.Sleep(2500);
+            Runtime.ScriptModule.StopDataAcquisition();
+            Assert.Equal(DataAcquisitionStates.Idle, Runtime.DataAcquisitionManager.State);
+
+            Runtime.ScriptModule.ExportData("CSV", data, csv, 500);
+            string[] lines = File.ReadAllLines(csv);
+            // A header of the recorded series, then one row of values per 500 ms.
+            Assert.True(lines.Length >= 3, string.Join("\n", lines));
+            Assert.Equal(lines[0].Split(',').Length, lines[1].Split(',').Length);
+        }
+
+        [Fact]
+        public void AddsAndDeletesAUser()
+        {
+            var users = Runtime.UserManager;
+            string error;
+            Assert.True(users.CanAddUser("Operator 1", UserTypes.Normal, out error), error);
+            users.AddUser(new User { Name = "Operator 1", Type = UserTypes.Normal, Password = "1234" });
+            Assert.False(users.CanAddUser("operator 1", UserTypes.Normal, out error));
+
+            // The user is in the stored list that a new manager reads.
+            var reread = new UserManager(Runtime);
+            reread.Refresh();
+            var added = reread.Users.Single(u => u.Name == "Operator 1");
+            Assert.True(reread.VerifyLogin(added, "1234"));
+
+            users.DeleteUser(added.GUID);
+            reread.Refresh();
+            Assert.DoesNotContain(reread.Users, u => u.Name == "Operator 1");
+        }
+    }
+}
