@@ -673,7 +673,6 @@ namespace Pelmemex.C1.ProtocolGen
 				fs = new FileStream(filename, FileMode.Open);
 
 				BinaryFormatter formatter = new BinaryFormatter();
-				this.projectFilename = filename;
 
 				C1ProtocolProject project = (C1ProtocolProject)formatter.Deserialize(fs);
 				project.Deserialize(ControllerSystem.DefaultChipFamily);
@@ -736,6 +735,7 @@ namespace Pelmemex.C1.ProtocolGen
 					}
 				}
 
+				this.projectFilename = filename;
 				this.Project = project;
 
 				UpdateProjectFileHash();
@@ -743,13 +743,11 @@ namespace Pelmemex.C1.ProtocolGen
 			catch (SerializationException se)
 			{
 				Console.WriteLine("Failed to deserialize. Reason: " + se.Message);
-				this.projectFilename = string.Empty;
 				throw;
 			}
 			catch (Exception e)
 			{
 				Console.WriteLine("Failed to deserialize. Reason: " + e.Message);
-				this.projectFilename = string.Empty;
 				throw;
 			}
 			finally

@@ -369,8 +369,8 @@ namespace Pelmemex.C1.ProtocolGen
 		}
 
 		/// <summary>
-		/// KitUnitVolume, KitTotalVolumeuL, KitUnitQuantity and AvailableVolumeuL are not written,
-		/// so they do not survive a save and load. A null nullable value is written as an empty
+		/// AvailableVolumeuL is not written; it is worked out when kits are allocated. A null
+		/// nullable value is written as an empty
 		/// element, which ReadXMLTemplate skips.
 		/// </summary>
 		public XElement CreateXMLTemplate()
@@ -387,7 +387,10 @@ namespace Pelmemex.C1.ProtocolGen
 				new XElement("DesiredTubeConcentration", DesiredTubeConcentration),
 				new XElement("MixVolume", MixVolume),
 				new XElement("KitPartNumber", KitPartNumber),
-				new XElement("KitName", KitName)
+				new XElement("KitName", KitName),
+				new XElement("KitUnitVolume", KitUnitVolume),
+				new XElement("KitTotalVolumeuL", KitTotalVolumeuL),
+				new XElement("KitUnitQuantity", KitUnitQuantity)
 			);
 			if (componentMix != null)
 			{

@@ -74,9 +74,6 @@ namespace Pelmemex.C1.ProtocolGen
 			return kit;
 		}
 
-		/// <summary>
-		/// Priority is not written, so a kit that is saved and reloaded comes back with Priority 0.
-		/// </summary>
 		public XElement CreateXMLTemplate()
 		{
 			XElement rootElem = new XElement(
@@ -84,7 +81,8 @@ namespace Pelmemex.C1.ProtocolGen
 				new XElement("Name", this.Name),
                 new XElement("Description", this.Description),
                 new XElement("PartNumber", this.PartNumber),
-                new XElement("URL", this.URL)
+                new XElement("URL", this.URL),
+                new XElement("Priority", this.Priority)
             );
 			foreach (ReagentComponent reagentComponent in ReagentComponents) 
 			{

@@ -111,10 +111,11 @@ namespace Pelmemex.C1.ProtocolGen
 			}
 		}
 
-		public class VersionDataTable : DataTable
+		public class VersionDataTable : TypedTableBase<VersionRow>
 		{
-			public VersionDataTable() : base("Version")
+			public VersionDataTable()
 			{
+				TableName = "Version";
 				Columns.Add("VersionName", typeof(string));
 				Columns.Add("VersionNumber", typeof(string));
 				Columns.Add("Description", typeof(string));
@@ -127,6 +128,16 @@ namespace Pelmemex.C1.ProtocolGen
 				Columns.Add("ProtocolImage", typeof(Bitmap));
 				Columns.Add("SoftwareVersion", typeof(string));
 				Columns.Add("FullVersionName", typeof(string));
+			}
+
+			public VersionRow this[int index]
+			{
+				get { return (VersionRow)Rows[index]; }
+			}
+
+			public int Count
+			{
+				get { return Rows.Count; }
 			}
 
 			public VersionRow NewVersionRow()
@@ -193,16 +204,27 @@ namespace Pelmemex.C1.ProtocolGen
 			}
 		}
 
-		public class ScriptDataTable : DataTable
+		public class ScriptDataTable : TypedTableBase<ScriptRow>
 		{
-			public ScriptDataTable() : base("Script")
+			public ScriptDataTable()
 			{
+				TableName = "Script";
 				Columns.Add("ID", typeof(int));
 				Columns.Add("Instructions", typeof(string));
 				Columns.Add("ScriptName", typeof(string));
 				Columns.Add("VersionName", typeof(string));
 				Columns.Add("Description", typeof(string));
 				Columns.Add("ChipInletImage", typeof(Bitmap));
+			}
+
+			public ScriptRow this[int index]
+			{
+				get { return (ScriptRow)Rows[index]; }
+			}
+
+			public int Count
+			{
+				get { return Rows.Count; }
 			}
 
 			public ScriptRow NewScriptRow()
@@ -275,10 +297,11 @@ namespace Pelmemex.C1.ProtocolGen
 			}
 		}
 
-		public class ReagentDataTable : DataTable
+		public class ReagentDataTable : TypedTableBase<ReagentRow>
 		{
-			public ReagentDataTable() : base("Reagent")
+			public ReagentDataTable()
 			{
+				TableName = "Reagent";
 				Columns.Add("ScriptName", typeof(string));
 				Columns.Add("StepName", typeof(string));
 				Columns.Add("ReagentName", typeof(string));
@@ -286,6 +309,16 @@ namespace Pelmemex.C1.ProtocolGen
 				Columns.Add("ChipInlets", typeof(string));
 				Columns.Add("Aspirate", typeof(bool));
 				Columns.Add("Color", typeof(int));
+			}
+
+			public ReagentRow this[int index]
+			{
+				get { return (ReagentRow)Rows[index]; }
+			}
+
+			public int Count
+			{
+				get { return Rows.Count; }
 			}
 
 			public ReagentRow NewReagentRow()
@@ -346,15 +379,26 @@ namespace Pelmemex.C1.ProtocolGen
 			}
 		}
 
-		public class AspirationsDataTable : DataTable
+		public class AspirationsDataTable : TypedTableBase<AspirationsRow>
 		{
-			public AspirationsDataTable() : base("Aspirations")
+			public AspirationsDataTable()
 			{
+				TableName = "Aspirations";
 				Columns.Add("ScriptName", typeof(string));
 				Columns.Add("ReagentName", typeof(string));
 				Columns.Add("Color", typeof(int));
 				Columns.Add("ChipInlets", typeof(string));
 				Columns.Add("Instructions", typeof(string));
+			}
+
+			public AspirationsRow this[int index]
+			{
+				get { return (AspirationsRow)Rows[index]; }
+			}
+
+			public int Count
+			{
+				get { return Rows.Count; }
 			}
 
 			public AspirationsRow NewAspirationsRow()
@@ -421,16 +465,27 @@ namespace Pelmemex.C1.ProtocolGen
 			}
 		}
 
-		public class ReagentMixDataTable : DataTable
+		public class ReagentMixDataTable : TypedTableBase<ReagentMixRow>
 		{
-			public ReagentMixDataTable() : base("ReagentMix")
+			public ReagentMixDataTable()
 			{
+				TableName = "ReagentMix";
 				Columns.Add("ID", typeof(int));
 				Columns.Add("Color", typeof(int));
 				Columns.Add("ScriptID", typeof(int));
 				Columns.Add("TotalPrepVolume", typeof(string));
 				Columns.Add("ReagentMixName", typeof(string));
 				Columns.Add("Instructions", typeof(string));
+			}
+
+			public ReagentMixRow this[int index]
+			{
+				get { return (ReagentMixRow)Rows[index]; }
+			}
+
+			public int Count
+			{
+				get { return Rows.Count; }
 			}
 
 			public ReagentMixRow NewReagentMixRow()
@@ -515,10 +570,11 @@ namespace Pelmemex.C1.ProtocolGen
 			}
 		}
 
-		public class ReagentMixComponentsDataTable : DataTable
+		public class ReagentMixComponentsDataTable : TypedTableBase<ReagentMixComponentsRow>
 		{
-			public ReagentMixComponentsDataTable() : base("ReagentMixComponents")
+			public ReagentMixComponentsDataTable()
 			{
+				TableName = "ReagentMixComponents";
 				Columns.Add("Comments", typeof(string));
 				Columns.Add("ComponentName", typeof(string));
 				Columns.Add("ReagentMixID", typeof(int));
@@ -528,6 +584,16 @@ namespace Pelmemex.C1.ProtocolGen
 				Columns.Add("PrepConcentration", typeof(string));
 				Columns.Add("StockSolutionConcentration", typeof(string));
 				Columns.Add("TubeVolume", typeof(string));
+			}
+
+			public ReagentMixComponentsRow this[int index]
+			{
+				get { return (ReagentMixComponentsRow)Rows[index]; }
+			}
+
+			public int Count
+			{
+				get { return Rows.Count; }
 			}
 
 			public ReagentMixComponentsRow NewReagentMixComponentsRow()
@@ -576,13 +642,24 @@ namespace Pelmemex.C1.ProtocolGen
 			}
 		}
 
-		public class StepDataTable : DataTable
+		public class StepDataTable : TypedTableBase<StepRow>
 		{
-			public StepDataTable() : base("Step")
+			public StepDataTable()
 			{
+				TableName = "Step";
 				Columns.Add("ScriptName", typeof(string));
 				Columns.Add("StepName", typeof(string));
 				Columns.Add("ReagentName", typeof(string));
+			}
+
+			public StepRow this[int index]
+			{
+				get { return (StepRow)Rows[index]; }
+			}
+
+			public int Count
+			{
+				get { return Rows.Count; }
 			}
 
 			public StepRow NewStepRow()
@@ -649,16 +726,27 @@ namespace Pelmemex.C1.ProtocolGen
 			}
 		}
 
-		public class ProtocolProfileDataTable : DataTable
+		public class ProtocolProfileDataTable : TypedTableBase<ProtocolProfileRow>
 		{
-			public ProtocolProfileDataTable() : base("ProtocolProfile")
+			public ProtocolProfileDataTable()
 			{
+				TableName = "ProtocolProfile";
 				Columns.Add("ScriptName", typeof(string));
 				Columns.Add("Duration", typeof(string));
 				Columns.Add("SegmentGroup", typeof(string));
 				Columns.Add("Segment", typeof(string));
 				Columns.Add("Temperature", typeof(string));
 				Columns.Add("Slice", typeof(string));
+			}
+
+			public ProtocolProfileRow this[int index]
+			{
+				get { return (ProtocolProfileRow)Rows[index]; }
+			}
+
+			public int Count
+			{
+				get { return Rows.Count; }
 			}
 
 			public ProtocolProfileRow NewProtocolProfileRow()
@@ -707,13 +795,24 @@ namespace Pelmemex.C1.ProtocolGen
 			}
 		}
 
-		public class BarcodeDataTable : DataTable
+		public class BarcodeDataTable : TypedTableBase<BarcodeRow>
 		{
-			public BarcodeDataTable() : base("Barcode")
+			public BarcodeDataTable()
 			{
+				TableName = "Barcode";
 				Columns.Add("ScriptName", typeof(string));
 				Columns.Add("BarcodeString", typeof(string));
 				Columns.Add("EstimatedRunTime", typeof(string));
+			}
+
+			public BarcodeRow this[int index]
+			{
+				get { return (BarcodeRow)Rows[index]; }
+			}
+
+			public int Count
+			{
+				get { return Rows.Count; }
 			}
 
 			public BarcodeRow NewBarcodeRow()
@@ -798,10 +897,11 @@ namespace Pelmemex.C1.ProtocolGen
 			}
 		}
 
-		public class FLDMUtilizationDataTable : DataTable
+		public class FLDMUtilizationDataTable : TypedTableBase<FLDMUtilizationRow>
 		{
-			public FLDMUtilizationDataTable() : base("FLDMUtilization")
+			public FLDMUtilizationDataTable()
 			{
+				TableName = "FLDMUtilization";
 				Columns.Add("VersionName", typeof(string));
 				Columns.Add("ReagentName", typeof(string));
 				Columns.Add("PartNumber", typeof(string));
@@ -811,6 +911,16 @@ namespace Pelmemex.C1.ProtocolGen
 				Columns.Add("InKit13", typeof(bool));
 				Columns.Add("InKit14", typeof(bool));
 				Columns.Add("InKit15", typeof(bool));
+			}
+
+			public FLDMUtilizationRow this[int index]
+			{
+				get { return (FLDMUtilizationRow)Rows[index]; }
+			}
+
+			public int Count
+			{
+				get { return Rows.Count; }
 			}
 
 			public FLDMUtilizationRow NewFLDMUtilizationRow()
@@ -883,10 +993,11 @@ namespace Pelmemex.C1.ProtocolGen
 			}
 		}
 
-		public class ReagentShoppingListDataTable : DataTable
+		public class ReagentShoppingListDataTable : TypedTableBase<ReagentShoppingListRow>
 		{
-			public ReagentShoppingListDataTable() : base("ReagentShoppingList")
+			public ReagentShoppingListDataTable()
 			{
+				TableName = "ReagentShoppingList";
 				Columns.Add("VersionName", typeof(string));
 				Columns.Add("Name", typeof(string));
 				Columns.Add("PartNumber", typeof(string));
@@ -894,6 +1005,16 @@ namespace Pelmemex.C1.ProtocolGen
 				Columns.Add("Vendor", typeof(string));
 				Columns.Add("KitPartNumber", typeof(string));
 				Columns.Add("KitName", typeof(string));
+			}
+
+			public ReagentShoppingListRow this[int index]
+			{
+				get { return (ReagentShoppingListRow)Rows[index]; }
+			}
+
+			public int Count
+			{
+				get { return Rows.Count; }
 			}
 
 			public ReagentShoppingListRow NewReagentShoppingListRow()

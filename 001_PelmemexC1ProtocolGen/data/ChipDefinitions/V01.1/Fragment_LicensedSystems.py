@@ -1,0 +1,1 @@
+"#####LICENSE_MAC_ADDRESS#####",

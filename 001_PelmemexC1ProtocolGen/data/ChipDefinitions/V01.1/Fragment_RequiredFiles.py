@@ -1,0 +1,1 @@
+"#####REQUIRED_FILE_PATH#####",

@@ -1,0 +1,1 @@
+backload(name="#####STEP_NAME#####", config="#####STEP_CONFIGURATION_INDEX#####", inlet="#####REAGENT_INLET#####", reused=#####INLET_REUSED#####, chamber="#####REAGENT_CHAMBER#####", load_time=#####REAGENT_LOAD_TIME#####, thermal_protocol=#####THERMAL_PROTOCOL_FILE#####)

@@ -1,0 +1,1 @@
+capture(name="#####STEP_NAME#####", config="#####STEP_CONFIGURATION_INDEX#####", inlet="#####REAGENT_INLET#####", capture_time=#####CAPTURE_TIME#####, load_time=#####REAGENT_LOAD_TIME#####, thermal_protocol=#####THERMAL_PROTOCOL_FILE#####)

@@ -1,0 +1,1 @@
+flowthrough(name="#####STEP_NAME#####", config="#####STEP_CONFIGURATION_INDEX#####", inlet="#####REAGENT_INLET#####", reused=#####INLET_REUSED#####, flowthrough_time=#####FLOWTHROUGH_TIME#####, load_time=#####REAGENT_LOAD_TIME#####, thermal_protocol=#####THERMAL_PROTOCOL_FILE#####)

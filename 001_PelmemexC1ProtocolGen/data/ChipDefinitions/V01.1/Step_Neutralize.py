@@ -1,0 +1,1 @@
+neutralize(name="#####STEP_NAME#####", config="#####STEP_CONFIGURATION_INDEX#####", inlet="#####REAGENT_INLET#####")
