@@ -286,7 +286,7 @@ namespace Pelmemex.C1.Programmability
             }
 
             //Create the encrypted text so it is available for the user to store if needed
-            encryptedLicenseText = GetLicenseKeyText(true, DateTime.MaxValue);
+            encryptedLicenseText = GetLicenseKeyText(true, DateTime.SpecifyKind(licenseExpirationUTC, DateTimeKind.Utc));
         }
 
         public void ReadLicenseKeyFile(string filename, bool clear)

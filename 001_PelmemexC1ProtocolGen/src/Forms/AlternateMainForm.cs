@@ -534,8 +534,8 @@ namespace Pelmemex.C1.ProtocolGen.Forms
             this.CauseFormValidation();
         }		
         /// <summary>
-        /// Opens the License Manager. The licence text is written to the registry after the dialog
-        /// closes, even when the dialog was cancelled.
+        /// Opens the License Manager. The licence text is written to the registry only when the
+        /// dialog is closed with OK.
         /// </summary>
         private void scriptsQRCToolStripMenuItem_Click(object sender,EventArgs e)
         {
@@ -544,7 +544,7 @@ namespace Pelmemex.C1.ProtocolGen.Forms
             {
                 C1Licensing system = ControllerLicensing.GetSystemSecurity();
                 LicenseForm dlg = new LicenseForm(system);
-                dlg.ShowDialog(this);
+                if (dlg.ShowDialog(this) == DialogResult.OK)
                 ControllerLicensing.WriteLicenseDataToRegistry(system.EncryptedLicenseText);
             }
             catch (System.Exception ex)
