@@ -44,7 +44,7 @@ namespace GranicusCommandLine
                 var computation = Task.Factory.StartNew(() => svae.ValidateScript(scriptText));
                 // Wait only stops waiting: the task keeps running after the timeout, and an
                 // exception thrown inside ValidateScript comes back wrapped in an
-                // AggregateException, so only its outer message reaches standard error.
+                // AggregateException, whose inner message is the one written to standard error.
                 if (computation.Wait(60 * 1000) == false)
                     throw new Exception("Estimate failed to complete in allotted time");
 
@@ -53,7 +53,7 @@ namespace GranicusCommandLine
             }
             catch (Exception e)
             {
-                Console.Error.Write(e.Message);
+                Console.Error.Write(e is AggregateException ? e.InnerException.Message : e.Message);
             }
             // Restores the console before closing the writer, so nothing is written to a closed
             // stream.
@@ -73,9 +73,10 @@ namespace GranicusCommandLine
             /// </summary>
             static RuntimeContext context;
 
+            // Windows 6 (Vista) or later; on Unix (Mono) the version is the kernel's, so it does not apply.
             public static bool SystemSupported()
             {
-                return System.Environment.OSVersion.Version.Major >= 6;
+                return System.Environment.OSVersion.Platform == PlatformID.Unix || System.Environment.OSVersion.Version.Major >= 6;
             }
 
             List<Gen2Controller.Script> libraries = new List<Gen2Controller.Script> { };

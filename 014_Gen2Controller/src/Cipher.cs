@@ -42,7 +42,8 @@ namespace Gen2Controller
             }
         }
 
-        public enum Scheme { TopazScheme = 0, VelnoriaScheme = 1 };
+        // Scheme1: the name the estimator (008) reads the ramp rates with; the same as TopazScheme.
+        public enum Scheme { TopazScheme = 0, VelnoriaScheme = 1, Scheme1 = TopazScheme };
 
 
         public static void WriteEncodedFile(string input, string outputFilePath, Scheme scheme)

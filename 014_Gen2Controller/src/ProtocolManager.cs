@@ -441,6 +441,8 @@ namespace Gen2Controller
 						path = Path.Combine(FolderManager.ProtocolPath, path);
 					}
 				}
+				// Scripts name protocols with backslashes; this system's separator is used.
+				path = path.Replace('\\', Path.DirectorySeparatorChar);
 				if (!File.Exists(path))
 				{
 					throw new Exception(string.Format("Protocol file {0} not found", path));

@@ -865,7 +865,8 @@ namespace Gen2Controller
                 // ScriptMissingRequiredFileException carrying the message.
                 foreach (var relativeFilePath in tempScript.RequiredFiles)
                 {
-                    var fullFilePath = Path.Combine(Gen2Controller.FolderManager.ScriptThermalProtocol, relativeFilePath);
+                    // Scripts name them with backslashes (ThermalProtocols\x.pclc); this system's separator is used.
+                    var fullFilePath = Path.Combine(Gen2Controller.FolderManager.ScriptThermalProtocol, relativeFilePath.Replace('\\', Path.DirectorySeparatorChar));
                     if (!File.Exists(fullFilePath))
                     {
                         throw new ScriptMissingRequiredFileException(relativeFilePath);

@@ -1,0 +1,3 @@
+# Common library: steps the scripts share.
+def hold(seconds):
+    executor.sleep(seconds)

@@ -1,0 +1,5 @@
+# Sleeps when the file is read, outside main().
+executor.sleep(10)
+
+def main():
+    executor.sleep(60)

@@ -1,0 +1,3 @@
+# Defines its steps but no main().
+def run():
+    executor.sleep(60)
