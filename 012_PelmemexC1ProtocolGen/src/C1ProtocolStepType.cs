@@ -5,30 +5,31 @@ namespace Pelmemex.C1.ProtocolGen
 	/// </summary>
 	public enum C1ProtocolStepType
 	{
-		Undefined,
-		Capture,
+		// Names other files use are aliases of the member they mean; the rest are step and reagent
+		// kinds the C1 templates do not use. Members stand in value order, each value's own name
+		// where Enum.ToString looks first (Mono keeps a sorted declaration order), so ToString and
+		// the names built from it (templates, images) give the names below, not an alias.
+		None = Undefined,
+		Undefined = 0,
+		LOAD = Capture,
+		Load = Capture,
+		Capture = 1,
 		Harvest,
-		Flowthrough,
-		Mix,
+		HARVEST = Harvest,
+		CAPTURE = Flowthrough,
+		FlowThrough = Flowthrough,
+		FlowthroughWash = Flowthrough,
+		Flowthrough = 3,
+		COCAPTURE = Mix,
+		Mix = 4,
 		Backload,
 		Script,
 		Eject,
 		Neutralize,
-		Prime,
-
-		// Names other files use. An alias stands for the member above it means; the rest are
-		// step and reagent kinds the C1 templates do not use.
-		None = Undefined,
-		LOAD = Capture,
-		Load = Capture,
-		CAPTURE = Flowthrough,
-		FlowThrough = Flowthrough,
-		FlowthroughWash = Flowthrough,
-		COCAPTURE = Mix,
-		HARVEST = Harvest,
 		NEUTRALIZE = Neutralize,
+		Prime,
 		Priming = Prime,
-		addPlateSealing = 10,
+		addPlateSealing,
 		User,
 		Chip,
 		LoadCell,

@@ -14,18 +14,20 @@ namespace Pelmemex.C1.ProtocolGen
 	[Serializable]
 	public class C1ProtocolVersion : INotifyPropertyChanged
 	{
+		/// <summary>
+		/// draft, Released and released are other files' names for Editable and Published. In
+		/// value order, each value's own name where Enum.ToString looks first.
+		/// </summary>
 		public enum VersionStates
 		{
+			draft = Editable,
 			Editable = 0,
 			Complete,
 			Published,
-			Receieved,
-			template,
-
-			// Names other files use for the states above.
-			draft = Editable,
 			Released = Published,
-			released = Published
+			released = Published,
+			Receieved,
+			template
 		}
 
 		[field: NonSerialized]

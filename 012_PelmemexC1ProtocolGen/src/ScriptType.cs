@@ -5,12 +5,13 @@ namespace Pelmemex.C1.ProtocolGen
 	/// </summary>
 	public enum ScriptType
 	{
+		// Names other files use for these members are aliases. Members stand in value order, each
+		// value's own name where Enum.ToString looks first (Mono keeps a sorted declaration order),
+		// so ToString gives the names that are not aliases.
 		Eject,
 		Script,
 		Prime,
-		Globalstage,
-
-		// Name the generator uses for Prime.
-		C1Prime = Prime
+		C1Prime = Prime,
+		Globalstage
 	}
 }
