@@ -57,7 +57,7 @@ namespace Pelmemex.C1.ProtocolGen.Forms
 
             this.simpleButtonAccept.Text = "I Accept";
             this.simpleButtonAccept.Click += new EventHandler(this.simpleButtonAccept_Click);
-            this.simpleButtonDecline.Text = "I Do Not Accept";
+            this.simpleButtonDecline.Text = "Decline";
             this.simpleButtonDecline.Width = 110;
             this.simpleButtonDecline.Click += new EventHandler(this.simpleButtonDecline_Click);
 
