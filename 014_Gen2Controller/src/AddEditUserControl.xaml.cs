@@ -226,7 +226,7 @@ namespace Gen2Controller
             }
 
             // Show error message
-            ui.ShowMessage("This user cannot be added");
+            ui.ShowMessage(error);
         }
 
         /// <summary>

@@ -48,7 +48,7 @@ namespace Gen2Controller
             skipOrientation = w.SkipOrientationCheckBox.IsChecked.Value;
             skipInterface = w.SkipInterfaceCheckBox.IsChecked.Value;
             keepDoorOpen = w.KeepDoorOpenCheckBox.IsChecked.Value;
-            if (w.ok && w.SkipBarcodeCheckBox.IsChecked != null)
+            if (w.ok && w.SkipBarcodeCheckBox.IsChecked == true)
                 barcode = w.BarcodeTextBox.Text.Trim();
             else
                 barcode = null;

@@ -1407,7 +1407,7 @@ namespace Gen2Controller
                 }
                 catch (Exception ex)
                 {
-                    IDEExceptionMessageBox.ShowException("Unable to install the interface plate", ex);
+                    IDEExceptionMessageBox.ShowException("Unable to install the carrier chip", ex);
                 }
 
                 CommandManager.InvalidateRequerySuggested();
@@ -1422,7 +1422,7 @@ namespace Gen2Controller
             }
             catch (Exception ex)
             {
-                IDEExceptionMessageBox.ShowException("Unable to remove the interface plate", ex);
+                IDEExceptionMessageBox.ShowException("Unable to remove the carrier chip", ex);
             }
 
             CommandManager.InvalidateRequerySuggested();

@@ -23,19 +23,21 @@ namespace Gen2Controller
         public void UpdateFromRuntimeContext(RuntimeContext context)
         {
             Items.Clear();
-            Items.Add(Node("Interface Plates", context.InterfacePlateManager.InterfacePlates.Select(p => p.DisplayName)));
-            Items.Add(Node("Chip Carriers", context.ChipCarrierManager.ChipCarriers.Select(c => c.DisplayName)));
-            Items.Add(Node("Scripts", context.ScriptManager.Scripts.Select(s => s.DisplayName)));
-            Items.Add(Node("Script Libraries", context.ScriptManager.CommonScripts.Select(s => s.DisplayName)));
+            Items.Add(Node("Interface Plates", context.InterfacePlateManager.InterfacePlates.Select(p => new TreeViewItem { Header = p.DisplayName })));
+            Items.Add(Node("Chip Carriers", context.ChipCarrierManager.ChipCarriers.Select(c => new TreeViewItem { Header = c.DisplayName })));
+            // A script's Tag is its ScriptInformation, which the ribbon's explorer Open and Delete
+            // pass as the command parameter.
+            Items.Add(Node("Scripts", context.ScriptManager.Scripts.Select(s => new TreeViewItem { Header = s.DisplayName, Tag = s })));
+            Items.Add(Node("Script Libraries", context.ScriptManager.CommonScripts.Select(s => new TreeViewItem { Header = s.DisplayName, Tag = s })));
             if (PropertyChanged != null)
                 PropertyChanged(this, new PropertyChangedEventArgs(null));
         }
 
-        private static TreeViewItem Node(string header, System.Collections.Generic.IEnumerable<string> children)
+        private static TreeViewItem Node(string header, System.Collections.Generic.IEnumerable<TreeViewItem> children)
         {
             TreeViewItem node = new TreeViewItem { Header = header };
-            foreach (string child in children)
-                node.Items.Add(new TreeViewItem { Header = child });
+            foreach (TreeViewItem child in children)
+                node.Items.Add(child);
             return node;
         }
     }

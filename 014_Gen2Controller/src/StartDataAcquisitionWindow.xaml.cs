@@ -13,8 +13,8 @@ namespace Gen2Controller {
         }
 
         /// <summary>
-        /// Blocks until the window closes. May return null, because closing from the title bar runs
-        /// neither button handler.
+        /// Blocks until the window closes. Closing from the title bar runs neither button handler,
+        /// so the options come back as the struct's default, with OK false.
         /// </summary>
         public static StartDataAcquisitionOptions AskOptions() {
             var window = new StartDataAcquisitionWindow();

@@ -27,20 +27,24 @@ namespace Gen2Controller
 
         private void VacuumOnRadioButton_Checked(object sender, RoutedEventArgs e)
         {
+            Gen2Container.Current.Resolve<UIContext>().Runtime.OnVacuum();
         }
 
         private void VacuumOffRadioButton_Checked(object sender, RoutedEventArgs e)
         {
+            Gen2Container.Current.Resolve<UIContext>().Runtime.OffVacuum();
         }
 
         private void CancelButton_Click(object sender, RoutedEventArgs e)
         {
             // UIContext comes from the container, as this control takes no constructor arguments.
+            Gen2Container.Current.Resolve<UIContext>().Runtime.CancelVacuumChecking();
             Gen2Container.Current.Resolve<UIContext>().HideVacuumManualDialog();
         }
 
         private void LoadButton_Click(object sender, RoutedEventArgs e)
         {
+            Gen2Container.Current.Resolve<UIContext>().Runtime.LoadAfterVacuumChecking();
             Gen2Container.Current.Resolve<UIContext>().HideVacuumManualDialog();
         }
     }
