@@ -354,6 +354,14 @@ namespace Pelmemex.C1.ProtocolGen
 			return script;
 		}
 
+		/// <summary>
+		/// The name, as lists show it.
+		/// </summary>
+		public override string ToString()
+		{
+			return Name;
+		}
+
 		protected void OnPropertyChanged(string propertyName)
 		{
 			if (PropertyChanged != null)

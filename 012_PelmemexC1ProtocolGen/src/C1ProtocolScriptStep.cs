@@ -369,6 +369,14 @@ namespace Pelmemex.C1.ProtocolGen
 			return string.IsNullOrWhiteSpace(text) ? C1ProtocolStepType.Undefined : (C1ProtocolStepType)Enum.Parse(typeof(C1ProtocolStepType), text.Trim());
 		}
 
+		/// <summary>
+		/// The name, as lists show it.
+		/// </summary>
+		public override string ToString()
+		{
+			return Name;
+		}
+
 		protected void OnPropertyChanged(string propertyName)
 		{
 			if (PropertyChanged != null)

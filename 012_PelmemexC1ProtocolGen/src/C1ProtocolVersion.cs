@@ -316,6 +316,14 @@ namespace Pelmemex.C1.ProtocolGen
 			return version;
 		}
 
+		/// <summary>
+		/// The name, as lists show it.
+		/// </summary>
+		public override string ToString()
+		{
+			return Name;
+		}
+
 		protected void OnPropertyChanged(string propertyName)
 		{
 			if (PropertyChanged != null)
