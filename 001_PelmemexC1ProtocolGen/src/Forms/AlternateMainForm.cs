@@ -11,7 +11,6 @@ using System.DirectoryServices.AccountManagement;
 using Pelmemex.C1.ProtocolGen.Views;
 using System.ComponentModel;
 using System.Reflection;
-using Pelmemex.C1.ProtocolGen.Locators;
 using Pelmemex.C1.ProtocolGen.UI.Controls;
 using DevExpress.Utils;
 using System.DirectoryServices.ActiveDirectory;
@@ -105,7 +104,10 @@ namespace Pelmemex.C1.ProtocolGen.Forms
             // The publisher lookup runs before InitializeComponent, so a slow directory query
             // delays the form being built. Domain.GetCurrentDomain throws when the machine is not
             // joined to a domain, and the catch below handles that.
-            try
+            // The lookup is a method of its own, so that where System.DirectoryServices
+            // .AccountManagement is absent (Mono) loading it throws into the catch below and the
+            // user is not a publisher.
+            void LookUpPublisher()
             {
                 var domain = Domain.GetCurrentDomain();
                 if (domain != null)
@@ -132,6 +134,10 @@ namespace Pelmemex.C1.ProtocolGen.Forms
                     }
 
                 }
+            }
+            try
+            {
+                LookUpPublisher();
             }
             catch
             {
@@ -1283,7 +1289,8 @@ namespace Pelmemex.C1.ProtocolGen.Forms
 
         private void AlternateMainForm_Load(object sender, EventArgs e)
         {
-
+            // Templates, chip definitions and reagent libraries are loaded in the background.
+            this.backgroundWorker1.RunWorkerAsync();
         }
 
         private void publishToolStripMenuItem_Click(object sender, EventArgs e)

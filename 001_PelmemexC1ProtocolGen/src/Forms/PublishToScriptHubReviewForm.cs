@@ -10,15 +10,12 @@ using System.IO;
 using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
 using Ionic.Zip;
-using Pelmemex.C1.ProtocolGen.ProtocolWorksheet;
 using Pelmemex.VelnoRia.Common;
 using Pelmemex.C1.Programmability;
 using DevExpress.XtraReports.UI;
 using Pelmemex.C1.ProtocolGen.UI.Controls;
-using Pelmemex.C1.ProtocolGen.UI.Controls.ProtocolModelControls;
 using Pelmemex.C1.ProtocolGen.Controls;
 using Pelmemex.C1.ProtocolGen;
-using ModelHelpers;
 using Newtonsoft.Json;
 using System.Text;
 

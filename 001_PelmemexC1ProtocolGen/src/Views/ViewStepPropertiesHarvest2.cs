@@ -168,11 +168,11 @@ namespace Pelmemex.C1.ProtocolGen.Views
                         var layout = this.layoutControlGroupAdvanced.AddItem(param.Caption, eSpin);
                         layout.TextVisible = true;
                         eSpin.Name = "CustomSpin" + param.Name;
-                        // The range is cast to decimal because SpinEdit bounds are decimal. This
-                        // spin keeps its float default, unlike the int branch, which forces whole
-                        // steps of 1.
-                        eSpin.Properties.MinValue = (decimal)param.MinValue;
-                        eSpin.Properties.MaxValue = (decimal)param.MaxValue;
+                        // The range is passed as the boxed double it is; the spin editor turns it
+                        // into its decimal bounds. This spin keeps its float default, unlike the
+                        // int branch, which forces whole steps of 1.
+                        eSpin.Properties.MinValue = param.MinValue;
+                        eSpin.Properties.MaxValue = param.MaxValue;
                         eSpin.DataBindings.Add(new Binding("EditValue", param, "Value"));
                         eSpin.Enabled = !param.ReadOnly;
                         advancedLayoutItems.Add(eSpin);

@@ -14,7 +14,6 @@ using Pelmemex.VelnoRia.UIControls.ThermalProtocolEditor;
 using Ptr = Pelmemex.C1.ProtocolGen.UI.Controls.ThermalProtocolViewer;
 using ModLib = Pelmemex.VelnoRia.DataModel.Protocol.Templates;
 using Tpe = Pelmemex.VelnoRia.UIControls.ThermalProtocolEditor;
-using Pelmemex.C1.ProtocolGen.CommonInterfaces;
 
 namespace Pelmemex.C1.ProtocolGen.Views
 {
@@ -192,8 +191,8 @@ namespace Pelmemex.C1.ProtocolGen.Views
             {
                 SpinEdit se = new SpinEdit();
                 se.Name = "CustomSpin" + param.Name;
-                se.Properties.MinValue = (decimal)param.MinValue;
-                se.Properties.MaxValue = (decimal)param.MaxValue;
+                se.Properties.MinValue = param.MinValue;
+                se.Properties.MaxValue = param.MaxValue;
                 se.DataBindings.Add(new Binding("EditValue", param, "Value", false, DataSourceUpdateMode.OnPropertyChanged));
                 se.Enabled = !param.ReadOnly;
                 this.advancedLayoutItems.Add(se);
