@@ -2013,6 +2013,11 @@ namespace Gen2Controller
                     IDEExceptionMessageBox.ShowException("The script could not be fully validated for syntax errors - see console output for any additional information", ex);
                     return;
                 }
+                finally
+                {
+                    // A failed validation returns above; the console is not left muted.
+                    this.outputStream.IsEnabled = true;
+                }
                 
                 // The target module is reset only after validation succeeds, so a failed
                 // validation leaves its previous state intact.

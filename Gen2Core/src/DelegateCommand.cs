@@ -1,4 +1,5 @@
 using System;
+using System.Threading;
 using System.Windows.Input;
 
 namespace Gen2Core
@@ -22,7 +23,19 @@ namespace Gen2Core
             this.canExecute = canExecute;
         }
 
-        public event EventHandler CanExecuteChanged;
+        EventHandler canExecuteChanged;
+        SynchronizationContext subscriberContext;
+
+        /// <summary>
+        /// A bound control subscribes on its UI thread and may only be told there, while the
+        /// runtime raises this from its worker threads: the change is posted to the thread that
+        /// subscribed.
+        /// </summary>
+        public event EventHandler CanExecuteChanged
+        {
+            add { subscriberContext = SynchronizationContext.Current ?? subscriberContext; canExecuteChanged += value; }
+            remove { canExecuteChanged -= value; }
+        }
 
         public bool CanExecute(object parameter)
         {
@@ -36,10 +49,14 @@ namespace Gen2Core
 
         public void RaiseCanExecuteChanged()
         {
-            EventHandler handler = CanExecuteChanged;
+            EventHandler handler = canExecuteChanged;
+            SynchronizationContext context = subscriberContext;
             if (handler != null)
             {
-                handler(this, EventArgs.Empty);
+                if (context != null && context != SynchronizationContext.Current)
+                    context.Post(state => handler(this, EventArgs.Empty), null);
+                else
+                    handler(this, EventArgs.Empty);
             }
         }
     }
