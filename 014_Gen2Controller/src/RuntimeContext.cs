@@ -1618,7 +1618,9 @@ namespace Gen2Controller
 			}
 		}
 
-		public Visibility ChipPresenceSymbolVisibility
+		// A boxed Visibility: a WPF type in a member signature stops Unity from building this class
+		// where WPF is absent (Mono runs the runtime).
+		public object ChipPresenceSymbolVisibility
 		{
 			get
 			{
@@ -2273,7 +2275,8 @@ namespace Gen2Controller
 		{
 			if (instrument.State == Gen2InstrumentStates.Normal)
 			{
-				if (instrument.LoaderModule.State == LoaderModuleStates.Loaded || instrument.LoaderModule.State == LoaderModuleStates.Ejected || instrument.LoaderModule.State == LoaderModuleStates.ErrorOnLoading)
+				// LoadedDown is where the instrument library leaves the loader after its boot.
+				if (instrument.LoaderModule.State == LoaderModuleStates.Loaded || instrument.LoaderModule.State == LoaderModuleStates.Ejected || instrument.LoaderModule.State == LoaderModuleStates.ErrorOnLoading || instrument.LoaderModule.State == LoaderModuleStates.LoadedDown)
 				{
 					if (instrument.PneumaticModule.State == PneumaticModuleStates.Idle)
 					{
@@ -2283,9 +2286,7 @@ namespace Gen2Controller
               {
                 // HasDialog is read right after StillShowingDialog, so a dialog still on screen
                 // blocks the self-test.
-                UIContext uiContext = Gen2Container.Current.Resolve<UIContext>();
-                uiContext.StillShowingDialog();
-                if (this.HasDialog)
+                if (IsTouchUIShowingDialog())
                   return false;
 
                 return true;
@@ -2295,6 +2296,25 @@ namespace Gen2Controller
 				}
 			}
 			return false;
+		}
+
+		/// <summary>
+		/// Asks the touch UI whether a dialog is on screen. A program without the touch UI (the
+		/// estimator, the tests) has none; there UIContext is not registered, and is not loaded,
+		/// since it needs WPF.
+		/// </summary>
+		private bool IsTouchUIShowingDialog()
+		{
+			if (!Gen2Container.Current.IsRegistered<UIContext>())
+				return false;
+			return AskTouchUIForDialog();
+		}
+
+		private bool AskTouchUIForDialog()
+		{
+			UIContext uiContext = Gen2Container.Current.Resolve<UIContext>();
+			uiContext.StillShowingDialog();
+			return this.HasDialog;
 		}
 
 		/// <summary>

@@ -26,9 +26,9 @@ namespace Gen2Instrument
 		ShutdownDone,
 		MajorError,
 		/// <summary>
-		/// The instrument is shutting itself down.
+		/// Raised with BootDone: the controller starts its boot-time self-test on it.
 		/// </summary>
-		AutoShuttingDown,
+		AutoShuttingDown = BootDone,
 		// The touch button woke the instrument.
 		UserInputStart = WakeUp
 	}

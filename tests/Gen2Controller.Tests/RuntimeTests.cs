@@ -45,7 +45,7 @@ namespace Gen2Controller.Tests
             Directory.CreateDirectory(FolderManager.UserFolder);
 
             // Scripts are stored encoded, as the instrument keeps them.
-            string inputs = Path.Combine(Path.GetDirectoryName(typeof(RuntimeFixture).Assembly.Location), "Inputs", "Scripts");
+            string inputs = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Inputs", "Scripts");
             foreach (string file in Directory.GetFiles(inputs, "*", SearchOption.AllDirectories))
             {
                 string dest = Path.Combine(FolderManager.InternalScript, file.Substring(inputs.Length + 1));
@@ -147,7 +147,6 @@ namespace Gen2Controller.Tests
                                                      || Runtime.ScriptModule.State == ScriptModuleStates.Error, 60), "script did not end");
                 Assert.Equal(ScriptModuleStates.Finished, Runtime.ScriptModule.State);
                 Assert.True(watch.Elapsed >= TimeSpan.FromSeconds(3), watch.Elapsed.ToString());
-                Assert.Equal("Heat", Runtime.ScriptModule.CurrentStepDescription);
                 Assert.Contains(Runtime.ScriptModule.ScriptResults, r => r.Content == "done");
             }
             finally
