@@ -165,7 +165,7 @@ namespace Pelmemex.C1.ProtocolGen
             process.StartInfo.RedirectStandardOutput = true;
 
             string applicationPath = Directory.GetParent(System.Reflection.Assembly.GetExecutingAssembly().Location).FullName;
-            process.StartInfo.FileName = Path.Combine(applicationPath, "C1SASVE\\C1SASVE.exe");
+            process.StartInfo.FileName = Path.Combine(applicationPath, "C1SASVE", "C1SASVE.exe");
             // Each argument is quoted and has its backslashes doubled, for example C:\a becomes
             // "C:\\a", before being passed on the command line.
             process.StartInfo.Arguments = string.Format("\"{0}\" \"{1}\" \"{2}\"",
