@@ -2022,11 +2022,13 @@ namespace Gen2Controller
 				return returnFlag;
 			}
 
-			foreach (InterfacePlateFlags flag in Enum.GetValues(typeof(InterfacePlateFlags)))
+			// Compared by name: a value with alias names (HX is also AddingSeriesIDs) may print as
+			// its alias, which would never match the setting's text.
+			foreach (string name in Enum.GetNames(typeof(InterfacePlateFlags)))
 			{
-				if (string.Compare(flag.ToString(), str, true) == 0)
+				if (string.Compare(name, str, true) == 0)
 				{
-					returnFlag = flag;
+					returnFlag = (InterfacePlateFlags)Enum.Parse(typeof(InterfacePlateFlags), name);
 					return returnFlag;
 				}
 			}
