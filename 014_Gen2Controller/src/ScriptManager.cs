@@ -242,6 +242,9 @@ namespace Gen2Controller
                 }
                 var scriptSource = engine.CreateScriptSourceFromString(script.Script.Content, script.Script.ReferenceID);
                 this.scope.SetVariable("script", script.Script);
+                // The scope is shared by all scripts: the last script's info() must not stand in
+                // for a script that has none.
+                this.scope.RemoveVariable("info");
                 scriptSource.Execute(this.scope);
                 dynamic gen2getinfo = this.scope.GetVariable("info");
                 gen2getinfo();

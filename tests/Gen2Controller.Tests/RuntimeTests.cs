@@ -115,6 +115,11 @@ namespace Gen2Controller.Tests
             Assert.True(script.IsValid, script.LoadException == null ? null : script.LoadException.Message);
             Assert.Equal(new[] { "testlib" }, script.Script.CommonScripts.Select(c => c.Name));
             Assert.Contains(Runtime.ScriptManager.CommonScripts, s => s.Name == "testlib");
+
+            // info() is required of each script; another script's info() must not describe it.
+            var noInfo = Runtime.ScriptManager.Scripts.Single(s => s.Script.ShortStorageReference == "no_info");
+            Assert.False(noInfo.IsValid);
+            Assert.Equal("no_info", noInfo.Name);
         }
 
         [Fact]
