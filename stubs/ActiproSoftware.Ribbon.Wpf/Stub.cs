@@ -35,7 +35,8 @@ namespace ActiproSoftware.Windows.Controls.Ribbon
         public ApplicationMenu ApplicationMenu
         {
             get { return applicationMenu; }
-            set { applicationMenu = value; }
+            // Shown as a plain first tab, so its items can be reached.
+            set { applicationMenu = value; Items.Insert(0, new TabItem { Header = "File", Content = value }); }
         }
         public ItemCollection Tabs { get { return Items; } }
     }
