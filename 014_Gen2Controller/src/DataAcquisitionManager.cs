@@ -327,7 +327,8 @@ namespace Gen2Controller
             try
             {
 
-                stream = File.Open(destinationFile, FileMode.OpenOrCreate);
+                // Create truncates: a shorter recording over an older file leaves none of its records.
+                stream = File.Open(destinationFile, FileMode.Create);
                 writer = new BinaryWriter(stream);
 
                 while (isRecording)

@@ -210,6 +210,13 @@ namespace Gen2Controller.Tests
             // A header of the recorded series, then one row of values per 500 ms.
             Assert.True(lines.Length >= 3, string.Join("\n", lines));
             Assert.Equal(lines[0].Split(',').Length, lines[1].Split(',').Length);
+
+            // A shorter recording into the same file holds only its own records.
+            Runtime.ScriptModule.StartDataAcquisition(data, recordInstrument: true);
+            Thread.Sleep(1200);
+            Runtime.ScriptModule.StopDataAcquisition();
+            Runtime.ScriptModule.ExportData("CSV", data, csv, 500);
+            Assert.True(File.ReadAllLines(csv).Length < lines.Length, File.ReadAllLines(csv).Length + " rows after " + lines.Length);
         }
 
         [Fact]
