@@ -31,6 +31,7 @@ namespace Gen2Controller.Tests
     {
         public readonly string Root;
         public readonly RuntimeContext Runtime;
+        public readonly List<string> ActiveUsersAtStart;
 
         public RuntimeFixture()
         {
@@ -66,6 +67,7 @@ namespace Gen2Controller.Tests
             container.RegisterType<IGen2Instrument, Gen2InstrumentSimulation>(new ContainerControlledLifetimeManager());
 
             Runtime = container.Resolve<RuntimeContext>();
+            ActiveUsersAtStart = Runtime.UserManager.ActiveUsers.Select(u => u.Name).ToList();
             Runtime.ScriptModule.ResultOutputWriter = new StringWriter();
             Runtime.Startup();
             WaitFor(() => Runtime.State == RuntimeContextStates.Idle, 60);
@@ -115,6 +117,9 @@ namespace Gen2Controller.Tests
             Assert.True(script.IsValid, script.LoadException == null ? null : script.LoadException.Message);
             Assert.Equal(new[] { "testlib" }, script.Script.CommonScripts.Select(c => c.Name));
             Assert.Contains(Runtime.ScriptManager.CommonScripts, s => s.Name == "testlib");
+
+            // On a first start (no user file yet) the default user is listed for log in.
+            Assert.Equal(new[] { "Admin" }, f.ActiveUsersAtStart);
 
             // info() is required of each script; another script's info() must not describe it.
             var noInfo = Runtime.ScriptManager.Scripts.Single(s => s.Script.ShortStorageReference == "no_info");

@@ -162,6 +162,8 @@ namespace Gen2Core
             if (!File.Exists(filePath))
             {
                 Save();
+                // The default users are listed from the first start on.
+                GetActiveUsers(false);
                 return;
             }
             User[] readusers = null;
