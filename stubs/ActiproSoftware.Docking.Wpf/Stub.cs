@@ -74,6 +74,9 @@ namespace ActiproSoftware.Windows.Controls.Docking
             DocumentWindow doc = window as DocumentWindow;
             if (doc != null && !documentWindows.Contains(doc))
                 documentWindows.Add(doc);
+            TabbedMdiHost host = FindHost(this);
+            if (doc != null && host != null)
+                host.Show(doc);
             ActiveWindow = window;
             if (WindowActivated != null)
                 WindowActivated(this, new DockingWindowEventArgs(window));
@@ -89,9 +92,28 @@ namespace ActiproSoftware.Windows.Controls.Docking
             window.IsOpen = false;
             DocumentWindow doc = window as DocumentWindow;
             if (doc != null)
+            {
                 documentWindows.Remove(doc);
+                TabbedMdiHost host = FindHost(this);
+                if (host != null)
+                    host.Remove(doc);
+            }
             if (ActiveWindow == window)
                 ActiveWindow = null;
+        }
+
+        /// <summary>The tabbed host inside this dock site, found through the logical tree.</summary>
+        private static TabbedMdiHost FindHost(DependencyObject root)
+        {
+            foreach (object child in LogicalTreeHelper.GetChildren(root))
+            {
+                TabbedMdiHost host = child as TabbedMdiHost;
+                if (host == null && child is DependencyObject)
+                    host = FindHost((DependencyObject)child);
+                if (host != null)
+                    return host;
+            }
+            return null;
         }
 
         public void ActivatePreviousDocument()
@@ -112,9 +134,35 @@ namespace ActiproSoftware.Windows.Controls.Docking
     {
     }
 
-    /// <summary>The area that shows the document windows as tabs.</summary>
+    /// <summary>The area that shows the document windows as tabs (headed by their titles).</summary>
     public class TabbedMdiHost : TabControl
     {
+        internal void Show(DocumentWindow doc)
+        {
+            TabItem tab = Find(doc);
+            if (tab == null)
+            {
+                tab = new TabItem { Content = doc };
+                tab.SetBinding(HeaderedContentControl.HeaderProperty, new System.Windows.Data.Binding("Title") { Source = doc });
+                Items.Add(tab);
+            }
+            SelectedItem = tab;
+        }
+
+        internal void Remove(DocumentWindow doc)
+        {
+            TabItem tab = Find(doc);
+            if (tab != null)
+            {
+                tab.Content = null;
+                Items.Remove(tab);
+            }
+        }
+
+        private TabItem Find(DocumentWindow doc)
+        {
+            return Items.OfType<TabItem>().FirstOrDefault(t => t.Content == doc);
+        }
     }
 
     [ContentProperty("Children")]
