@@ -68,7 +68,6 @@ namespace Gen2Controller.Tests
 
             Runtime = container.Resolve<RuntimeContext>();
             ActiveUsersAtStart = Runtime.UserManager.ActiveUsers.Select(u => u.Name).ToList();
-            Runtime.ScriptModule.ResultOutputWriter = new StringWriter();
             Runtime.Startup();
             WaitFor(() => Runtime.State == RuntimeContextStates.Idle, 60);
         }
