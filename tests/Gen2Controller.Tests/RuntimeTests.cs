@@ -169,6 +169,9 @@ namespace Gen2Controller.Tests
         {
             var module = Runtime.SimulatedScriptModule;
             var libraries = Runtime.ScriptManager.Storage.GetCommonScripts();
+            // The IDE's New Script template keeps the rules.
+            using (var template = new StreamReader(typeof(RuntimeContext).Assembly.GetManifestResourceStream("Gen2Controller.DefaultScriptTemplate.txt")))
+                Assert.Equal("New script", module.ValidateFull(template.ReadToEnd(), libraries).Name);
             Assert.Throws<ScriptInvalidCallException>(() => module.ValidateFull("x = len('abc')\ndef main():\n    pass\n", libraries));
             Assert.Throws<ScriptMissingMainFunctionException>(() => module.ValidateFull("def info():\n    script.Name = 'x'\n", libraries));
             Assert.Throws<ScriptMissingRequiredFileException>(() => module.ValidateFull(
