@@ -203,6 +203,28 @@ namespace Gen2Controller.Tests
         }
 
         [Fact]
+        public void AProtocolRoundTripsThroughItsFile()
+        {
+            var protocol = Runtime.CreateNewProtocol();
+            protocol.RampRate = Runtime.FindBestRampRate(30);
+            protocol.Segments.Add(new ProtocolEditor.ProtocolSegmentInfo { Name = "Cycle", Repeats = 40 });
+            protocol.Segments[1].Slices.Add(new ProtocolEditor.ProtocolSliceInfo { Name = "Melt", Duration = 15, Temperature = 95.5 });
+            protocol.Segments[1].Slices.Add(new ProtocolEditor.ProtocolSliceInfo { Name = "Anneal", Duration = 30, Temperature = 58.25 });
+            Directory.CreateDirectory(Path.GetDirectoryName(protocol.Filename));
+            Runtime.PclManager.SaveProtocol(protocol);
+
+            var loaded = Runtime.PclManager.LoadProtocol(protocol.Filename, true);
+            Assert.Equal(protocol.Name, loaded.Name);
+            Assert.Equal(new[] { "Segment 1", "Cycle" }, loaded.Segments.Select(s => s.Name));
+            Assert.Equal(new[] { 1, 40 }, loaded.Segments.Select(s => s.Repeats));
+            Assert.Equal(new[] { "Slice 1", "Melt", "Anneal" }, loaded.Segments.SelectMany(s => s.Slices).Select(s => s.Name));
+            Assert.Equal(new[] { 60, 15, 30 }, loaded.Segments.SelectMany(s => s.Slices).Select(s => s.Duration));
+            Assert.Equal(new[] { 25.0, 95.5, 58.25 }, loaded.Segments.SelectMany(s => s.Slices).Select(s => s.Temperature));
+            Assert.Equal(30, loaded.RampRate.StoredRampRate);
+            Assert.All(loaded.Segments.SelectMany(s => s.Slices), s => Assert.Equal(30, s.RampRate.StoredRampRate));
+        }
+
+        [Fact]
         public void RecordsADataAcquisitionFileAndExportsItToCsv()
         {
             string data = Path.Combine(f.Root, "run.dat");
