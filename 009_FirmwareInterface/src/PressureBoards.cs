@@ -106,17 +106,14 @@ namespace FirmwareInterface
     }
 
     /// <summary>
-    /// The pressure sensor board (rev 2.5) on an FTDI USB link: every message it sends carries the
-    /// channel pressures in channel order. Open throws when the board is not connected.
+    /// The pressure sensor board (rev 2.5) on an FTDI USB link.
     /// </summary>
-    public class PressureSensorBoardV25 : SensorBoard, IPressureBoard
+    public class PressureSensorBoardV25 : FtdiSensorBoard, IPressureBoard
     {
-        const string DeviceFilter = "Pressure";
-        readonly FTDIMessageInterface link = new FTDIMessageInterface(DeviceFilter);
-        SyncCommandMessageHandler handler;
         volatile bool reading;
 
         public PressureSensorBoardV25()
+            : base("Pressure")
         {
             SensorMapping = ChannelNames("P", 8).Select((n, i) => new { n, i }).ToDictionary(x => x.i, x => new PressureSensorChannel() { Name = x.n });
         }
@@ -125,29 +122,10 @@ namespace FirmwareInterface
 
         public Dictionary<int, PressureSensorChannel> SensorMapping { get; private set; }
 
-        public bool IsOpen
+        protected override void OnMessage(MessageEventArgs e)
         {
-            get { return link.IsOpen; }
-        }
-
-        public bool IsBoardConnected()
-        {
-            return BoardLink.IsConnected(DeviceFilter);
-        }
-
-        public void Open()
-        {
-            handler = BoardLink.Open(link, (s, e) =>
-            {
-                if (reading && PressurePointReceived != null)
-                    PressurePointReceived(this, new PressurePoint(Now, SensorMapping.Values.Select(c => c.Name).ToList(), Enumerable.Range(0, e.Message.Parameters.Count).Select(e.Message.GetDouble).ToArray()));
-            });
-        }
-
-        public void Close()
-        {
-            BoardLink.Close(link, handler);
-            handler = null;
+            if (reading && PressurePointReceived != null)
+                PressurePointReceived(this, new PressurePoint(Now, SensorMapping.Values.Select(c => c.Name).ToList(), Values(e)));
         }
 
         public void StartReadTimer()
@@ -217,11 +195,40 @@ namespace FirmwareInterface
     }
 
     /// <summary>
-    /// Opening and closing a board's FTDI link with a handler for the messages it sends.
+    /// A sensor board on an FTDI USB link: every message it sends carries the channel values in
+    /// channel order. Open throws when the board is not connected.
     /// </summary>
-    static class BoardLink
+    public abstract class FtdiSensorBoard : SensorBoard
     {
-        public static bool IsConnected(string filter)
+        readonly string deviceFilter;
+        readonly FTDIMessageInterface link;
+        SyncCommandMessageHandler handler;
+
+        protected FtdiSensorBoard(string deviceFilter)
+        {
+            this.deviceFilter = deviceFilter;
+            link = new FTDIMessageInterface(deviceFilter);
+        }
+
+        /// <summary>
+        /// A message the board sent.
+        /// </summary>
+        protected abstract void OnMessage(MessageEventArgs e);
+
+        /// <summary>
+        /// The channel values a message carries.
+        /// </summary>
+        protected static double[] Values(MessageEventArgs e)
+        {
+            return Enumerable.Range(0, e.Message.Parameters.Count).Select(e.Message.GetDouble).ToArray();
+        }
+
+        public bool IsOpen
+        {
+            get { return link.IsOpen; }
+        }
+
+        public bool IsBoardConnected()
         {
             FTD2XX_NET.FTDI ftdi = new FTD2XX_NET.FTDI();
             uint n = 0;
@@ -230,30 +237,31 @@ namespace FirmwareInterface
                 return false;
             FTD2XX_NET.FTDI.FT_DEVICE_INFO_NODE[] list = new FTD2XX_NET.FTDI.FT_DEVICE_INFO_NODE[n];
             ftdi.GetDeviceList(list);
-            return list.Any(d => d != null && (d.Description ?? "").ToUpperInvariant().Contains(filter.ToUpperInvariant()));
+            return list.Any(d => d != null && (d.Description ?? "").ToUpperInvariant().Contains(deviceFilter.ToUpperInvariant()));
         }
 
-        public static SyncCommandMessageHandler Open(FTDIMessageInterface link, MessageReceivedEventHandler received)
+        public void Open()
         {
-            SyncCommandMessageHandler handler = new SyncCommandMessageHandler(new List<AsyncMessageInterface>() { link });
-            handler.MessageReceived += received;
+            SyncCommandMessageHandler opened = new SyncCommandMessageHandler(new List<AsyncMessageInterface>() { link });
+            opened.MessageReceived += (s, e) => OnMessage(e);
             try
             {
                 link.Open();
             }
             catch
             {
-                handler.Dispose();
+                opened.Dispose();
                 throw;
             }
-            return handler;
+            handler = opened;
         }
 
-        public static void Close(FTDIMessageInterface link, SyncCommandMessageHandler handler)
+        public void Close()
         {
             link.Close();
             if (handler != null)
                 handler.Dispose();
+            handler = null;
         }
     }
 }

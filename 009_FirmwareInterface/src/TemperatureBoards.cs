@@ -68,43 +68,25 @@ namespace FirmwareInterface
     }
 
     /// <summary>
-    /// The temperature board on an FTDI USB link: every message it sends carries the channel
-    /// temperatures in channel order. Open throws when the board is not connected.
+    /// The temperature board on an FTDI USB link.
     /// </summary>
-    public class TemperatureBoard : SensorBoard, ITemperatureBoard
+    public class TemperatureBoard : FtdiSensorBoard, ITemperatureBoard
     {
-        const string DeviceFilter = "Temperature";
-        readonly FTDIMessageInterface link = new FTDIMessageInterface(DeviceFilter);
-        SyncCommandMessageHandler handler;
         volatile bool streamOff = true;
+
+        public TemperatureBoard()
+            : base("Temperature")
+        {
+        }
 
         public event EventHandler<TemperaturePoint> TemperaturePointReceived;
 
         public TemperatureBoardConfiguration Configuration { get; private set; }
 
-        public bool IsOpen
+        protected override void OnMessage(MessageEventArgs e)
         {
-            get { return link.IsOpen; }
-        }
-
-        public bool IsBoardConnected()
-        {
-            return BoardLink.IsConnected(DeviceFilter);
-        }
-
-        public void Open()
-        {
-            handler = BoardLink.Open(link, (s, e) =>
-            {
-                if (!streamOff && TemperaturePointReceived != null)
-                    TemperaturePointReceived(this, new TemperaturePoint(Now, Enumerable.Range(0, e.Message.Parameters.Count).Select(e.Message.GetDouble).ToArray()));
-            });
-        }
-
-        public void Close()
-        {
-            BoardLink.Close(link, handler);
-            handler = null;
+            if (!streamOff && TemperaturePointReceived != null)
+                TemperaturePointReceived(this, new TemperaturePoint(Now, Values(e)));
         }
 
         /// <summary>
