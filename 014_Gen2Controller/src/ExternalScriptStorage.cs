@@ -13,12 +13,13 @@ namespace Gen2Controller
     public class ExternalScriptStorage
     {
         // Generic functions
-        public static List<Script> GetScripts()
+        public static List<Script> GetScripts(string folder = null)
         {
             // Null here means no drive, as opposed to an empty list for a folder without scripts.
-            if (!FolderManager.SearchForThumbdrive()) return null;
+            // A folder given (the instrument's own) is read without looking for a drive.
+            if (folder == null && !FolderManager.SearchForThumbdrive()) return null;
 
-            string foldername = FolderManager.ExternalScript;
+            string foldername = folder ?? FolderManager.ExternalScript;
             if (!System.IO.Directory.Exists(foldername))
                 return null;
 
@@ -124,11 +125,11 @@ namespace Gen2Controller
             return sl;
         }
 
-        public static List<Script> GetCommonScripts()
+        public static List<Script> GetCommonScripts(string folder = null)
         {
-            if (!FolderManager.SearchForThumbdrive()) return null;
+            if (folder == null && !FolderManager.SearchForThumbdrive()) return null;
 
-            string foldername = FolderManager.ExternalLibScript;
+            string foldername = folder ?? FolderManager.ExternalLibScript;
             if (!System.IO.Directory.Exists(foldername))
                 return null;
 

@@ -35,43 +35,24 @@ namespace Gen2Controller
         public List<Script> GetScripts()
         {
             lastRead = DateTime.Now;
-            return ReadScripts(folder, SearchOption.TopDirectoryOnly);
+            return WithReferenceIDs(Directory.Exists(folder) ? ExternalScriptStorage.GetScripts(folder) : null);
         }
 
         public List<Script> GetCommonScripts()
         {
-            return ReadScripts(FolderManager.LibScript, SearchOption.AllDirectories);
+            string lib = FolderManager.LibScript;
+            return WithReferenceIDs(Directory.Exists(lib) ? ExternalScriptStorage.GetCommonScripts(lib) : null);
         }
 
-        private static List<Script> ReadScripts(string foldername, SearchOption option)
+        /// <summary>
+        /// The scripts read as from the USB drive (ExternalScriptStorage), each identified by its
+        /// file; a missing folder gives none.
+        /// </summary>
+        private static List<Script> WithReferenceIDs(List<Script> sl)
         {
-            List<Script> sl = new List<Script>();
-            if (foldername == null || !Directory.Exists(foldername))
-                return sl;
-
-            foreach (string p in Directory.GetFiles(foldername, "*.py*", option))
-            {
-                bool isBinary;
-                if (p.EndsWith(".pyd", StringComparison.InvariantCultureIgnoreCase))
-                    isBinary = true;
-                else if (p.EndsWith(".pyc", StringComparison.InvariantCultureIgnoreCase) ||
-                         p.EndsWith(".py", StringComparison.InvariantCultureIgnoreCase))
-                    isBinary = false;
-                else
-                    continue;
-
-                Script s = new Script()
-                {
-                    StorageReference = p.Trim(),
-                    ShortStorageReference = Path.GetFileNameWithoutExtension(p).Trim(),
-                    Content = isBinary ? File.ReadAllText(p) : Cipher.ReadEncodedFile(p, Cipher.Scheme.VelnoriaScheme),
-                    ModifiedDateTime = File.GetLastWriteTime(p)
-                };
+            sl = sl ?? new List<Script>();
+            foreach (Script s in sl)
                 s.ReferenceID = s.StorageReference;
-                s.Name = s.ShortStorageReference;
-                if (isBinary) s.hide();
-                sl.Add(s);
-            }
             return sl;
         }
 
@@ -108,11 +89,7 @@ namespace Gen2Controller
 
         public void DeleteScript(Script script)
         {
-            if (File.Exists(script.StorageReference))
-            {
-                File.SetAttributes(script.StorageReference, FileAttributes.Normal);
-                File.Delete(script.StorageReference);
-            }
+            ExternalScriptStorage.DeleteScript(script);
         }
 
         /// <summary>Copies a script file (e.g. from the USB drive) into this storage.</summary>
