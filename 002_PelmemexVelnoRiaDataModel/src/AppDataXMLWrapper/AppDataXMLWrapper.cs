@@ -47,25 +47,20 @@ namespace AppDataXMLWrapper
 			RemoveSection(root, "Quenchers", "Quencher");
 			RemoveSection(root, "ProbeTypes", "ProbeType");
 
-			XmlElement e = doc.CreateElement("Dyes");
-			e.SetAttribute("iNumOfDyes", dyes.Count.ToString());
-			root.AppendChild(e);
-			for (int i = 0; i < dyes.Count; i++)
-				root.AppendChild(dyes[i].ToElement(doc, "Dye" + (i + 1)));
-
-			e = doc.CreateElement("Quenchers");
-			e.SetAttribute("iNumOfQuenchers", quenchers.Count.ToString());
-			root.AppendChild(e);
-			for (int i = 0; i < quenchers.Count; i++)
-				root.AppendChild(quenchers[i].ToElement(doc, "Quencher" + (i + 1)));
-
-			e = doc.CreateElement("ProbeTypes");
-			e.SetAttribute("iNumOfProbeTypes", probes.Count.ToString());
-			root.AppendChild(e);
-			for (int i = 0; i < probes.Count; i++)
-				root.AppendChild(probes[i].ToElement(doc, "ProbeType" + (i + 1)));
+			AppendSection(root, "Dyes", "iNumOfDyes", "Dye", dyes);
+			AppendSection(root, "Quenchers", "iNumOfQuenchers", "Quencher", quenchers);
+			AppendSection(root, "ProbeTypes", "iNumOfProbeTypes", "ProbeType", probes);
 
 			doc.Save(XML_FILE_PATH.strAppDataXmlfile);
+		}
+
+		private static void AppendSection(XmlElement root, string section, string countAttribute, string item, IReadOnlyList<ElementDefinition> definitions)
+		{
+			XmlElement e = root.OwnerDocument.CreateElement(section);
+			e.SetAttribute(countAttribute, definitions.Count.ToString());
+			root.AppendChild(e);
+			for (int i = 0; i < definitions.Count; i++)
+				root.AppendChild(definitions[i].ToElement(root.OwnerDocument, item + (i + 1)));
 		}
 
 		private static void RemoveSection(XmlElement root, string section, string item)
@@ -84,18 +79,33 @@ namespace AppDataXMLWrapper
 		internal static string Num(double d) { return d.ToString(CultureInfo.InvariantCulture); }
 	}
 
-	public class DyeDefinition
+	/// <summary>A chemistry element as one element of the file: its name, reference, description and barcode, then its own attributes.</summary>
+	public abstract class ElementDefinition
 	{
-		private readonly Dye dye;
-		public DyeDefinition(Dye d) { dye = d; }
+		private readonly Element element;
+		protected ElementDefinition(Element element) { this.element = element; }
 
 		internal XmlElement ToElement(XmlDocument doc, string name)
 		{
 			XmlElement e = doc.CreateElement(name);
-			e.SetAttribute("Name", dye.Name);
-			e.SetAttribute("ReferenceID", dye.ReferenceID);
-			e.SetAttribute("Description", dye.Description);
-			e.SetAttribute("Barcode", dye.Barcode);
+			e.SetAttribute("Name", element.Name);
+			e.SetAttribute("ReferenceID", element.ReferenceID);
+			e.SetAttribute("Description", element.Description);
+			e.SetAttribute("Barcode", element.Barcode);
+			SetAttributes(e);
+			return e;
+		}
+
+		protected abstract void SetAttributes(XmlElement e);
+	}
+
+	public class DyeDefinition : ElementDefinition
+	{
+		private readonly Dye dye;
+		public DyeDefinition(Dye d) : base(d) { dye = d; }
+
+		protected override void SetAttributes(XmlElement e)
+		{
 			e.SetAttribute("EmissionWaveLength", AppDataXMLWrapper.Num(dye.dEmissionWaveLength));
 			e.SetAttribute("ExcitationWaveLength", AppDataXMLWrapper.Num(dye.dExcitationWaveLength));
 			e.SetAttribute("EmissionFilterWaveLength", AppDataXMLWrapper.Num(dye.dEmissionFilterWaveLength));
@@ -104,22 +114,16 @@ namespace AppDataXMLWrapper
 			e.SetAttribute("ExcitationFilterBandwidth", AppDataXMLWrapper.Num(dye.dExcitationFilterWaveBandwidth));
 			e.SetAttribute("bCanBeUsedAsPassiveReference", dye.bCanBeUsedAsPassiveReference.ToString());
 			e.SetAttribute("ExposureRatio60To20", AppDataXMLWrapper.Num(dye.d60To20ExposureRatio));
-			return e;
 		}
 	}
 
-	public class QuencherDefinition
+	public class QuencherDefinition : ElementDefinition
 	{
 		private readonly Quencher quencher;
-		public QuencherDefinition(Quencher q) { quencher = q; }
+		public QuencherDefinition(Quencher q) : base(q) { quencher = q; }
 
-		internal XmlElement ToElement(XmlDocument doc, string name)
+		protected override void SetAttributes(XmlElement e)
 		{
-			XmlElement e = doc.CreateElement(name);
-			e.SetAttribute("Name", quencher.Name);
-			e.SetAttribute("ReferenceID", quencher.ReferenceID);
-			e.SetAttribute("Description", quencher.Description);
-			e.SetAttribute("Barcode", quencher.Barcode);
 			e.SetAttribute("bEmissionType", quencher.bEmissionType.ToString());
 			e.SetAttribute("EmissionWaveLength", AppDataXMLWrapper.Num(quencher.dEmissionWaveLength));
 			e.SetAttribute("ExcitationWaveLength", AppDataXMLWrapper.Num(quencher.dExcitationWaveLength));
@@ -127,29 +131,22 @@ namespace AppDataXMLWrapper
 			e.SetAttribute("ExcitationFilterWaveLength", AppDataXMLWrapper.Num(quencher.dExcitationFilterWaveLength));
 			e.SetAttribute("EmissionFilterBandwidth", AppDataXMLWrapper.Num(quencher.dEmissionFilterWaveBandwidth));
 			e.SetAttribute("ExcitationFilterBandwidth", AppDataXMLWrapper.Num(quencher.dExcitationFilterWaveBandwidth));
-			return e;
 		}
 	}
 
-	public class ProbeDefinition
+	public class ProbeDefinition : ElementDefinition
 	{
 		private readonly ProbeType probe;
-		public ProbeDefinition(ProbeType p) { probe = p; }
+		public ProbeDefinition(ProbeType p) : base(p) { probe = p; }
 
-		internal XmlElement ToElement(XmlDocument doc, string name)
+		protected override void SetAttributes(XmlElement e)
 		{
-			XmlElement e = doc.CreateElement(name);
-			e.SetAttribute("Name", probe.Name);
-			e.SetAttribute("ReferenceID", probe.ReferenceID);
-			e.SetAttribute("Description", probe.Description);
-			e.SetAttribute("Barcode", probe.Barcode);
 			e.SetAttribute("dDefaultExposureTime", AppDataXMLWrapper.Num(probe.dDefaultExposureTime));
 			e.SetAttribute("dTargetInitialUpperIntensity", AppDataXMLWrapper.Num(probe.dTargetInitialUpperIntensity));
 			e.SetAttribute("dTargetInitialDesiredIntensity", AppDataXMLWrapper.Num(probe.dTargetInitialDesiredIntensity));
 			e.SetAttribute("dTargetInitialLowerIntensity", AppDataXMLWrapper.Num(probe.dTargetInitialLowerIntensity));
 			e.SetAttribute("ReporterDye", probe.ReporterDye == null ? "" : probe.ReporterDye.Name);
 			e.SetAttribute("Quencher", probe.quencher == null ? "" : probe.quencher.Name);
-			return e;
 		}
 	}
 }
