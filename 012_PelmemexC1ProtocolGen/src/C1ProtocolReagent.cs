@@ -11,12 +11,8 @@ namespace Pelmemex.C1.ProtocolGen
 	/// comma-separated list; ChipInletAssigments reads and writes that list as an array.
 	/// </summary>
 	[Serializable]
-	public class C1ProtocolReagent : INotifyPropertyChanged
+	public class C1ProtocolReagent : C1ProtocolNamedItem
 	{
-		[field: NonSerialized]
-		public event PropertyChangedEventHandler PropertyChanged;
-
-		private string name = string.Empty;
 		private string volume = string.Empty;
 		private Color displayColor = Color.LightGray;
 		private ReagentMix reagentMix;
@@ -45,12 +41,6 @@ namespace Pelmemex.C1.ProtocolGen
 			NeutralizerReagentGUID = src.NeutralizerReagentGUID;
 			ChipInlets = src.ChipInlets.Clone();
 			reagentMix = (src.reagentMix != null) ? new ReagentMix(src.reagentMix) : new ReagentMix();
-		}
-
-		public string Name
-		{
-			get { return name; }
-			set { name = value; OnPropertyChanged("Name"); }
 		}
 
 		public Guid GUID { get; set; }
@@ -169,22 +159,6 @@ namespace Pelmemex.C1.ProtocolGen
 				}
 			}
 			return reagent;
-		}
-
-		/// <summary>
-		/// The name, as lists show it.
-		/// </summary>
-		public override string ToString()
-		{
-			return Name;
-		}
-
-		protected void OnPropertyChanged(string propertyName)
-		{
-			if (PropertyChanged != null)
-			{
-				PropertyChanged(this, new PropertyChangedEventArgs(propertyName));
-			}
 		}
 	}
 }

@@ -12,14 +12,10 @@ namespace Pelmemex.C1.ProtocolGen
 	/// Steps share a reagent object when they use the same reagent.
 	/// </summary>
 	[Serializable]
-	public class C1ProtocolScript : INotifyPropertyChanged
+	public class C1ProtocolScript : C1ProtocolNamedItem
 	{
-		[field: NonSerialized]
-		public event PropertyChangedEventHandler PropertyChanged;
-
 		private List<C1ProtocolScriptStep> steps = new List<C1ProtocolScriptStep>();
 		private List<C1ProtocolReagent> reagents = new List<C1ProtocolReagent>();
-		private string name = string.Empty;
 		private string description = string.Empty;
 		private string specialInstructions = string.Empty;
 		private bool hidden;
@@ -59,12 +55,6 @@ namespace Pelmemex.C1.ProtocolGen
 		}
 
 		#region properties
-
-		public string Name
-		{
-			get { return name; }
-			set { name = value; OnPropertyChanged("Name"); }
-		}
 
 		public string Description
 		{
@@ -352,22 +342,6 @@ namespace Pelmemex.C1.ProtocolGen
 				script.AddStep(step);
 			}
 			return script;
-		}
-
-		/// <summary>
-		/// The name, as lists show it.
-		/// </summary>
-		public override string ToString()
-		{
-			return Name;
-		}
-
-		protected void OnPropertyChanged(string propertyName)
-		{
-			if (PropertyChanged != null)
-			{
-				PropertyChanged(this, new PropertyChangedEventArgs(propertyName));
-			}
 		}
 	}
 }

@@ -14,12 +14,8 @@ namespace Pelmemex.C1.ProtocolGen
 	/// OperationTemperature, BaseTimeModifier; the offset parameter ReagentLoadTimeOffset.
 	/// </summary>
 	[Serializable]
-	public class C1ProtocolScriptStep : INotifyPropertyChanged
+	public class C1ProtocolScriptStep : C1ProtocolNamedItem
 	{
-		[field: NonSerialized]
-		public event PropertyChangedEventHandler PropertyChanged;
-
-		private string name = string.Empty;
 		private C1ProtocolReagent reagent;
 		private ExperimentChamberID[] experimentChambers = new ExperimentChamberID[0];
 		private List<IC1ProtocolParameter> parameters = new List<IC1ProtocolParameter>();
@@ -54,12 +50,6 @@ namespace Pelmemex.C1.ProtocolGen
 		}
 
 		#region properties
-
-		public string Name
-		{
-			get { return name; }
-			set { name = value; OnPropertyChanged("Name"); }
-		}
 
 		public Guid GUID { get; set; }
 
@@ -367,22 +357,6 @@ namespace Pelmemex.C1.ProtocolGen
 		internal static C1ProtocolStepType ParseStepType(string text)
 		{
 			return string.IsNullOrWhiteSpace(text) ? C1ProtocolStepType.Undefined : (C1ProtocolStepType)Enum.Parse(typeof(C1ProtocolStepType), text.Trim());
-		}
-
-		/// <summary>
-		/// The name, as lists show it.
-		/// </summary>
-		public override string ToString()
-		{
-			return Name;
-		}
-
-		protected void OnPropertyChanged(string propertyName)
-		{
-			if (PropertyChanged != null)
-			{
-				PropertyChanged(this, new PropertyChangedEventArgs(propertyName));
-			}
 		}
 	}
 }

@@ -12,7 +12,7 @@ namespace Pelmemex.C1.ProtocolGen
 	/// The chip definition is not saved; it is attached again after loading.
 	/// </summary>
 	[Serializable]
-	public class C1ProtocolVersion : INotifyPropertyChanged
+	public class C1ProtocolVersion : C1ProtocolNamedItem
 	{
 		/// <summary>
 		/// draft, Released and released are other files' names for Editable and Published. In
@@ -30,14 +30,10 @@ namespace Pelmemex.C1.ProtocolGen
 			template
 		}
 
-		[field: NonSerialized]
-		public event PropertyChangedEventHandler PropertyChanged;
-
 		[NonSerialized]
 		private C1ProtocolChipDefinition chipDefinition;
 
 		private List<C1ProtocolScript> scripts = new List<C1ProtocolScript>();
-		private string name = string.Empty;
 		private string description = string.Empty;
 		private string author = string.Empty;
 		private string lab = string.Empty;
@@ -83,12 +79,6 @@ namespace Pelmemex.C1.ProtocolGen
 		}
 
 		#region properties
-
-		public string Name
-		{
-			get { return name; }
-			set { name = value; OnPropertyChanged("Name"); }
-		}
 
 		public string Description
 		{
@@ -314,22 +304,6 @@ namespace Pelmemex.C1.ProtocolGen
 				version.AddScript(C1ProtocolScript.ReadXMLTemplate(scriptElement, directories));
 			}
 			return version;
-		}
-
-		/// <summary>
-		/// The name, as lists show it.
-		/// </summary>
-		public override string ToString()
-		{
-			return Name;
-		}
-
-		protected void OnPropertyChanged(string propertyName)
-		{
-			if (PropertyChanged != null)
-			{
-				PropertyChanged(this, new PropertyChangedEventArgs(propertyName));
-			}
 		}
 	}
 }
