@@ -143,10 +143,8 @@ namespace FirmwareInterface
     /// A pressure board without hardware: while its read timer runs it delivers a point of
     /// ambient (0) pressures every 100 ms.
     /// </summary>
-    public class SimulatedPressureBoard : SensorBoard, IPressureBoard
+    public class SimulatedPressureBoard : SimulatedSensorBoard, IPressureBoard
     {
-        Timer timer;
-
         public SimulatedPressureBoard()
         {
             SensorMapping = ChannelNames("P", 8).Select((n, i) => new { n, i }).ToDictionary(x => x.i, x => new PressureSensorChannel() { Name = x.n });
@@ -155,6 +153,31 @@ namespace FirmwareInterface
         public event EventHandler<PressurePoint> PressurePointReceived;
 
         public Dictionary<int, PressureSensorChannel> SensorMapping { get; private set; }
+
+        protected override void OnTick()
+        {
+            if (PressurePointReceived != null)
+                PressurePointReceived(this, new PressurePoint(Now, SensorMapping.Values.Select(c => c.Name).ToList(), new double[SensorMapping.Count]));
+        }
+
+        public void StartReadTimer()
+        {
+            StartTimer();
+        }
+
+        public void StopReadTimer()
+        {
+            StopTimer();
+        }
+    }
+
+    /// <summary>
+    /// A sensor board without hardware: always connected, open at once, and while its timer
+    /// runs OnTick is called every 100 ms.
+    /// </summary>
+    public abstract class SimulatedSensorBoard : SensorBoard
+    {
+        Timer timer;
 
         public bool IsOpen { get; private set; }
 
@@ -170,21 +193,19 @@ namespace FirmwareInterface
 
         public void Close()
         {
-            StopReadTimer();
+            StopTimer();
             IsOpen = false;
         }
 
-        public void StartReadTimer()
+        protected abstract void OnTick();
+
+        protected void StartTimer()
         {
-            StopReadTimer();
-            timer = new Timer(delegate
-            {
-                if (PressurePointReceived != null)
-                    PressurePointReceived(this, new PressurePoint(Now, SensorMapping.Values.Select(c => c.Name).ToList(), new double[SensorMapping.Count]));
-            }, null, 0, 100);
+            StopTimer();
+            timer = new Timer(delegate { OnTick(); }, null, 0, 100);
         }
 
-        public void StopReadTimer()
+        protected void StopTimer()
         {
             if (timer != null)
             {

@@ -107,31 +107,11 @@ namespace FirmwareInterface
     /// A temperature board without hardware: while open with its data stream on it delivers a
     /// point of room temperatures (25 C) every 100 ms.
     /// </summary>
-    public class SimulatedTemperatureBoard : SensorBoard, ITemperatureBoard
+    public class SimulatedTemperatureBoard : SimulatedSensorBoard, ITemperatureBoard
     {
-        Timer timer;
-
         public event EventHandler<TemperaturePoint> TemperaturePointReceived;
 
         public TemperatureBoardConfiguration Configuration { get; private set; }
-
-        public bool IsOpen { get; private set; }
-
-        public bool IsBoardConnected()
-        {
-            return true;
-        }
-
-        public void Open()
-        {
-            IsOpen = true;
-        }
-
-        public void Close()
-        {
-            SetDataStreamOff(true);
-            IsOpen = false;
-        }
 
         public void LoadConfiguration()
         {
@@ -140,19 +120,16 @@ namespace FirmwareInterface
 
         public void SetDataStreamOff(bool off)
         {
-            if (timer != null)
-            {
-                timer.Dispose();
-                timer = null;
-            }
-            if (!off)
-            {
-                timer = new Timer(delegate
-                {
-                    if (TemperaturePointReceived != null)
-                        TemperaturePointReceived(this, new TemperaturePoint(Now, Enumerable.Repeat(25.0, TemperaturePoint.ChannelCount).ToArray()));
-                }, null, 0, 100);
-            }
+            if (off)
+                StopTimer();
+            else
+                StartTimer();
+        }
+
+        protected override void OnTick()
+        {
+            if (TemperaturePointReceived != null)
+                TemperaturePointReceived(this, new TemperaturePoint(Now, Enumerable.Repeat(25.0, TemperaturePoint.ChannelCount).ToArray()));
         }
     }
 }
