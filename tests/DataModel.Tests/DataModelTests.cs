@@ -82,12 +82,12 @@ namespace DataModel.Tests
             Assert.Equal("Fast PCR", back.ModelProtocol.Name);
         }
 
-        [Fact]
-        public void TwoRunsWithTheSameAssaysCombineIntoOneRunWithAllSamples()
+        /// <summary>Runs A and B on the chip, with the same assays, saved and combined.</summary>
+        static ChipRun SaveAndCombineTwoRuns(string chipFile)
         {
             string dir = NewTempDir();
-            ChipRun a = NewRun("Test4x4.xml", "A");
-            ChipRun b = NewRun("Test4x4.xml", "B");
+            ChipRun a = NewRun(chipFile, "A");
+            ChipRun b = NewRun(chipFile, "B");
             Annotate(a, "A", "Assay ");
             Annotate(b, "B", "Assay ");
             string fa = Path.Combine(dir, "a.bml"), fb = Path.Combine(dir, "b.bml");
@@ -96,8 +96,14 @@ namespace DataModel.Tests
 
             string err;
             ChipRun combined = ChipRun.CreateCombinedChipRun(new string[] { fa, fb }, out err);
-
             Assert.True(combined != null, err);
+            return combined;
+        }
+
+        [Fact]
+        public void TwoRunsWithTheSameAssaysCombineIntoOneRunWithAllSamples()
+        {
+            ChipRun combined = SaveAndCombineTwoRuns("Test4x4.xml");
             Assert.True(combined.IsCombinedChipRun());
             Assert.Equal(8, combined.chipDefinition.sampleContainer.iNumberOfWells);
             Assert.Equal("A1", combined.GetSampleByInlet(1).Name);
@@ -109,19 +115,7 @@ namespace DataModel.Tests
         [Fact]
         public void CombiningTwoBlockRunsPlacesTheSecondRunsSamplesAfterTheFirst()
         {
-            string dir = NewTempDir();
-            ChipRun a = NewRun("Test24x4TwoBlocks.xml", "A");
-            ChipRun b = NewRun("Test24x4TwoBlocks.xml", "B");
-            Annotate(a, "A", "Assay ");
-            Annotate(b, "B", "Assay ");
-            string fa = Path.Combine(dir, "a.bml"), fb = Path.Combine(dir, "b.bml");
-            ChipRun.SaveAs(a, fa);
-            ChipRun.SaveAs(b, fb);
-
-            string err;
-            ChipRun combined = ChipRun.CreateCombinedChipRun(new string[] { fa, fb }, out err);
-
-            Assert.True(combined != null, err);
+            ChipRun combined = SaveAndCombineTwoRuns("Test24x4TwoBlocks.xml");
             int[] map = combined.chipDefinition.CamberInformation.BlockInfoArray[0].SampeToChamberMapping;
             Assert.Equal(48, map.Length);
             Assert.Equal(1, map[0]);
