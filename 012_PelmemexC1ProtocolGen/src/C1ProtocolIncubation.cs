@@ -12,11 +12,8 @@ namespace Pelmemex.C1.ProtocolGen
 	/// MixWhileIncubate are held by their parameters.
 	/// </summary>
 	[Serializable]
-	public class C1ProtocolIncubation : INotifyPropertyChanged
+	public class C1ProtocolIncubation : C1ProtocolNotifier
 	{
-		[field: NonSerialized]
-		public event PropertyChangedEventHandler PropertyChanged;
-
 		private C1ProtocolIncubationType incubationType = C1ProtocolIncubationType.None;
 		private ProtocolModelTemplate thermalProtocolTemplate;
 
@@ -154,14 +151,6 @@ namespace Pelmemex.C1.ProtocolGen
 			incubation.IncubationTempParam.Value = (double?)element.Element("Temperature") ?? SystemDefaults.RoomTemperature;
 			incubation.MixWhileIncubateParam.Value = (bool?)element.Element("MixWhileIncubate") ?? false;
 			return incubation;
-		}
-
-		protected void OnPropertyChanged(string propertyName)
-		{
-			if (PropertyChanged != null)
-			{
-				PropertyChanged(this, new PropertyChangedEventArgs(propertyName));
-			}
 		}
 	}
 }

@@ -1,5 +1,4 @@
 using System;
-using System.ComponentModel;
 
 namespace Pelmemex.C1.ProtocolGen
 {
@@ -8,11 +7,8 @@ namespace Pelmemex.C1.ProtocolGen
 	/// show, and change notices.
 	/// </summary>
 	[Serializable]
-	public abstract class C1ProtocolNamedItem : INotifyPropertyChanged
+	public abstract class C1ProtocolNamedItem : C1ProtocolNotifier
 	{
-		[field: NonSerialized]
-		public event PropertyChangedEventHandler PropertyChanged;
-
 		protected string name = string.Empty;
 
 		public string Name
@@ -27,14 +23,6 @@ namespace Pelmemex.C1.ProtocolGen
 		public override string ToString()
 		{
 			return Name;
-		}
-
-		protected void OnPropertyChanged(string propertyName)
-		{
-			if (PropertyChanged != null)
-			{
-				PropertyChanged(this, new PropertyChangedEventArgs(propertyName));
-			}
 		}
 	}
 }

@@ -9,11 +9,8 @@ namespace Pelmemex.C1.ProtocolGen
 	/// A protocol project: the versions of one protocol. Saved whole with BinaryFormatter.
 	/// </summary>
 	[Serializable]
-	public class C1ProtocolProject : INotifyPropertyChanged
+	public class C1ProtocolProject : C1ProtocolNotifier
 	{
-		[field: NonSerialized]
-		public event PropertyChangedEventHandler PropertyChanged;
-
 		private List<C1ProtocolVersion> versions = new List<C1ProtocolVersion>();
 
 		public C1ProtocolProject()
@@ -66,14 +63,6 @@ namespace Pelmemex.C1.ProtocolGen
 					version.ChipFamily = defaultChipFamily;
 				}
 				version.RestoreLinks();
-			}
-		}
-
-		protected void OnPropertyChanged(string name)
-		{
-			if (PropertyChanged != null)
-			{
-				PropertyChanged(this, new PropertyChangedEventArgs(name));
 			}
 		}
 	}
