@@ -146,7 +146,7 @@ namespace Gen2Controller.Tests
 
                 // The estimate runs the script on the timeless instrument: its sleeps and ramp.
                 Runtime.RunScriptSimulation();
-                Assert.True(RuntimeFixture.WaitFor(() => Runtime.SimulatedScriptModule.LastScriptElapsedTime > TimeSpan.Zero, 30), "no estimate");
+                Assert.True(RuntimeFixture.WaitFor(() => Runtime.SelectedScript.Script.HasBeenSimulated, 30), "no estimate");
                 TimeSpan estimate = Runtime.SimulatedScriptModule.LastScriptElapsedTime;
                 Assert.True(estimate >= TimeSpan.FromSeconds(3), estimate.ToString());
 
