@@ -33,7 +33,9 @@ namespace ProtocolGen.Tests
                 seen.TryGetValue(top, out count);
                 seen[top] = count + 1;
                 if (count == 0) Shown.Add(top);
-                answer(top, count);
+                // Answered from the message loop, not inside the tick, so that a dialog the answer
+                // opens gets its own answer.
+                top.BeginInvoke(new Action(() => answer(top, count)));
             };
             timer.Start();
         }
@@ -279,7 +281,7 @@ namespace ProtocolGen.Tests
                 dlg.DialogTitle = "C1 Script Builder";
                 Assert.Equal("C1 Script Builder", dlg.ProductName);
                 Assert.Equal("About C1 Script Builder", dlg.Text);
-                Assert.Equal("Version " + Application.ProductVersion, dlg.VersionText);
+                Assert.Equal("Version " + typeof(AboutDialog).Assembly.GetName().Version, dlg.VersionText);
             }
         }
 
@@ -301,6 +303,8 @@ namespace ProtocolGen.Tests
                         shownText = ((LegalAgreementForm2)f).AgreementText;
                         DialogAnswers.Click(f, "Decline");
                     }
+                    else if (n == 0)
+                        f.DialogResult = DialogResult.Cancel;
                 }))
                 {
                     accepted = LegalAgreementControl.ShowAgreementFile(app, file);
@@ -308,7 +312,7 @@ namespace ProtocolGen.Tests
                 Assert.False(accepted);
                 Assert.Equal(File.ReadAllText(file), shownText);
 
-                using (var answers = new DialogAnswers((f, n) => { if (f is LegalAgreementForm2 && n == 0) DialogAnswers.Click(f, "I Accept"); }))
+                using (var answers = new DialogAnswers((f, n) => { if (n == 0 && f is LegalAgreementForm2) DialogAnswers.Click(f, "I Accept"); else if (n == 0) f.DialogResult = DialogResult.Cancel; }))
                 {
                     Assert.True(LegalAgreementControl.ShowAgreementFile(app, file));
                     Assert.Single(answers.Shown);

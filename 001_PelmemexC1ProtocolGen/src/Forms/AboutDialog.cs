@@ -20,7 +20,7 @@ namespace Pelmemex.C1.ProtocolGen.Forms
         public AboutDialog()
         {
             InitializeComponent();
-            this.labelVersion.Text = "Version " + Application.ProductVersion;
+            this.labelVersion.Text = "Version " + Assembly.GetExecutingAssembly().GetName().Version;
             var copyright = (AssemblyCopyrightAttribute)Attribute.GetCustomAttribute(Assembly.GetExecutingAssembly(), typeof(AssemblyCopyrightAttribute));
             this.labelCopyright.Text = (copyright != null) ? copyright.Copyright : string.Empty;
         }

@@ -155,6 +155,16 @@ namespace Pelmemex.C1.ProtocolGen.Forms
 
             if (saveFileDialog1.ShowDialog() == DialogResult.OK)
             {
+                SavePackage(saveFileDialog1.FileName);
+            }
+        }
+
+        /// <summary>
+        /// Builds the upload package from the working folder and copies it to the file.
+        /// </summary>
+        public void SavePackage(string fileName)
+        {
+            {
                 try
                 {
                     using (ZipFile zip1 = new ZipFile())
@@ -213,11 +223,11 @@ namespace Pelmemex.C1.ProtocolGen.Forms
 
                     // File.Copy without overwrite throws if the target exists, so an existing file
                     // the user chose to replace is deleted first.
-                    if (File.Exists(saveFileDialog1.FileName))
+                    if (File.Exists(fileName))
                     {
-                        File.Delete(saveFileDialog1.FileName);
+                        File.Delete(fileName);
                     }
-                    File.Copy(this.packageZipFilePath, saveFileDialog1.FileName);
+                    File.Copy(this.packageZipFilePath, fileName);
 
                     DialogResult = DialogResult.OK;
                 }

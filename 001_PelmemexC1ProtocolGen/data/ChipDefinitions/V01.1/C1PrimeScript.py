@@ -1,6 +1,5 @@
 # #####SCRIPT_NAME#####
 # Prime script made by Script Builder #####SOFTWARE_VERSION##### on #####YEARMONTHDAY#####.
-from #####LIBRARY_NAME##### import *
 
 SCRIPT_NAME = "#####SCRIPT_NAME#####"
 SCRIPT_DESCRIPTION = "#####SCRIPT_DESCRIPTION#####"
@@ -13,6 +12,10 @@ SUPPORTED_BARCODES = [
 LICENSED_SYSTEMS = [
     <!LICENSED_SYSTEMS!>
 ]
+
+
+def info():
+    script.CommonScriptNames.Add("#####LIBRARY_NAME#####")
 
 
 def main():

@@ -1,6 +1,5 @@
 # #####SCRIPT_NAME#####
 # Made by Script Builder #####SOFTWARE_VERSION##### (build #####SOFTWARE_BUILD#####) on #####YEARMONTHDAY#####.
-from #####LIBRARY_NAME##### import *
 
 SCRIPT_NAME = "#####SCRIPT_NAME#####"
 SCRIPT_FILE = "#####SCRIPT_NAME_FILENAMESAFE#####"
@@ -23,6 +22,10 @@ LICENSED_SYSTEMS = [
 REQUIRED_FILES = [
     <!REQUIRED_FILES!>
 ]
+
+
+def info():
+    script.CommonScriptNames.Add("#####LIBRARY_NAME#####")
 
 
 def main():
