@@ -94,6 +94,7 @@ namespace Pelmemex.C1.ProtocolGen.Forms
                 else if (c is DataGridView) ((DataGridView)c).ReadOnly = this.readOnly;
                 else if (c is CheckedListBox || c is SimpleButton) c.Enabled = !this.readOnly;
             }
+            this.simpleButtonAddAttachment.Enabled = this.simpleButtonRemoveAttachment.Enabled = !this.readOnly;
             this.spinEditLevelOfValidation.Enabled = !this.readOnly && this.isPublisher;
             this.simpleButtonOK.Visible = !this.readOnly;
         }

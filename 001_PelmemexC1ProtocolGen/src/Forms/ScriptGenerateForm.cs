@@ -23,7 +23,6 @@ namespace Pelmemex.C1.ProtocolGen.Forms
         private ListView listViewResults;
         private SimpleButton simpleButtonGenerate;
         private SimpleButton simpleButtonClose;
-        private bool generated = false;
 
         public ScriptGenerateForm(ControllerProject ctrl)
         {
@@ -127,7 +126,8 @@ namespace Pelmemex.C1.ProtocolGen.Forms
             dsf.GenerateQRCPDF(outputFolder);
 
             version.GenerateScriptsDate = DateTime.Now;
-            this.generated = true;
+            // Closing now returns OK: the version changed (its scripts date) and is saved again.
+            this.simpleButtonClose.DialogResult = DialogResult.OK;
             return estimates;
         }
 
@@ -173,12 +173,6 @@ namespace Pelmemex.C1.ProtocolGen.Forms
             {
                 this.UseWaitCursor = false;
             }
-        }
-
-        private void ScriptGenerateForm_FormClosing(object sender, FormClosingEventArgs e)
-        {
-            // OK tells the caller the version changed (its scripts date) and needs saving.
-            this.DialogResult = this.generated ? DialogResult.OK : DialogResult.Cancel;
         }
 
         private void InitializeComponent()
@@ -227,7 +221,6 @@ namespace Pelmemex.C1.ProtocolGen.Forms
             this.ShowInTaskbar = false;
             this.StartPosition = FormStartPosition.CenterParent;
             this.Text = "Generate Scripts";
-            this.FormClosing += new FormClosingEventHandler(this.ScriptGenerateForm_FormClosing);
         }
     }
 }
