@@ -14,7 +14,6 @@ namespace Pelmemex.C1.ProtocolGen
         static void Main()
         {
             Application.EnableVisualStyles();
-            Application.SetCompatibleTextRenderingDefault(false);
 
             if (!LegalAgreementControl.ShowAgreementDefaultFile(Application.ProductName))
             {

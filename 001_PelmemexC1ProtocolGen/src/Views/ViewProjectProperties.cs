@@ -118,7 +118,7 @@ namespace Pelmemex.C1.ProtocolGen.Views
             control.DataBindings.Clear();
             if (version != null)
             {
-                control.DataBindings.Add(new Binding("Text", version, member, false, DataSourceUpdateMode.OnPropertyChanged));
+                control.DataBindings.Add(new Binding("EditValue", version, member, false, DataSourceUpdateMode.OnPropertyChanged));
             }
             else
             {

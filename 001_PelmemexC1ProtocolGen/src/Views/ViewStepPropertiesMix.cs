@@ -62,7 +62,9 @@ namespace Pelmemex.C1.ProtocolGen.Views
         /// </summary>
         void protocolControl_StepChanged(C1ProtocolScriptStep obj)
         {
-            if (obj == step)
+            // While the view loads, a binding that writes the value it just showed back to the
+            // step (Mono's bindings do) must not start a second load inside the first.
+            if (obj == step && !loading)
                 LoadView();
         }
 
