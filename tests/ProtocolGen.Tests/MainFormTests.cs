@@ -148,6 +148,23 @@ namespace ProtocolGen.Tests
             }
         }
 
+        /// <summary>Clicks the middle of the named step's box in the flow chart.</summary>
+        static void ClickStep(ProtocolFlowChartControl chart, string name)
+        {
+            chart.Refresh();
+            var hits = new List<Point>();
+            bool before;
+            for (int y = 0; y < chart.Height; y += 4)
+                for (int x = 0; x < chart.Width; x += 4)
+                {
+                    var s = chart.GetHitStep(new Point(x, y), out before);
+                    if (s != null && s.Name == name) hits.Add(new Point(x, y));
+                }
+            Assert.NotEmpty(hits);
+            typeof(Control).GetMethod("OnMouseClick", BindingFlags.NonPublic | BindingFlags.Instance)
+                .Invoke(chart, new object[] { new MouseEventArgs(MouseButtons.Left, 1, (int)hits.Average(p => p.X), (int)hits.Average(p => p.Y), 0) });
+        }
+
         static TabPage Tab(AlternateMainForm form, string text)
         {
             var tabs = Find<TabControl>(form, "xtraTabControl1");
@@ -238,21 +255,8 @@ namespace ProtocolGen.Tests
                     NewFromTemplate(form, "Staining");
                     var page = Tab(form, "Protocol Recipe");
 
-                    // Click the "Stain Cells" box of the flow chart.
                     var chart = Find<ProtocolFlowChartControl>(page, "protocolFlowChartControl1");
-                    chart.Refresh();
-                    var hits = new List<Point>();
-                    bool before;
-                    for (int y = 0; y < chart.Height; y += 4)
-                        for (int x = 0; x < chart.Width; x += 4)
-                        {
-                            var s = chart.GetHitStep(new Point(x, y), out before);
-                            if (s != null && s.Name == "Stain Cells") hits.Add(new Point(x, y));
-                        }
-                    Assert.NotEmpty(hits);
-                    var hit = new Point((int)hits.Average(p => p.X), (int)hits.Average(p => p.Y));
-                    typeof(Control).GetMethod("OnMouseClick", BindingFlags.NonPublic | BindingFlags.Instance)
-                        .Invoke(chart, new object[] { new MouseEventArgs(MouseButtons.Left, 1, hit.X, hit.Y, 0) });
+                    ClickStep(chart, "Stain Cells");
                     var editor = Find<ViewStepPropertiesMix>(page, "viewStepPropertiesMix1");
                     var step = editor.Step;
                     Assert.Equal("Stain Cells", step.Name);
@@ -285,6 +289,13 @@ namespace ProtocolGen.Tests
                     popup.Close();
 
                     Assert.Equal(new[] { "3" }, step.Reagent.ChipInletAssigments);
+
+                    // Going to another step leaves this one's incubation and colour as they were.
+                    var incubation = Tuple.Create(step.Incubation.Duration, step.Incubation.Temperature, step.Reagent.DisplayColor);
+                    ClickStep(chart, "Load Cells");
+                    Assert.Equal("Load Cells", editor.Step.Name);
+                    Assert.Equal(incubation, Tuple.Create(step.Incubation.Duration, step.Incubation.Temperature, step.Reagent.DisplayColor));
+                    Assert.NotEqual(step.Reagent.DisplayColor, editor.Step.Reagent.DisplayColor);
                     Tab(form, "Reagent Assignment");
                     Find<ListBox>(form, "listBoxControlScripts").SelectedItem = step.Script;
                     var row = Find<ListView>(form, "listViewReagents").Items.Cast<ListViewItem>().First(i => i.Text == "Stain Cells");
