@@ -224,6 +224,7 @@ namespace Pelmemex.C1.ProtocolGen.Forms
         private DialogResult SaveProject(bool saveAs)
         {
             DialogResult result = DialogResult.OK;
+            string path = this.protocolControl.ProjectFilename;
             try
             {
                 // A plain Save falls through to the dialog when the project has never had a file
@@ -261,6 +262,7 @@ namespace Pelmemex.C1.ProtocolGen.Forms
                         Properties.Settings.Default.Save();
 
 
+                        path = fdlg.FileName;
                         this.protocolControl.SaveProject(fdlg.FileName);
                         SaveMRU();
                     }
@@ -273,9 +275,8 @@ namespace Pelmemex.C1.ProtocolGen.Forms
             }
             catch
             {
-                // When a save fails the message shows ProjectFilename, which on a first save is
-                // still the old or empty name and not the path that was chosen.
-                result = XtraMessageBox.Show("The protocol file failed to save to the path:\n" + this.protocolControl.ProjectFilename, "Save", MessageBoxButtons.RetryCancel);
+                // When a save fails the message shows the path the save was written to.
+                result = XtraMessageBox.Show("The protocol file failed to save to the path:\n" + path, "Save", MessageBoxButtons.RetryCancel);
                 if (result == DialogResult.Retry)
                 {
                     // Retry calls this method again with the same saveAs flag, so a path that
