@@ -35,11 +35,21 @@ namespace ProtocolGen.Tests
                     // Mono's WinForms context posts (the background worker's progress and
                     // completion) to one control made by the first thread that used it; the test
                     // thread takes it over, as the program's one UI thread has it.
+                    // The control it had is given back afterwards.
                     SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());
                     var invoke = new Control();
                     invoke.CreateControl();
-                    typeof(WindowsFormsSynchronizationContext).GetField("invoke_control", BindingFlags.NonPublic | BindingFlags.Static)?.SetValue(null, invoke);
-                    body();
+                    var field = typeof(WindowsFormsSynchronizationContext).GetField("invoke_control", BindingFlags.NonPublic | BindingFlags.Static);
+                    object before = field?.GetValue(null);
+                    field?.SetValue(null, invoke);
+                    try
+                    {
+                        body();
+                    }
+                    finally
+                    {
+                        field?.SetValue(null, before);
+                    }
                 }
                 catch (Exception e)
                 {
