@@ -15,15 +15,16 @@ namespace Pelmemex.C1.ProtocolGen.Views
     public class ViewProtocolReview : XtraUserControl, IProtocolProjectEditor
     {
         private ControllerProject protocolControl;
-        private MemoEdit memoEditReview;
+        private TextBox memoEditReview;
 
         public ViewProtocolReview()
         {
-            this.memoEditReview = new MemoEdit();
+            this.memoEditReview = new TextBox();
             this.memoEditReview.Name = "memoEditReview";
-            this.memoEditReview.Properties.ReadOnly = true;
+            this.memoEditReview.Multiline = true;
+            this.memoEditReview.ScrollBars = ScrollBars.Both;
+            this.memoEditReview.ReadOnly = true;
             this.memoEditReview.Dock = DockStyle.Fill;
-            this.memoEditReview.Font = new Font(FontFamily.GenericMonospace, 9F);
             this.Controls.Add(this.memoEditReview);
         }
 
