@@ -55,7 +55,7 @@ namespace Pelmemex.C1.ProtocolGen.Forms
             this.labelSummary = new Label();
             this.listViewResults = new ListView();
             this.simpleButtonClose = new SimpleButton();
-            Panel bottom = new Panel();
+            FlowLayoutPanel bottom = new FlowLayoutPanel { FlowDirection = FlowDirection.RightToLeft };
 
             this.labelSummary.Dock = DockStyle.Top;
             this.labelSummary.Height = 28;
@@ -70,8 +70,6 @@ namespace Pelmemex.C1.ProtocolGen.Forms
             bottom.Dock = DockStyle.Bottom;
             bottom.Height = 40;
             this.simpleButtonClose.DialogResult = DialogResult.OK;
-            this.simpleButtonClose.Anchor = AnchorStyles.Top | AnchorStyles.Right;
-            this.simpleButtonClose.Location = new Point(525, 8);
             bottom.Controls.Add(this.simpleButtonClose);
 
             this.Controls.Add(this.listViewResults);

@@ -78,22 +78,18 @@ namespace Pelmemex.C1.ProtocolGen.Forms
             this.controlProtocolTemplateEditor1 = new ControlProtocolTemplateEditor();
             this.simpleButtonOK = new SimpleButton();
             this.simpleButtonCancel = new SimpleButton();
-            Panel bottom = new Panel();
+            FlowLayoutPanel bottom = new FlowLayoutPanel { FlowDirection = FlowDirection.RightToLeft };
 
             this.controlProtocolTemplateEditor1.Dock = DockStyle.Fill;
 
             bottom.Dock = DockStyle.Bottom;
             bottom.Height = 40;
             this.simpleButtonOK.Text = "OK";
-            this.simpleButtonOK.Anchor = AnchorStyles.Top | AnchorStyles.Right;
-            this.simpleButtonOK.Location = new Point(726, 8);
             this.simpleButtonOK.Click += new EventHandler(this.simpleButtonOK_Click);
             this.simpleButtonCancel.Text = "Cancel";
             this.simpleButtonCancel.DialogResult = DialogResult.Cancel;
-            this.simpleButtonCancel.Anchor = AnchorStyles.Top | AnchorStyles.Right;
-            this.simpleButtonCancel.Location = new Point(807, 8);
-            bottom.Controls.Add(this.simpleButtonOK);
             bottom.Controls.Add(this.simpleButtonCancel);
+            bottom.Controls.Add(this.simpleButtonOK);
 
             this.Controls.Add(this.controlProtocolTemplateEditor1);
             this.Controls.Add(bottom);

@@ -77,7 +77,7 @@ namespace Pelmemex.C1.ProtocolGen.Forms
             this.simpleButtonClose = new SimpleButton();
             GroupBox groupKits = new GroupBox();
             GroupBox groupShopping = new GroupBox();
-            Panel bottom = new Panel();
+            FlowLayoutPanel bottom = new FlowLayoutPanel { FlowDirection = FlowDirection.RightToLeft };
             SplitContainer split = new SplitContainer();
 
             this.labelKits.Dock = DockStyle.Top;
@@ -99,8 +99,6 @@ namespace Pelmemex.C1.ProtocolGen.Forms
             bottom.Height = 40;
             this.simpleButtonClose.Text = "Close";
             this.simpleButtonClose.DialogResult = DialogResult.OK;
-            this.simpleButtonClose.Anchor = AnchorStyles.Top | AnchorStyles.Right;
-            this.simpleButtonClose.Location = new Point(627, 8);
             bottom.Controls.Add(this.simpleButtonClose);
 
             this.Controls.Add(split);
