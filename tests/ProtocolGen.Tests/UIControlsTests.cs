@@ -116,7 +116,12 @@ public class UIControlsTests
         var composite = new ChipChamberComposite();
         using (Host(composite, new Size(596, 352)))
         {
-            // The first mouse move over the chip picture fits the chambers to the painted corners.
+            // The first mouse move over the chip picture fits the chambers to the painted corners;
+            // the picture is drawn here first, since the window may not have been painted yet.
+            using (var bitmap = new Bitmap(composite.Width, composite.Height))
+            using (var graphics = Graphics.FromImage(bitmap))
+                typeof(Control).GetMethod("OnPaint", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(composite.imageOverlayControl,
+                    new object[] { new PaintEventArgs(graphics, composite.imageOverlayControl.ClientRectangle) });
             Mouse(composite.imageOverlayControl, "OnMouseMove", 10, 10);
             var topLeft = composite.imageOverlayControl.Overlays.Single(o => o.Name == "cornerTL").HitRect;
             var bottomRight = composite.imageOverlayControl.Overlays.Single(o => o.Name == "cornerBR").HitRect;
