@@ -12,40 +12,50 @@ using Xunit;
 namespace ProtocolGen.Tests
 {
     /// <summary>
-    /// The main window's commands, called as its menu calls them, with no licence in the registry
-    /// (the value is put back afterwards). The window is not shown, so its loading worker does not
-    /// run; the controller is loaded here as the worker loads it.
+    /// One main window for the command tests, not shown (so its loading worker does not run);
+    /// its controller is loaded here as the worker loads it.
     /// </summary>
-    public class ScriptBuilderCommandTests : IDisposable
+    public class MainWindowFixture
+    {
+        public readonly AlternateMainForm Form = new AlternateMainForm();
+
+        public MainWindowFixture()
+        {
+            var ctrl = Form.ProtocolControl;
+            ctrl.LoadSystemReagentTemplates();
+            foreach (var dir in new DirectoryInfo(ControllerSystem.SystemDirectories.ProtocolTemplatePath).GetDirectories())
+                ctrl.LoadSystemTemplates(dir.Name, dir.FullName, null);
+            ctrl.AssignSystemTemplatesReagentMixes();
+            ctrl.LoadChipDefinitions(ControllerSystem.SystemDirectories.ChipDefinitionsPath, null);
+        }
+    }
+
+    /// <summary>
+    /// The main window's commands, called as its menu calls them, on a new project and with no
+    /// licence in the registry (the value is put back afterwards).
+    /// </summary>
+    public class ScriptBuilderCommandTests : IClassFixture<MainWindowFixture>, IDisposable
     {
         const string Key = @"Software\Pelmemex\C1ProtocolGenerator";
         readonly object savedLicence;
         readonly AlternateMainForm form;
         readonly C1ProtocolVersion version;
 
-        public ScriptBuilderCommandTests()
+        public ScriptBuilderCommandTests(MainWindowFixture window)
         {
             using (var key = Registry.CurrentUser.CreateSubKey(Key))
             {
                 savedLicence = key.GetValue("License");
                 key.DeleteValue("License", false);
             }
-            form = new AlternateMainForm();
-            var ctrl = form.ProtocolControl;
-            ctrl.LoadSystemReagentTemplates();
-            foreach (var dir in new DirectoryInfo(ControllerSystem.SystemDirectories.ProtocolTemplatePath).GetDirectories())
-                ctrl.LoadSystemTemplates(dir.Name, dir.FullName, null);
-            ctrl.AssignSystemTemplatesReagentMixes();
-            ctrl.LoadChipDefinitions(ControllerSystem.SystemDirectories.ChipDefinitionsPath, null);
-            version = ScriptBuilder.NewProject(ctrl);
+            form = window.Form;
+            version = ScriptBuilder.NewProject(form.ProtocolControl);
             version.Name = "Staining";
             ScriptBuilder.AssignAll(version);
         }
 
         public void Dispose()
         {
-            // The window is not disposed: disposing one that was never shown leaves a later
-            // ChipChamberComposite (013) test with an unplaced chip picture.
             using (var key = Registry.CurrentUser.CreateSubKey(Key))
             {
                 if (savedLicence != null) key.SetValue("License", savedLicence);
@@ -150,6 +160,9 @@ namespace ProtocolGen.Tests
             }
 
             // Behind the check: a complete version with its summary, packaged by the review form.
+            // Pending window messages go first: a main window a dialog has shown clears the
+            // temporary folder when its Shown event comes.
+            Application.DoEvents();
             string folder = Path.Combine(Path.GetTempPath(), "h5-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(folder);
             try
@@ -171,6 +184,9 @@ namespace ProtocolGen.Tests
                     using (var answers = new DialogAnswers((f, n) => f.DialogResult = DialogResult.OK))
                     using (var review = new PublishToScriptHubReviewForm(ctrl, first.ProtocolVersionCopy, first.IncludeProjectFile, first.RevisionString))
                     {
+                        // The worker reports back through this thread's context (an earlier test
+                        // may have left another thread's context on this pool thread).
+                        System.Threading.SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());
                         review.Show();
                         var buttons = DialogAnswers.All(review).OfType<FlowLayoutPanel>().First(p => p.Name == "flowLayoutPanel3");
                         for (int i = 0; i < 1200 && !buttons.Enabled; i++) { Application.DoEvents(); System.Threading.Thread.Sleep(50); }

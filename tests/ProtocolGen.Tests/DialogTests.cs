@@ -301,7 +301,7 @@ namespace ProtocolGen.Tests
                     if (f is LegalAgreementForm2 && n == 0)
                     {
                         shownText = ((LegalAgreementForm2)f).AgreementText;
-                        DialogAnswers.Click(f, "Decline");
+                        DialogAnswers.Click(f, "I Do Not Accept");
                     }
                     else if (n == 0)
                         f.DialogResult = DialogResult.Cancel;

@@ -57,7 +57,7 @@ namespace Pelmemex.C1.ProtocolGen.Forms
 
             this.simpleButtonAccept.Text = "I Accept";
             this.simpleButtonAccept.Click += new EventHandler(this.simpleButtonAccept_Click);
-            this.simpleButtonDecline.Text = "Decline";
+            this.simpleButtonDecline.Text = "I Do Not Accept";
             this.simpleButtonDecline.Width = 110;
             this.simpleButtonDecline.Click += new EventHandler(this.simpleButtonDecline_Click);
 
@@ -69,6 +69,7 @@ namespace Pelmemex.C1.ProtocolGen.Forms
 
             this.Controls.Add(this.textBoxAgreement);
             this.Controls.Add(buttons);
+            this.ActiveControl = this.simpleButtonAccept;
             this.AcceptButton = this.simpleButtonAccept;
             this.CancelButton = this.simpleButtonDecline;
             this.ClientSize = new Size(600, 480);
