@@ -12,46 +12,26 @@ using Xunit;
 namespace ProtocolGen.Tests
 {
     /// <summary>
-    /// One main window for the command tests, not shown (so its loading worker does not run);
-    /// its controller is loaded here as the worker loads it.
-    /// </summary>
-    public class MainWindowFixture
-    {
-        public readonly AlternateMainForm Form = new AlternateMainForm();
-
-        public MainWindowFixture()
-        {
-            var ctrl = Form.ProtocolControl;
-            ctrl.LoadSystemReagentTemplates();
-            foreach (var dir in new DirectoryInfo(ControllerSystem.SystemDirectories.ProtocolTemplatePath).GetDirectories())
-                ctrl.LoadSystemTemplates(dir.Name, dir.FullName, null);
-            ctrl.AssignSystemTemplatesReagentMixes();
-            ctrl.LoadChipDefinitions(ControllerSystem.SystemDirectories.ChipDefinitionsPath, null);
-        }
-    }
-
-    /// <summary>
     /// The main window's commands, called as its menu calls them, on a new project and with no
-    /// licence in the registry (the value is put back afterwards).
+    /// licence in the registry (the value is put back afterwards). The window is not shown, so its
+    /// loading worker does not run; its controller is loaded here as the worker loads it. Each test
+    /// runs on a thread of its own that holds Mono's WinForms posting control while it runs, as
+    /// the main window tests do.
     /// </summary>
-    public class ScriptBuilderCommandTests : IClassFixture<MainWindowFixture>, IDisposable
+    public class ScriptBuilderCommandTests : IDisposable
     {
         const string Key = @"Software\Pelmemex\C1ProtocolGenerator";
         readonly object savedLicence;
-        readonly AlternateMainForm form;
-        readonly C1ProtocolVersion version;
+        AlternateMainForm form;
+        C1ProtocolVersion version;
 
-        public ScriptBuilderCommandTests(MainWindowFixture window)
+        public ScriptBuilderCommandTests()
         {
             using (var key = Registry.CurrentUser.CreateSubKey(Key))
             {
                 savedLicence = key.GetValue("License");
                 key.DeleteValue("License", false);
             }
-            form = window.Form;
-            version = ScriptBuilder.NewProject(form.ProtocolControl);
-            version.Name = "Staining";
-            ScriptBuilder.AssignAll(version);
         }
 
         public void Dispose()
@@ -61,6 +41,50 @@ namespace ProtocolGen.Tests
                 if (savedLicence != null) key.SetValue("License", savedLicence);
                 else key.DeleteValue("License", false);
             }
+        }
+
+        void Run(Action body)
+        {
+            Exception error = null;
+            var thread = new System.Threading.Thread(() =>
+            {
+                var field = typeof(WindowsFormsSynchronizationContext).GetField("invoke_control", BindingFlags.NonPublic | BindingFlags.Static);
+                object before = field?.GetValue(null);
+                try
+                {
+                    System.Threading.SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());
+                    var invoke = new Control();
+                    invoke.CreateControl();
+                    field?.SetValue(null, invoke);
+                    form = new AlternateMainForm();
+                    var ctrl = form.ProtocolControl;
+                    ctrl.LoadSystemReagentTemplates();
+                    foreach (var dir in new DirectoryInfo(ControllerSystem.SystemDirectories.ProtocolTemplatePath).GetDirectories())
+                        ctrl.LoadSystemTemplates(dir.Name, dir.FullName, null);
+                    ctrl.AssignSystemTemplatesReagentMixes();
+                    ctrl.LoadChipDefinitions(ControllerSystem.SystemDirectories.ChipDefinitionsPath, null);
+                    version = ScriptBuilder.NewProject(ctrl);
+                    version.Name = "Staining";
+                    ScriptBuilder.AssignAll(version);
+                    body();
+                    form.Hide();
+                    Application.DoEvents();
+                }
+                catch (Exception e)
+                {
+                    error = e;
+                }
+                finally
+                {
+                    field?.SetValue(null, before);
+                }
+            });
+            thread.SetApartmentState(System.Threading.ApartmentState.STA);
+            thread.IsBackground = true;
+            thread.Start();
+            Assert.True(thread.Join(TimeSpan.FromMinutes(3)), "a dialog was left open");
+            if (error != null)
+                throw new Exception(error.Message, error);
         }
 
         void Menu(string handler)
@@ -77,146 +101,158 @@ namespace ProtocolGen.Tests
         [Fact]
         public void GenerateScriptsAndSubmitAreRefusedWithoutALicence()
         {
-            foreach (string command in new[] { "generateToolStripMenuItem_Click", "submitToC1ScriptHubToolStripMenuItem_Click" })
+            Run(() =>
             {
-                using (var answers = new DialogAnswers((f, n) => f.DialogResult = DialogResult.Cancel))
+                foreach (string command in new[] { "generateToolStripMenuItem_Click", "submitToC1ScriptHubToolStripMenuItem_Click" })
                 {
-                    Menu(command);
-                    Assert.Equal(new[] { typeof(LicenseForm) }, answers.Shown.Select(f => f.GetType()));
+                    using (var answers = new DialogAnswers((f, n) => f.DialogResult = DialogResult.Cancel))
+                    {
+                        Menu(command);
+                        Assert.Equal(new[] { typeof(LicenseForm) }, answers.Shown.Select(f => f.GetType()));
+                    }
                 }
-            }
-            Assert.Null(version.GenerateScriptsDate);
-            Assert.Null(Licence());
+                Assert.Null(version.GenerateScriptsDate);
+                Assert.Null(Licence());
+            });
         }
 
         [Fact]
         public void LicenseManagerRefusesAMalformedKeyAndACancelWritesNothing()
         {
-            using (var answers = new DialogAnswers((f, n) =>
+            Run(() =>
             {
-                var licence = f as LicenseForm;
-                if (licence != null && n == 0)
+                using (var answers = new DialogAnswers((f, n) =>
                 {
-                    licence.KeyText = "----BEGIN_KEY----\nnot a key\n----END_KEY----";
-                    DialogAnswers.Click(f, "OK");
+                    var licence = f as LicenseForm;
+                    if (licence != null && n == 0)
+                    {
+                        licence.KeyText = "----BEGIN_KEY----\nnot a key\n----END_KEY----";
+                        DialogAnswers.Click(f, "OK");
+                    }
+                    else if (licence != null)
+                        DialogAnswers.Click(f, "Cancel");
+                    else
+                        f.DialogResult = DialogResult.OK;   // the refusal message
+                }))
+                {
+                    Menu("scriptsQRCToolStripMenuItem_Click");
+                    Assert.Equal(2, answers.Shown.Count);
+                    Assert.IsType<LicenseForm>(answers.Shown[0]);
                 }
-                else if (licence != null)
-                    DialogAnswers.Click(f, "Cancel");
-                else
-                    f.DialogResult = DialogResult.OK;   // the refusal message
-            }))
-            {
-                Menu("scriptsQRCToolStripMenuItem_Click");
-                Assert.Equal(2, answers.Shown.Count);
-                Assert.IsType<LicenseForm>(answers.Shown[0]);
-            }
-            Assert.Null(Licence());
+                Assert.Null(Licence());
+            });
         }
 
         [Fact]
         public void AdvancedModeRefusesAnotherCode()
         {
-            ControllerSystem.AdvancedMode = true;
-            using (new DialogAnswers((f, n) =>
+            Run(() =>
             {
-                if (n == 0 && f is AdvancedModeEnableForm)
+                ControllerSystem.AdvancedMode = true;
+                using (new DialogAnswers((f, n) =>
                 {
-                    DialogAnswers.All(f).OfType<TextBox>().Single().Text = "123456";
-                    DialogAnswers.Click(f, "OK");
+                    if (n == 0 && f is AdvancedModeEnableForm)
+                    {
+                        DialogAnswers.All(f).OfType<TextBox>().Single().Text = "123456";
+                        DialogAnswers.Click(f, "OK");
+                    }
+                    else if (n == 0) f.DialogResult = DialogResult.OK;
+                }))
+                {
+                    Menu("enableAdvancedModeToolStripMenuItem_Click");
                 }
-                else if (n == 0) f.DialogResult = DialogResult.OK;
-            }))
-            {
-                Menu("enableAdvancedModeToolStripMenuItem_Click");
-            }
-            Assert.False(ControllerSystem.AdvancedMode);
+                Assert.False(ControllerSystem.AdvancedMode);
+            });
         }
 
         [Fact]
         public void ClearAssignmentsEmptiesTheInletsAndChambersOfTheVersion()
         {
-            var stain = ScriptBuilder.Step(version, "Stain Cells");
-            Assert.NotEmpty(stain.Reagent.ChipInletAssigments);
-            using (new DialogAnswers((f, n) => { if (n == 0) f.DialogResult = DialogResult.OK; }))
+            Run(() =>
             {
-                Menu("clearChamberAssignmentsToolStripMenuItem_Click");
-            }
-            foreach (string name in new[] { "Load Cells", "Wash", "Stain Cells" })
-            {
-                var step = ScriptBuilder.Step(version, name);
-                Assert.True(step.Reagent.ChipInletAssigments == null || step.Reagent.ChipInletAssigments.Length == 0, name);
-                Assert.True(step.ExperimentChamberAssigments == null || step.ExperimentChamberAssigments.Length == 0, name);
-            }
+                var stain = ScriptBuilder.Step(version, "Stain Cells");
+                Assert.NotEmpty(stain.Reagent.ChipInletAssigments);
+                using (new DialogAnswers((f, n) => { if (n == 0) f.DialogResult = DialogResult.OK; }))
+                {
+                    Menu("clearChamberAssignmentsToolStripMenuItem_Click");
+                }
+                foreach (string name in new[] { "Load Cells", "Wash", "Stain Cells" })
+                {
+                    var step = ScriptBuilder.Step(version, name);
+                    Assert.True(step.Reagent.ChipInletAssigments == null || step.Reagent.ChipInletAssigments.Length == 0, name);
+                    Assert.True(step.ExperimentChamberAssigments == null || step.ExperimentChamberAssigments.Length == 0, name);
+                }
+            });
         }
 
         [Fact]
         public void ScriptHubPackageIsRefusedOffTheDomainAndTheReviewFormBuildsItsZip()
         {
-            using (var answers = new DialogAnswers((f, n) => f.DialogResult = DialogResult.OK))
+            Run(() =>
             {
-                Menu("prepareC1ScriptHubPackageToolStripMenuItem_Click");
-                Assert.Single(answers.Shown);
-                Assert.False(answers.Shown[0] is PublishToScriptHubForm);
-            }
-
-            // Behind the check: a complete version with its summary, packaged by the review form.
-            // Pending window messages go first: a main window a dialog has shown clears the
-            // temporary folder when its Shown event comes.
-            Application.DoEvents();
-            string folder = Path.Combine(Path.GetTempPath(), "h5-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(folder);
-            try
-            {
-                var ctrl = form.ProtocolControl;
-                ctrl.SaveProject(Path.Combine(folder, "Staining.c1p"));
-                File.WriteAllText(Path.Combine(folder, "notes.txt"), "notes");
-                version.VersionState = C1ProtocolVersion.VersionStates.Complete;
-                version.AppStoreSubmissionData = new C1ProtocolVersionSubmissionData(version);
-                version.AppStoreSubmissionData.Name = "Live/dead staining";
-                version.AppStoreSubmissionData.IFCSupports.Add("V01.1");
-                version.AppStoreSubmissionData.FileAttachments.Add(new C1ProtocolVersionSubmissionData.FileAttachment("Notes", "notes.txt"));
-
-                using (var first = new PublishToScriptHubForm(ctrl, true))
+                using (var answers = new DialogAnswers((f, n) => f.DialogResult = DialogResult.OK))
                 {
-                    first.RevisionString = "2";
-                    Assert.True(first.Accept());
-                    string zip = Path.Combine(folder, "package.zip");
-                    using (var answers = new DialogAnswers((f, n) => f.DialogResult = DialogResult.OK))
-                    using (var review = new PublishToScriptHubReviewForm(ctrl, first.ProtocolVersionCopy, first.IncludeProjectFile, first.RevisionString))
+                    Menu("prepareC1ScriptHubPackageToolStripMenuItem_Click");
+                    Assert.Single(answers.Shown);
+                    Assert.False(answers.Shown[0] is PublishToScriptHubForm);
+                }
+
+                // Behind the check: a complete version with its summary, packaged by the review form.
+                // Pending window messages go first: a main window a dialog has shown clears the
+                // temporary folder when its Shown event comes.
+                Application.DoEvents();
+                string folder = Path.Combine(Path.GetTempPath(), "h5-" + Guid.NewGuid().ToString("N"));
+                Directory.CreateDirectory(folder);
+                try
+                {
+                    var ctrl = form.ProtocolControl;
+                    ctrl.SaveProject(Path.Combine(folder, "Staining.c1p"));
+                    File.WriteAllText(Path.Combine(folder, "notes.txt"), "notes");
+                    version.VersionState = C1ProtocolVersion.VersionStates.Complete;
+                    version.AppStoreSubmissionData = new C1ProtocolVersionSubmissionData(version);
+                    version.AppStoreSubmissionData.Name = "Live/dead staining";
+                    version.AppStoreSubmissionData.IFCSupports.Add("V01.1");
+                    version.AppStoreSubmissionData.FileAttachments.Add(new C1ProtocolVersionSubmissionData.FileAttachment("Notes", "notes.txt"));
+
+                    using (var first = new PublishToScriptHubForm(ctrl, true))
                     {
-                        // The worker reports back through this thread's context (an earlier test
-                        // may have left another thread's context on this pool thread).
-                        System.Threading.SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());
-                        review.Show();
-                        var buttons = DialogAnswers.All(review).OfType<FlowLayoutPanel>().First(p => p.Name == "flowLayoutPanel3");
-                        for (int i = 0; i < 1200 && !buttons.Enabled; i++) { Application.DoEvents(); System.Threading.Thread.Sleep(50); }
-                        Assert.Empty(answers.Shown);
-                        review.SavePackage(zip);
-                    }
-                    using (var package = ZipFile.Read(zip))
-                    {
-                        var names = package.Entries.Select(e => e.FileName).ToArray();
-                        Assert.Contains("protocolsummary.json", names);
-                        Assert.Contains("Data.zip", names);
-                        Assert.Contains("Attachments.zip", names);
-                        Assert.Contains("Protocol Worksheet Staining Rev 2.pdf", names);
-                        var data = new MemoryStream();
-                        package["Data.zip"].Extract(data);
-                        data.Position = 0;
-                        using (var inner = ZipFile.Read(data))
+                        first.RevisionString = "2";
+                        Assert.True(first.Accept());
+                        string zip = Path.Combine(folder, "package.zip");
+                        using (var answers = new DialogAnswers((f, n) => f.DialogResult = DialogResult.OK))
+                        using (var review = new PublishToScriptHubReviewForm(ctrl, first.ProtocolVersionCopy, first.IncludeProjectFile, first.RevisionString))
                         {
-                            var dataNames = inner.Entries.Select(e => e.FileName).ToArray();
-                            Assert.Contains(dataNames, n => n.StartsWith("Scripts/") && n.EndsWith(".pyc"));
-                            Assert.Contains("Attachments/notes.txt", dataNames);
-                            Assert.Contains(dataNames, n => n.EndsWith(".c1p"));
+                            review.Show();
+                            var buttons = DialogAnswers.All(review).OfType<FlowLayoutPanel>().First(p => p.Name == "flowLayoutPanel3");
+                            for (int i = 0; i < 1200 && !buttons.Enabled; i++) { Application.DoEvents(); System.Threading.Thread.Sleep(50); }
+                            Assert.Empty(answers.Shown);
+                            review.SavePackage(zip);
+                        }
+                        using (var package = ZipFile.Read(zip))
+                        {
+                            var names = package.Entries.Select(e => e.FileName).ToArray();
+                            Assert.Contains("protocolsummary.json", names);
+                            Assert.Contains("Data.zip", names);
+                            Assert.Contains("Attachments.zip", names);
+                            Assert.Contains("Protocol Worksheet Staining Rev 2.pdf", names);
+                            var data = new MemoryStream();
+                            package["Data.zip"].Extract(data);
+                            data.Position = 0;
+                            using (var inner = ZipFile.Read(data))
+                            {
+                                var dataNames = inner.Entries.Select(e => e.FileName).ToArray();
+                                Assert.Contains(dataNames, n => n.StartsWith("Scripts/") && n.EndsWith(".pyc"));
+                                Assert.Contains("Attachments/notes.txt", dataNames);
+                                Assert.Contains(dataNames, n => n.EndsWith(".c1p"));
+                            }
                         }
                     }
                 }
-            }
-            finally
-            {
-                Directory.Delete(folder, true);
-            }
+                finally
+                {
+                    Directory.Delete(folder, true);
+                }
+            });
         }
     }
 }

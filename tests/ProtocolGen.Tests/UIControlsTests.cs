@@ -21,7 +21,8 @@ public class UIControlsTests
 
     static Form Host(Control control, Size size)
     {
-        var form = new Form { ClientSize = size };
+        // At the top left, away from the pointer (the screen's centre), whose moves would come first.
+        var form = new Form { ClientSize = size, StartPosition = FormStartPosition.Manual, Location = Point.Empty };
         control.Dock = DockStyle.Fill;
         form.Controls.Add(control);
         form.Show();
