@@ -11,9 +11,8 @@ namespace Pelmemex.C1.ProtocolGen.Views
     /// name, description, authorship and instructions. The text fields write to the version as
     /// they are typed; a version that is not Editable is shown read-only.
     /// </summary>
-    public class ViewProjectProperties : XtraUserControl, IProtocolProjectEditor
+    public class ViewProjectProperties : ProjectEditorView, IProtocolProjectEditor
     {
-        private ControllerProject protocolControl;
         private bool loading = false;
         private TableLayoutPanel tableLayoutPanel1;
         private ComboBoxEdit comboBoxEditVersion;
@@ -78,30 +77,6 @@ namespace Pelmemex.C1.ProtocolGen.Views
             this.tableLayoutPanel1.Controls.Add(control, 1, row);
         }
 
-        [Browsable(false), DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
-        public ControllerProject ProtocolControl
-        {
-            get { return protocolControl; }
-            set
-            {
-                if (protocolControl != null)
-                {
-                    protocolControl.ActiveVersionChanged -= protocolControl_ActiveVersionChanged;
-                }
-                protocolControl = value;
-                if (protocolControl != null)
-                {
-                    protocolControl.ActiveVersionChanged += protocolControl_ActiveVersionChanged;
-                }
-                RefreshVersion();
-            }
-        }
-
-        void protocolControl_ActiveVersionChanged(C1ProtocolVersion obj)
-        {
-            RefreshVersion();
-        }
-
         void comboBoxEditVersion_SelectedIndexChanged(object sender, EventArgs e)
         {
             if (loading || protocolControl == null || protocolControl.Project == null)
@@ -127,7 +102,7 @@ namespace Pelmemex.C1.ProtocolGen.Views
         }
 
         #region IProtocolProjectEditor
-        public void RefreshVersion()
+        public override void RefreshVersion()
         {
             C1ProtocolVersion version = protocolControl == null ? null : protocolControl.ActiveVersion;
 

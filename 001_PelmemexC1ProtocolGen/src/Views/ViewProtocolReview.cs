@@ -12,9 +12,8 @@ namespace Pelmemex.C1.ProtocolGen.Views
     /// "Script Review" page: the active version as text, script by script and step by step, with
     /// what each step still lacks (StepCompleteness).
     /// </summary>
-    public class ViewProtocolReview : XtraUserControl, IProtocolProjectEditor
+    public class ViewProtocolReview : ProjectEditorView, IProtocolProjectEditor
     {
-        private ControllerProject protocolControl;
         private TextBox memoEditReview;
 
         public ViewProtocolReview()
@@ -26,30 +25,6 @@ namespace Pelmemex.C1.ProtocolGen.Views
             this.memoEditReview.ReadOnly = true;
             this.memoEditReview.Dock = DockStyle.Fill;
             this.Controls.Add(this.memoEditReview);
-        }
-
-        [Browsable(false), DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
-        public ControllerProject ProtocolControl
-        {
-            get { return protocolControl; }
-            set
-            {
-                if (protocolControl != null)
-                {
-                    protocolControl.ActiveVersionChanged -= protocolControl_ActiveVersionChanged;
-                }
-                protocolControl = value;
-                if (protocolControl != null)
-                {
-                    protocolControl.ActiveVersionChanged += protocolControl_ActiveVersionChanged;
-                }
-                RefreshVersion();
-            }
-        }
-
-        void protocolControl_ActiveVersionChanged(C1ProtocolVersion obj)
-        {
-            RefreshVersion();
         }
 
         public static string GetReviewText(C1ProtocolVersion version)
@@ -87,7 +62,7 @@ namespace Pelmemex.C1.ProtocolGen.Views
         }
 
         #region IProtocolProjectEditor
-        public void RefreshVersion()
+        public override void RefreshVersion()
         {
             this.memoEditReview.Text = GetReviewText(protocolControl == null ? null : protocolControl.ActiveVersion);
         }

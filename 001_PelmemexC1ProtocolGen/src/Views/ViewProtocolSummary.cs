@@ -11,9 +11,8 @@ namespace Pelmemex.C1.ProtocolGen.Views
     /// "Reagent Assignment" page: for the script chosen on the left, every step with its reagent,
     /// volume and chip inlets, and the chip picture coloured by the script's reagents.
     /// </summary>
-    public class ViewProtocolSummary : XtraUserControl, IProtocolProjectEditor
+    public class ViewProtocolSummary : ProjectEditorView, IProtocolProjectEditor
     {
-        private ControllerProject protocolControl;
         private ListBoxControl listBoxControlScripts;
         private ListView listViewReagents;
         private ControlChipInletAssignment controlChipInletAssignment1;
@@ -48,30 +47,6 @@ namespace Pelmemex.C1.ProtocolGen.Views
             this.Controls.Add(this.listBoxControlScripts);
         }
 
-        [Browsable(false), DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
-        public ControllerProject ProtocolControl
-        {
-            get { return protocolControl; }
-            set
-            {
-                if (protocolControl != null)
-                {
-                    protocolControl.ActiveVersionChanged -= protocolControl_ActiveVersionChanged;
-                }
-                protocolControl = value;
-                if (protocolControl != null)
-                {
-                    protocolControl.ActiveVersionChanged += protocolControl_ActiveVersionChanged;
-                }
-                RefreshVersion();
-            }
-        }
-
-        void protocolControl_ActiveVersionChanged(C1ProtocolVersion obj)
-        {
-            RefreshVersion();
-        }
-
         void listBoxControlScripts_SelectedIndexChanged(object sender, EventArgs e)
         {
             ShowScript(this.listBoxControlScripts.SelectedItem as C1ProtocolScript);
@@ -94,7 +69,7 @@ namespace Pelmemex.C1.ProtocolGen.Views
         }
 
         #region IProtocolProjectEditor
-        public void RefreshVersion()
+        public override void RefreshVersion()
         {
             C1ProtocolVersion version = protocolControl == null ? null : protocolControl.ActiveVersion;
             object selected = this.listBoxControlScripts.SelectedItem;
