@@ -1411,9 +1411,9 @@ namespace Pelmemex.VelnoRia.DataModel
 							ChipUIRenderingDefinitionWell w = new ChipUIRenderingDefinitionWell();
 							// Row-major order with 4 columns, r = 1 and c = 2 gives 1 * 4 + 2 + 1
 							// = 7. Column-major order with 3 rows gives 2 * 3 + 1 + 1 = 8.
-							if (reagentContainer.IndexedMethod == ContainerBase.eIndexedMethod.RowByRow) // default is RowMajor
+							if (reagentContainer.IndexedMethod == ContainerBase.eIndexedMethod.RowByRow) // default is RowByRow
 								w.index = r*reagentContainer.iNumberOfColumns + c + 1;
-							else // = ColumnMajor
+							else // = ColumnByColumn
 								w.index = c*nRows + r + 1;
 
 							w.sbsColIndex = c1stCol+c;
@@ -1481,9 +1481,9 @@ namespace Pelmemex.VelnoRia.DataModel
 							char ch = (char)(cRow1st + r);
 							String sRow = Convert.ToString(ch);
 							ChipUIRenderingDefinitionWell w = new ChipUIRenderingDefinitionWell();
-							if (sampleContainer.IndexedMethod == ContainerBase.eIndexedMethod.RowByRow) // default is RowMajor
+							if (sampleContainer.IndexedMethod == ContainerBase.eIndexedMethod.RowByRow) // default is RowByRow
 								w.index = r*sampleContainer.iNumberOfColumns + c + 1;
-							else // = ColumnMajor
+							else // = ColumnByColumn
 								w.index = c*nRows + r + 1;
 
 							w.sbsColIndex = c1stCol+c;

@@ -38,10 +38,5 @@ namespace ActiproSoftware.Windows.DocumentManagement
     {
         private readonly System.Collections.ObjectModel.ObservableCollection<IDocumentReference> documents = new System.Collections.ObjectModel.ObservableCollection<IDocumentReference>();
         public System.Collections.ObjectModel.ObservableCollection<IDocumentReference> Documents { get { return documents; } }
-        public void NotifyDocumentOpened(IDocumentReference document)
-        {
-            documents.Remove(document);
-            documents.Insert(0, document);
-        }
     }
 }

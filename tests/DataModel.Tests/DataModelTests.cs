@@ -15,7 +15,7 @@ namespace DataModel.Tests
 {
     public class DataModelTests
     {
-        static readonly string DataDir = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data");
+        static readonly string DataDir = Path.Combine(Path.GetDirectoryName(typeof(DataModelTests).Assembly.Location), "Data");
 
         static DataModelTests()
         {

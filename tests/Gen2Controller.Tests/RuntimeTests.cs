@@ -46,7 +46,7 @@ namespace Gen2Controller.Tests
             Directory.CreateDirectory(FolderManager.UserFolder);
 
             // Scripts are stored encoded, as the instrument keeps them.
-            string inputs = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Inputs", "Scripts");
+            string inputs = Path.Combine(Path.GetDirectoryName(typeof(RuntimeTests).Assembly.Location), "Inputs", "Scripts");
             foreach (string file in Directory.GetFiles(inputs, "*", SearchOption.AllDirectories))
             {
                 string dest = Path.Combine(FolderManager.InternalScript, file.Substring(inputs.Length + 1));

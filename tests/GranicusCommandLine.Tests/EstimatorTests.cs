@@ -17,7 +17,7 @@ namespace GranicusCommandLine.Tests
 
         public EstimatorFolders()
         {
-            string inputs = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Inputs");
+            string inputs = Path.Combine(Path.GetDirectoryName(typeof(EstimatorTests).Assembly.Location), "Inputs");
             string temp = Path.Combine(Path.GetTempPath(), "granicus-" + Guid.NewGuid().ToString("N"));
             SystemFolder = Path.Combine(temp, "System");
             RootFolder = Path.Combine(temp, "Root");
@@ -48,7 +48,7 @@ namespace GranicusCommandLine.Tests
         {
             var start = new ProcessStartInfo("mono")
             {
-                Arguments = "\"" + Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "GranicusCommandLine.exe") + "\" " + string.Join(" ", Array.ConvertAll(args, a => "\"" + a + "\"")),
+                Arguments = "\"" + Path.Combine(Path.GetDirectoryName(typeof(EstimatorTests).Assembly.Location), "GranicusCommandLine.exe") + "\" " + string.Join(" ", Array.ConvertAll(args, a => "\"" + a + "\"")),
                 UseShellExecute = false,
                 RedirectStandardOutput = true,
                 RedirectStandardError = true

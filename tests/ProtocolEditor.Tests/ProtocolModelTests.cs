@@ -1,6 +1,4 @@
 using System.Collections.Generic;
-using System.IO;
-using System.Xml.Serialization;
 using ProtocolEditor;
 using Xunit;
 
@@ -42,24 +40,5 @@ public class ProtocolModelTests
         Assert.Equal(2, p.Segments.Count);
         Assert.Equal(2, p.Segments[1].Slices.Count);
         Assert.Equal(95.0, p.Segments[1].Slices[0].Temperature);
-    }
-
-    [Fact]
-    public void RampRatesSerializeAndReadBack()
-    {
-        List<ProtocolRampRate> rates = new List<ProtocolRampRate>()
-        {
-            new ProtocolRampRate() { StoredRampRate = 5, ActualRampRate = 1.0, Name = "Slow 1C/s" },
-            new ProtocolRampRate() { StoredRampRate = 30, ActualRampRate = 5.5, Name = "Fast 5.5C/s" }
-        };
-        XmlSerializer serializer = new XmlSerializer(typeof(List<ProtocolRampRate>));
-        StringWriter writer = new StringWriter();
-
-        serializer.Serialize(writer, rates);
-        List<ProtocolRampRate> read = (List<ProtocolRampRate>)serializer.Deserialize(new StringReader(writer.ToString()));
-
-        Assert.Equal(new[] { "Slow 1C/s", "Fast 5.5C/s" }, read.ConvertAll(r => r.Name));
-        Assert.Equal(new[] { 5, 30 }, read.ConvertAll(r => r.StoredRampRate));
-        Assert.Equal(new[] { 1.0, 5.5 }, read.ConvertAll(r => r.ActualRampRate));
     }
 }

@@ -201,7 +201,7 @@ namespace ProtocolGen.Tests
                 // Pending window messages go first: a main window a dialog has shown clears the
                 // temporary folder when its Shown event comes.
                 Application.DoEvents();
-                string folder = Path.Combine(Path.GetTempPath(), "h5-" + Guid.NewGuid().ToString("N"));
+                string folder = Path.Combine(Path.GetTempPath(), "package-" + Guid.NewGuid().ToString("N"));
                 Directory.CreateDirectory(folder);
                 try
                 {

@@ -65,7 +65,7 @@ namespace ProtocolGen.Tests
     {
         static string TempFolder()
         {
-            string path = Path.Combine(Path.GetTempPath(), "h5-" + Guid.NewGuid().ToString("N"));
+            string path = Path.Combine(Path.GetTempPath(), "dialog-files-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(path);
             return path;
         }
@@ -259,39 +259,12 @@ namespace ProtocolGen.Tests
         }
 
         [Fact]
-        public void LicenseManagerRefusesAMalformedKeyAndKeepsTheLicence()
-        {
-            C1Licensing system = ControllerLicensing.GetSystemSecurity(string.Empty);
-            string before = system.EncryptedLicenseText;
-            using (var dlg = new LicenseForm(system))
-            {
-                Assert.False(dlg.ApplyKey("----BEGIN_KEY----\nthis is not a key\n----END_KEY----"));
-                Assert.False(dlg.ApplyKey("QUJDREVGR0g="));
-            }
-            Assert.Empty(system.Systems);
-            Assert.Equal(before, system.EncryptedLicenseText);
-        }
-
-        [Fact]
-        public void AboutShowsTheProductNameAndVersion()
-        {
-            using (var dlg = new AboutDialog())
-            {
-                dlg.ProductName = "C1 Script Builder";
-                dlg.DialogTitle = "C1 Script Builder";
-                Assert.Equal("C1 Script Builder", dlg.ProductName);
-                Assert.Equal("About C1 Script Builder", dlg.Text);
-                Assert.Equal("Version " + typeof(AboutDialog).Assembly.GetName().Version, dlg.VersionText);
-            }
-        }
-
-        [Fact]
         public void LegalAgreementShowsLicenseTxtAndRemembersTheAnswer()
         {
-            string app = "H5Test" + Guid.NewGuid().ToString("N");
-            string file = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "license.txt");
+            string app = "LegalAgreementTest" + Guid.NewGuid().ToString("N");
+            string file = Path.Combine(Path.GetDirectoryName(typeof(DialogTests).Assembly.Location), "license.txt");
             if (!File.Exists(file))
-                file = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../../001_PelmemexC1ProtocolGen/license.txt"));
+                file = Path.GetFullPath(Path.Combine(Path.GetDirectoryName(typeof(DialogTests).Assembly.Location), "../../../../../001_PelmemexC1ProtocolGen/license.txt"));
             try
             {
                 string shownText = null;

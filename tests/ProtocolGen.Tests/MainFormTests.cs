@@ -186,7 +186,7 @@ namespace ProtocolGen.Tests
 
         static string TempFile(string name)
         {
-            string folder = Path.Combine(Path.GetTempPath(), "h4-" + Guid.NewGuid().ToString("N"));
+            string folder = Path.Combine(Path.GetTempPath(), "project-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(folder);
             return Path.Combine(folder, name);
         }

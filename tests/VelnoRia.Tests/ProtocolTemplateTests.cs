@@ -8,7 +8,7 @@ using Xunit;
 
 public class ProtocolTemplateTests
 {
-    static string DataDir { get { return Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data"); } }
+    static string DataDir { get { return Path.Combine(Path.GetDirectoryName(typeof(ProtocolTemplateTests).Assembly.Location), "Data"); } }
 
     static ProtocolSliceTemplate Slice(string name, double temp, int duration, eCaptureMode capture)
     {

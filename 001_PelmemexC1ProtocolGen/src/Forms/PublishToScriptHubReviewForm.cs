@@ -164,81 +164,76 @@ namespace Pelmemex.C1.ProtocolGen.Forms
         /// </summary>
         public void SavePackage(string fileName)
         {
+            try
             {
+                using (ZipFile zip1 = new ZipFile())
+                {
+                    // RampRates.xml is removed so it never goes into Data.zip.
+                    var pathToRampRates = Path.Combine(this.workingDataFolder, "RampRates.xml");
+                    if (File.Exists(pathToRampRates))
+                    {
+                        File.Delete(pathToRampRates);
+                    }
+
+                    // The Data folder is zipped into Package\Data.zip and then removed, so the
+                    // final package holds only the zip. Zip first, delete second, and finish
+                    // both before the final package zip.
+                    zip1.AddDirectory(this.workingDataFolder);
+                    zip1.Save(this.packageDataZipFilePath);
+                }
+
                 try
                 {
-                    using (ZipFile zip1 = new ZipFile())
-                    {
-                        // RampRates.xml is removed so it never goes into Data.zip.
-                        var pathToRampRates = Path.Combine(this.workingDataFolder, "RampRates.xml");
-                        if (File.Exists(pathToRampRates))
-                        {
-                            File.Delete(pathToRampRates);
-                        }
-
-                        // The Data folder is zipped into Package\Data.zip and then removed, so the
-                        // final package holds only the zip. Zip first, delete second, and finish
-                        // both before the final package zip.
-                        zip1.AddDirectory(this.workingDataFolder);
-                        zip1.Save(this.packageDataZipFilePath);
-                    }
-
-                    try
-                    {
-                        // If the delete fails, the original error is replaced with a message
-                        // naming the folder, and the outer catch shows it.
-                        Directory.Delete(this.workingDataFolder, true);
-                    }
-                    catch
-                    {
-                        var msg = string.Format("Cannot delete temporary directory\n{0}\nEnsure there are no read only files in the directory.", this.workingDataFolder);
-                        throw new Exception(msg);
-                    }
-
-                    using (ZipFile zip1 = new ZipFile())
-                    {
-
-                        // This works like Data above. Attachments.zip must exist and the
-                        // Attachments folder must be gone before Package is zipped.
-                        zip1.AddDirectory(this.workingAttachmentFolder);
-                        zip1.Save(this.packageAttachmentZipFilePath);
-                    }
-
-                    try
-                    {
-                        Directory.Delete(this.workingAttachmentFolder, true);
-                    }
-                    catch
-                    {
-                        var msg = string.Format("Cannot delete temporary directory\n{0}\nEnsure there are no read only files in the directory.", this.workingAttachmentFolder);
-                        throw new Exception(msg);
-                    }
-
-                    //combine everything into one packge
-                    using (ZipFile zip1 = new ZipFile())
-                    {
-                        zip1.AddDirectory(this.workingPackageFolder);
-                        zip1.Save(this.packageZipFilePath);
-                    }
-
-                    // File.Copy without overwrite throws if the target exists, so an existing file
-                    // the user chose to replace is deleted first.
-                    if (File.Exists(fileName))
-                    {
-                        File.Delete(fileName);
-                    }
-                    File.Copy(this.packageZipFilePath, fileName);
-
-                    DialogResult = DialogResult.OK;
+                    // If the delete fails, the original error is replaced with a message
+                    // naming the folder, and the outer catch shows it.
+                    Directory.Delete(this.workingDataFolder, true);
                 }
-                catch (Exception ex)
+                catch
                 {
-                    XtraMessageBox.Show("Error creating the upload package.\n" + ex.Message);
-                    DialogResult = DialogResult.Cancel;
+                    var msg = string.Format("Cannot delete temporary directory\n{0}\nEnsure there are no read only files in the directory.", this.workingDataFolder);
+                    throw new Exception(msg);
                 }
 
-              
+                using (ZipFile zip1 = new ZipFile())
+                {
 
+                    // This works like Data above. Attachments.zip must exist and the
+                    // Attachments folder must be gone before Package is zipped.
+                    zip1.AddDirectory(this.workingAttachmentFolder);
+                    zip1.Save(this.packageAttachmentZipFilePath);
+                }
+
+                try
+                {
+                    Directory.Delete(this.workingAttachmentFolder, true);
+                }
+                catch
+                {
+                    var msg = string.Format("Cannot delete temporary directory\n{0}\nEnsure there are no read only files in the directory.", this.workingAttachmentFolder);
+                    throw new Exception(msg);
+                }
+
+                //combine everything into one packge
+                using (ZipFile zip1 = new ZipFile())
+                {
+                    zip1.AddDirectory(this.workingPackageFolder);
+                    zip1.Save(this.packageZipFilePath);
+                }
+
+                // File.Copy without overwrite throws if the target exists, so an existing file
+                // the user chose to replace is deleted first.
+                if (File.Exists(fileName))
+                {
+                    File.Delete(fileName);
+                }
+                File.Copy(this.packageZipFilePath, fileName);
+
+                DialogResult = DialogResult.OK;
+            }
+            catch (Exception ex)
+            {
+                XtraMessageBox.Show("Error creating the upload package.\n" + ex.Message);
+                DialogResult = DialogResult.Cancel;
             }
         }
 
