@@ -1,3 +1,5 @@
+using System;
+using System.IO;
 using Gen2Core;
 using System.Threading.Tasks;
 using System.Windows;
@@ -39,7 +41,7 @@ namespace Gen2Controller
 
 namespace Gen2Controller
 {
-    public class ExportManagerEventArgs : System.EventArgs
+    public class ExportManagerEventArgs : EventArgs
     {
         public ExportManagerEvents Type { get; set; }
     }
@@ -53,13 +55,13 @@ namespace Gen2Controller
     {
         private readonly RuntimeContext runtime;
 
-        public System.IO.DriveInfo usbDrive;
+        public DriveInfo usbDrive;
 
         public ExportState State { get; set; }
 
         public SystemKeyFileState UpdateKey { get; private set; }
 
-        public event System.EventHandler<ExportManagerEventArgs> EventTriggered;
+        public event EventHandler<ExportManagerEventArgs> EventTriggered;
 
         public ExportManager(RuntimeContext runtime)
         {
@@ -83,14 +85,14 @@ namespace Gen2Controller
             OnEventTriggered(ExportManagerEvents.ExportingLog);
             try
             {
-                string dest = System.IO.Path.Combine(usbDrive.RootDirectory.FullName, "Logs",
-                    runtime.SystemID + "_" + System.DateTime.Now.ToString("yyyyMMdd_HHmmss"));
-                System.IO.Directory.CreateDirectory(dest);
-                foreach (string file in System.IO.Directory.GetFiles(System.AppDomain.CurrentDomain.BaseDirectory, "*.log"))
+                string dest = Path.Combine(usbDrive.RootDirectory.FullName, "Logs",
+                    runtime.SystemID + "_" + DateTime.Now.ToString("yyyyMMdd_HHmmss"));
+                Directory.CreateDirectory(dest);
+                foreach (string file in Directory.GetFiles(AppDomain.CurrentDomain.BaseDirectory, "*.log"))
                 {
                     // The log may be open for writing, so it is read shared.
-                    using (var source = new System.IO.FileStream(file, System.IO.FileMode.Open, System.IO.FileAccess.Read, System.IO.FileShare.ReadWrite))
-                    using (var target = System.IO.File.Create(System.IO.Path.Combine(dest, System.IO.Path.GetFileName(file))))
+                    using (var source = new FileStream(file, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
+                    using (var target = File.Create(Path.Combine(dest, Path.GetFileName(file))))
                     {
                         source.CopyTo(target);
                     }
@@ -98,7 +100,7 @@ namespace Gen2Controller
                 State = ExportState.CompletedExportingLog;
                 OnEventTriggered(ExportManagerEvents.ExportingLogDone);
             }
-            catch (System.Exception ex)
+            catch (Exception ex)
             {
                 Gen2Container.CurrentLog.Write(ex, 0);
                 State = ExportState.ExportLogError;
@@ -117,26 +119,26 @@ namespace Gen2Controller
             OnEventTriggered(ExportManagerEvents.GeneratingKey);
             try
             {
-                string file = System.IO.Path.Combine(usbDrive.RootDirectory.FullName, "C1SystemKey.txt");
+                string file = Path.Combine(usbDrive.RootDirectory.FullName, "C1SystemKey.txt");
                 string id = string.IsNullOrEmpty(runtime.InstrumentMac) ? runtime.SystemID : runtime.InstrumentMac;
-                if (!System.IO.File.Exists(file))
+                if (!File.Exists(file))
                 {
-                    System.IO.File.WriteAllText(file, id + System.Environment.NewLine);
+                    File.WriteAllText(file, id + Environment.NewLine);
                     UpdateKey = SystemKeyFileState.New;
                 }
-                else if (System.Array.Exists(System.IO.File.ReadAllLines(file), l => string.Compare(l.Trim(), id, true) == 0))
+                else if (Array.Exists(File.ReadAllLines(file), l => string.Compare(l.Trim(), id, true) == 0))
                 {
                     UpdateKey = SystemKeyFileState.None;
                 }
                 else
                 {
-                    System.IO.File.AppendAllText(file, id + System.Environment.NewLine);
+                    File.AppendAllText(file, id + Environment.NewLine);
                     UpdateKey = SystemKeyFileState.Update;
                 }
                 State = ExportState.CompletedGeneratingKey;
                 OnEventTriggered(ExportManagerEvents.GeneratingKeyDone);
             }
-            catch (System.Exception ex)
+            catch (Exception ex)
             {
                 Gen2Container.CurrentLog.Write(ex, 0);
                 State = ExportState.GenerateKeyError;
