@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Net.NetworkInformation;
 using System.Text;
 using System.Threading.Tasks;
 using System.Threading;
@@ -1774,6 +1775,10 @@ namespace Gen2Controller
 
       this.isAllowedDomain = AccessControl.IsWithinAllowedDomain();
       this.instrument = instrument;
+      // The MAC of the first adapter that is up, as the licence writes it (01-58-FD-3E-1D-0A).
+      // The loopback adapter has no hardware address.
+      var nic = NetworkInterface.GetAllNetworkInterfaces().FirstOrDefault(n => n.OperationalStatus == OperationalStatus.Up && n.NetworkInterfaceType != NetworkInterfaceType.Loopback);
+      this.instrumentMac = nic == null ? null : BitConverter.ToString(nic.GetPhysicalAddress().GetAddressBytes());
 
       this.lastTask = null;
       this.LastSelfTestDateTime = DateTime.MinValue;

@@ -3,11 +3,13 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Threading;
 using FirmwareInterface;
 using Gen2Controller;
 using Gen2Core;
 using Gen2Instrument;
+using Pelmemex.C1.Programmability;
 using Unity;
 using Unity.Lifetime;
 using Xunit;
@@ -181,13 +183,40 @@ namespace Gen2Controller.Tests
         }
 
         [Fact]
-        public void RefusesToRunAScriptLicensedToAnotherInstrument()
+        public void RunsAScriptOnlyOnAnInstrumentItIsLicensedFor()
         {
             var info = Runtime.ScriptManager.Scripts.Single(s => s.Name == "Licensed elsewhere");
             Runtime.ScriptModule.Script = info.Script;
             Runtime.ScriptModule.Run(false);
             Assert.Equal(ScriptModuleStates.Error, Runtime.ScriptModule.State);
             Assert.Contains("license", Runtime.ScriptModule.LastError.Exception.Message);
+
+            // The same script licensed to this instrument's MAC runs.
+            Runtime.ScriptModule.Script = Runtime.SimulatedScriptModule.ValidateFull(
+                info.Script.Content.Replace("00:11:22:33:44:55", Runtime.InstrumentMac), new List<Script>());
+            Runtime.ScriptModule.Run(false);
+            Assert.True(RuntimeFixture.WaitFor(() => Runtime.ScriptModule.State == ScriptModuleStates.Finished, 30),
+                Runtime.ScriptModule.State + " " + Runtime.ScriptModule.LastError?.Exception.Message);
+        }
+
+        [Fact]
+        public void WritesTheSystemKeyFileALicenceRequestReads()
+        {
+            // The removable drive the diagnostics screen finds, rooted in a folder of the test
+            // (Mono's DriveInfo(path, format) constructor).
+            string usb = Directory.CreateDirectory(Path.Combine(f.Root, "usb")).FullName;
+            var export = Runtime.LogExportManager;
+            export.usbDrive = (DriveInfo)Activator.CreateInstance(typeof(DriveInfo),
+                BindingFlags.NonPublic | BindingFlags.Instance, null, new object[] { usb, "vfat" }, null);
+            export.CreateSystemKey();
+            export.CreateSystemKey();
+            Assert.Equal(SystemKeyFileState.None, export.UpdateKey);
+
+            var licensing = new C1Licensing("test-key");
+            licensing.ReadSystemConfigurationFileString(File.ReadAllText(Path.Combine(usb, "C1SystemKey.txt")));
+            var system = Assert.Single(licensing.Systems);
+            Assert.Equal(Runtime.SystemID, system.SystemName);
+            Assert.Equal(Runtime.InstrumentMac, system.MACAddress);
         }
 
         [Fact]
