@@ -112,7 +112,6 @@ namespace Gen2Controller
         /// Adds this instrument's line, system id and MAC address as the licence reads them
         /// (INSTRUMENT1,01-58-FD-3E-1D-0A), to C1SystemKey.txt at the root of the drive: New when
         /// the file is created, Update when the line is added, None when it is there already.
-        /// Without a MAC (no adapter up at start) no line is written and the key fails.
         /// </summary>
         public void CreateSystemKey()
         {
@@ -121,8 +120,6 @@ namespace Gen2Controller
             try
             {
                 string file = Path.Combine(usbDrive.RootDirectory.FullName, "C1SystemKey.txt");
-                if (string.IsNullOrEmpty(runtime.InstrumentMac))
-                    throw new InvalidOperationException("No network adapter was up at start: the instrument has no MAC address");
                 string id = runtime.SystemID + "," + runtime.InstrumentMac;
                 if (!File.Exists(file))
                 {
