@@ -1119,9 +1119,9 @@ namespace Gen2Controller
                     }
                     else if (currentToolsState == ToolsPageStates.Off)
                     {
-                        // Loaded with the loader open or opening: the page is chosen among
-                        // selection, confirmation and running. While the loader is still opening,
-                        // the page is left unchanged.
+                        // A loaded carrier with the loader idle or opening to eject it: the page is
+                        // chosen among selection, confirmation and running. While the loader is
+                        // still opening, the page is left unchanged.
                         if (instrument.LoaderModule.IsLoaded && (instrument.LoaderModule.State == LoaderModuleStates.IdleOpen || instrument.LoaderModule.State == LoaderModuleStates.Opening))
                         {
                             if (runtime.ScriptModule.State == ScriptModuleStates.Idle || runtime.ScriptModule.State == ScriptModuleStates.Simulating)

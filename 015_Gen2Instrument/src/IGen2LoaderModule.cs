@@ -107,7 +107,7 @@ namespace Gen2Instrument
         InMajorError = MajorError,
         FailedMoving = MajorError,
         READY = Loaded,
-        IdleOpen = Ejected,
+        IdleOpen = Loaded,
         Opening = Ejecting,
         Closing = Loading
     }

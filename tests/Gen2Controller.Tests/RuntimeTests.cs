@@ -137,6 +137,22 @@ namespace Gen2Controller.Tests
         }
 
         [Fact]
+        public void TheTouchWindowOffersScriptsForALoadedCarrierAndTheLoadPageOnceEjected()
+        {
+            // The touch window picks among script selection, confirmation and running for a loaded
+            // carrier in IdleOpen, keeps its page while Opening, and shows eject/load once the
+            // carrier is out; the run commands need CanRunScript.
+            var loader = Runtime.Instrument.LoaderModule;
+            f.LoadCarrier();
+            Assert.True(loader.IsLoaded && loader.State == LoaderModuleStates.IdleOpen && Runtime.CanRunScript);
+            Runtime.Eject();
+            Assert.True(RuntimeFixture.WaitFor(() => loader.State == LoaderModuleStates.Opening, 30), "not opening");
+            Assert.True(loader.IsLoaded);
+            Assert.True(RuntimeFixture.WaitFor(() => !loader.IsLoaded && loader.State != LoaderModuleStates.Opening, 30), "not ejected");
+            Assert.NotEqual(LoaderModuleStates.IdleOpen, loader.State);
+        }
+
+        [Fact]
         public void RunsAShortScriptToItsEndWithItsElapsedTime()
         {
             f.LoadCarrier();
