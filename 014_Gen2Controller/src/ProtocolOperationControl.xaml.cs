@@ -57,6 +57,7 @@ namespace Gen2Controller
         {
             ui.Runtime.DisplayProtocolMode = ListItemMode.Normal;
             ui.Runtime.PclManager.OperationMode = ProtocolOperationMode.Read;
+            ui.Runtime.LoadProtocols();
         }
 
     }

@@ -48,6 +48,7 @@ namespace Gen2Controller
                         // External mode makes the step builders copy from USB into the instrument.
                         ui.Runtime.DisplayScriptMode = ListItemMode.External;
                         ui.Runtime.ScriptManager.OperationMode = ScriptOperationMode.Read;
+                        ui.Runtime.ReadScriptsNProjects();
                     }
                 }
                 else
@@ -65,6 +66,7 @@ namespace Gen2Controller
             // checked later, when a copy starts.
             ui.Runtime.DisplayScriptMode = ListItemMode.Normal;
             ui.Runtime.ScriptManager.OperationMode = ScriptOperationMode.Read;
+            ui.Runtime.ReadScripts();
         }
     }
 }
