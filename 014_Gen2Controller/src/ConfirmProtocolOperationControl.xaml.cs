@@ -11,8 +11,8 @@ namespace Gen2Controller
     public partial class ConfirmProtocolOperationControl : UserControl
     {
         /// <summary>
-        /// Set to null by both AskProtocol overloads, so a question always starts with no pending
-        /// action.
+        /// yesAction is set by both AskProtocol overloads to the runtime's OperateProtocol, which
+        /// carries out the operation the manager's mode asks for.
         /// </summary>
         ProtocolEditor.Protocol pcl;
         UIContext ui;
@@ -30,7 +30,7 @@ namespace Gen2Controller
         public void AskProtocol(ProtocolEditor.Protocol pi)
         {
             pcl = pi;
-            yesAction = null;
+            yesAction = ui.Runtime.OperateProtocol;
             string psName = "";            
             switch (ui.Runtime.PclManager.OperationMode)
             {
@@ -51,7 +51,7 @@ namespace Gen2Controller
         public void AskProtocol(ProtocolEditor.Protocol pi, ProtocolEditor.ProtocolOperateConfirmEventArgs args=null)
         {
             this.NameTextBlock.Text = args.Content;
-            yesAction = null;
+            yesAction = ui.Runtime.OperateProtocol;
         }
 
         private void YesButton_Click(object sender, RoutedEventArgs e)

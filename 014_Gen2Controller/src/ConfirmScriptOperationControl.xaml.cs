@@ -54,6 +54,7 @@ namespace Gen2Controller
         private void YesButton_Click(object sender, RoutedEventArgs e)
         {
             ui.HideScriptOperationDialog();
+            ui.Runtime.OperateScript();
         }
 
         private void CancelButton_Click(object sender, RoutedEventArgs e)
