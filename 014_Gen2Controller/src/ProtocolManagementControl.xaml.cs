@@ -64,6 +64,10 @@ namespace Gen2Controller
 
                     currProtocol.Thumbnail = thumbCtrl;
                 }
+
+                tagInfos.Clear();
+                foreach (TagInfo tag in ui.Runtime.PclManager.BuildProtocolTags(proto))
+                    tagInfos.Add(tag);
             });
         }
 

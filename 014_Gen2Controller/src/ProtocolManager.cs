@@ -239,7 +239,7 @@ namespace Gen2Controller
 				Refreshed(this, EventArgs.Empty);
 		}
 
-		private List<TagInfo> BuildProtocolTags(IObservableCollectionEx<Protocol> pcls)
+		public List<TagInfo> BuildProtocolTags(IObservableCollectionEx<Protocol> pcls)
 		{
 			List<TagInfo> ptags = new List<TagInfo>();
 
