@@ -452,13 +452,14 @@ namespace Gen2Controller
 
 		/// <summary>
 		/// Eject is blocked while a script is running or changing state, and when the carrier is
-		/// already fully ejected. It is allowed after a load or eject error.
+		/// already fully ejected. It is allowed after a load or eject error, and after boot
+		/// (LoadedDown, where the instrument library leaves the loader).
 		/// </summary>
 		public bool CanEject
 		{
 			get
 			{
-				return instrument != null && ScriptModule.State != ScriptModuleStates.Running && ScriptModule.State != ScriptModuleStates.Pausing && ScriptModule.State != ScriptModuleStates.Resuming && ScriptModule.State != ScriptModuleStates.Aborting && instrument.LoaderModule.IsFullyEjected == false && (instrument.LoaderModule.State == LoaderModuleStates.Loaded || instrument.LoaderModule.State == LoaderModuleStates.ErrorOnLoading || instrument.LoaderModule.State == LoaderModuleStates.ErrorOnEjecting);
+				return instrument != null && ScriptModule.State != ScriptModuleStates.Running && ScriptModule.State != ScriptModuleStates.Pausing && ScriptModule.State != ScriptModuleStates.Resuming && ScriptModule.State != ScriptModuleStates.Aborting && instrument.LoaderModule.IsFullyEjected == false && (instrument.LoaderModule.State == LoaderModuleStates.Loaded || instrument.LoaderModule.State == LoaderModuleStates.LoadedDown || instrument.LoaderModule.State == LoaderModuleStates.ErrorOnLoading || instrument.LoaderModule.State == LoaderModuleStates.ErrorOnEjecting);
 			}
 		}
 
@@ -482,7 +483,7 @@ namespace Gen2Controller
 		{
 			get
 			{
-        return instrument != null && ScriptModule.State != ScriptModuleStates.Running && ScriptModule.State != ScriptModuleStates.Pausing && ScriptModule.State != ScriptModuleStates.Resuming && ScriptModule.State != ScriptModuleStates.Aborting && instrument.LoaderModule.IsFullyEjected == false && (instrument.LoaderModule.State == LoaderModuleStates.Ejecting || instrument.LoaderModule.State == LoaderModuleStates.Loaded || instrument.LoaderModule.State == LoaderModuleStates.ErrorOnLoading || instrument.LoaderModule.State == LoaderModuleStates.ErrorOnEjecting);
+        return instrument != null && ScriptModule.State != ScriptModuleStates.Running && ScriptModule.State != ScriptModuleStates.Pausing && ScriptModule.State != ScriptModuleStates.Resuming && ScriptModule.State != ScriptModuleStates.Aborting && instrument.LoaderModule.IsFullyEjected == false && (instrument.LoaderModule.State == LoaderModuleStates.Ejecting || instrument.LoaderModule.State == LoaderModuleStates.Loaded || instrument.LoaderModule.State == LoaderModuleStates.LoadedDown || instrument.LoaderModule.State == LoaderModuleStates.ErrorOnLoading || instrument.LoaderModule.State == LoaderModuleStates.ErrorOnEjecting);
 			}
 		}
 

@@ -34,6 +34,7 @@ namespace Gen2Controller.Tests
         public readonly string Root;
         public readonly RuntimeContext Runtime;
         public readonly List<string> ActiveUsersAtStart;
+        public bool CanEjectAfterBoot;
 
         public RuntimeFixture()
         {
@@ -72,6 +73,7 @@ namespace Gen2Controller.Tests
             ActiveUsersAtStart = Runtime.UserManager.ActiveUsers.Select(u => u.Name).ToList();
             Runtime.Startup();
             WaitFor(() => Runtime.State == RuntimeContextStates.Idle, 60);
+            CanEjectAfterBoot = Runtime.CanEject;
         }
 
         public static bool WaitFor(Func<bool> condition, int seconds)
@@ -121,6 +123,8 @@ namespace Gen2Controller.Tests
 
             // On a first start (no user file yet) the default user is listed for log in.
             Assert.Equal(new[] { "Admin" }, f.ActiveUsersAtStart);
+            // The touch window's Eject opens the loader that boot left closed, for a carrier.
+            Assert.True(f.CanEjectAfterBoot);
 
             // info() is required of each script; another script's info() must not describe it.
             var noInfo = Runtime.ScriptManager.Scripts.Single(s => s.Script.ShortStorageReference == "no_info");
