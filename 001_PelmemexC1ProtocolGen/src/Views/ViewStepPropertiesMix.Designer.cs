@@ -287,7 +287,6 @@ namespace Pelmemex.C1.ProtocolGen.Views
             // 
             // textEditStepName
             // 
-            this.textEditStepName.DataBindings.Add(new System.Windows.Forms.Binding("EditValue", this.bindingSource1, "Name", true));
             this.textEditStepName.Location = new System.Drawing.Point(166, 2);
             this.textEditStepName.Name = "textEditStepName";
             this.textEditStepName.Properties.MaxLength = 100;

@@ -112,6 +112,7 @@ namespace Pelmemex.C1.ProtocolGen.Views
             spinEditIncubationTemperature.DataBindings.Clear();
             buttonEditThermalProtocol.DataBindings.Clear();
             colorEditDisplayColor.DataBindings.Clear();
+            textEditStepName.DataBindings.Clear();
             // Bindings are removed first so that these zero values are written only to the editors
             // and never to the previous step.
             spinEditIncubationTemperatureDuration.EditValue = 0;
@@ -130,6 +131,11 @@ namespace Pelmemex.C1.ProtocolGen.Views
 
             spinEditIncubationTemperatureDuration.Properties.MinValue = step.Incubation.IncubationTimeParam.MinValue;
             spinEditIncubationTemperatureDuration.Properties.MaxValue = step.Incubation.IncubationTimeParam.MaxValue;
+
+            // The name is bound here with the others: Mono binds a designer binding only when the
+            // box is given a binding context, which this box never is once its parents have taken
+            // theirs while the view loaded.
+            this.textEditStepName.DataBindings.Add(new Binding("EditValue", bindingSource1, "Name", true));
 
             // Bind Reagent Mix Name
             this.buttonEditReagent.DataBindings.Add(new Binding("EditValue", step.Reagent, "Name", false, DataSourceUpdateMode.OnValidation));
