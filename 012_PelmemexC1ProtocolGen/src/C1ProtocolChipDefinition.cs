@@ -99,6 +99,11 @@ namespace Pelmemex.C1.ProtocolGen
 				get { return GetVariable("FlowthroughTime"); }
 			}
 
+			public ScriptVariable Variable_ReagentLoadTime
+			{
+				get { return GetVariable("ReagentLoadTime"); }
+			}
+
 			private ScriptVariable GetVariable(string name)
 			{
 				return ScriptDefaults.FirstOrDefault(x => x.Name == name) ?? new ScriptVariable { Name = name, Field = string.Empty, Value = "0" };

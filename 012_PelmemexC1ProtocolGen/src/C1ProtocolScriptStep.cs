@@ -229,11 +229,16 @@ namespace Pelmemex.C1.ProtocolGen
 		}
 
 		/// <summary>
-		/// The load time is the template's ReagentLoadTime parameter; nothing in the shipped data
-		/// derives it from anything else, so there is nothing to update.
+		/// Sets the ReagentLoadTime parameter to the chip definition's ReagentLoadTime script
+		/// variable (of its first barcode), where the step has the one and the chip the other.
 		/// </summary>
 		public void UpdateReagentLoadTime()
 		{
+			IC1ProtocolParameter loadTime = GetParameterByName("ReagentLoadTime");
+			if (loadTime != null && ChipDef != null && ChipDef.Barcodes.Length > 0 && !string.IsNullOrEmpty(ChipDef.Barcodes[0].Variable_ReagentLoadTime.Field))
+			{
+				loadTime.Value = ChipDef.Barcodes[0].Variable_ReagentLoadTime.Int32Value;
+			}
 		}
 
 		#endregion

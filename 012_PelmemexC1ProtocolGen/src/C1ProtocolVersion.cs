@@ -233,7 +233,10 @@ namespace Pelmemex.C1.ProtocolGen
 			{
 				foreach (C1ProtocolScriptStep step in script.Steps)
 				{
-					step.ClearExperimentChambers();
+					if (!step.ExperimentChambers.ReadOnly)
+					{
+						step.ClearExperimentChambers();
+					}
 				}
 				foreach (C1ProtocolReagent reagent in script.Reagents.Concat(script.Steps.Select(x => x.Reagent)).Distinct())
 				{

@@ -166,7 +166,7 @@ namespace ProtocolGen.Tests
         }
 
         [Fact]
-        public void ClearAssignmentsEmptiesTheInletsAndChambersOfTheVersion()
+        public void ClearAssignmentsEmptiesTheInletsAndChambersTheUserAssignedAndKeepsTheAutomaticChambers()
         {
             Run(() =>
             {
@@ -180,7 +180,7 @@ namespace ProtocolGen.Tests
                 {
                     var step = ScriptBuilder.Step(version, name);
                     Assert.True(step.Reagent.ChipInletAssigments == null || step.Reagent.ChipInletAssigments.Length == 0, name);
-                    Assert.True(step.ExperimentChamberAssigments == null || step.ExperimentChamberAssigments.Length == 0, name);
+                    Assert.Equal(step.ExperimentChambers.ReadOnly, step.ExperimentChamberAssigments.Length > 0);
                 }
             });
         }

@@ -141,6 +141,7 @@ namespace ProtocolGen.Tests
             var version = ScriptBuilder.NewProject(ctrl);
             ScriptBuilder.AssignAll(version);
             version.Name = "Saved protocol";
+            ScriptBuilder.Step(version, "Stain Cells").GetParameterByName("ReagentLoadTime").Value = 120;
             string file = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".c1p");
             try
             {
@@ -157,6 +158,8 @@ namespace ProtocolGen.Tests
                 var stain = ScriptBuilder.Step(loaded, "Stain Cells");
                 Assert.Same(stain.Script, loaded.Scripts[1]);
                 Assert.Equal(new[] { "3" }, stain.Reagent.ChipInletAssigments);
+                // Load time comes back from the chip definition (ReagentLoadTime 60).
+                Assert.Equal(60, stain.Param_ReagentLoadTime);
                 Assert.Equal(ScriptStepState.Complete, new StepCompleteness(stain).StepState);
                 Assert.False(other.IsProjectModified());
             }
