@@ -1,5 +1,6 @@
 using System;
 using System.Windows.Forms;
+using DevExpress.XtraEditors;
 using Pelmemex.C1.ProtocolGen.Forms;
 
 namespace Pelmemex.C1.ProtocolGen
@@ -20,6 +21,9 @@ namespace Pelmemex.C1.ProtocolGen
                 return;
             }
 
+            // A command that fails shows its error and the program goes on with the open project, as
+            // on .NET Framework; without a handler Mono ends the process.
+            Application.ThreadException += (sender, e) => XtraMessageBox.Show(e.Exception.Message, Application.ProductName, MessageBoxButtons.OK, MessageBoxIcon.Error);
             Application.Run(new AlternateMainForm());
         }
     }
