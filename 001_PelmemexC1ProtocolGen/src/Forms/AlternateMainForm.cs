@@ -552,7 +552,9 @@ namespace Pelmemex.C1.ProtocolGen.Forms
                 C1Licensing system = ControllerLicensing.GetSystemSecurity();
                 LicenseForm dlg = new LicenseForm(system);
                 if (dlg.ShowDialog(this) == DialogResult.OK)
-                ControllerLicensing.WriteLicenseDataToRegistry(system.EncryptedLicenseText);
+                {
+                    ControllerLicensing.WriteLicenseDataToRegistry(system.EncryptedLicenseText);
+                }
             }
             catch (System.Exception ex)
             {
