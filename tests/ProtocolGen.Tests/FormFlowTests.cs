@@ -105,6 +105,10 @@ namespace ProtocolGen.Tests
                     var text = string.Join("\n", report.PrintingSystem.Pages.SelectMany(p => p));
                     Assert.Contains("Staining Mix", text);
                     Assert.Contains("Protocol Worksheet Staining v1", text);
+                    // Kit columns under the kit's part number, colours as colours, images left out.
+                    Assert.Contains("PMX-100: True", text);
+                    Assert.Contains("Color: #32CD32", text);
+                    Assert.DoesNotContain("System.Drawing", text);
                     using (new DialogAnswers((f, n) => { if (n == 0) f.Close(); }))
                     {
                         report.ShowPreviewDialog();

@@ -112,9 +112,6 @@ namespace DevExpress.XtraPrinting.Control
             }
         }
 
-        /// <summary>The text shown.</summary>
-        public string DocumentText => view.Text;
-
         private void OnDocumentChanged(object sender, EventArgs e) => view.Text = printingSystem?.ToText() ?? string.Empty;
     }
 }

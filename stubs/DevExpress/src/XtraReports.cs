@@ -21,7 +21,6 @@ namespace DevExpress.XtraReports.UI
         public string Name { get; set; } = string.Empty;
         public string DisplayName { get; set; }
         public object DataSource { get; set; }
-        public string DataMember { get; set; } = string.Empty;
         public PrintingSystem PrintingSystem { get; } = new PrintingSystem();
 
         /// <summary>Lays the data out as text pages in PrintingSystem.</summary>
@@ -40,18 +39,15 @@ namespace DevExpress.XtraReports.UI
             yield return DisplayName ?? Name;
             yield return new string('=', Math.Max(3, (DisplayName ?? Name).Length));
             yield return string.Empty;
-            foreach (string line in DescribeData(DataSource, DataMember)) yield return line;
+            foreach (string line in DescribeData(DataSource)) yield return line;
         }
 
         /// <summary>Plain text of a DataSet, DataTable or list.</summary>
-        protected static IEnumerable<string> DescribeData(object source, string member)
+        private IEnumerable<string> DescribeData(object source)
         {
             if (source is DataSet ds)
             {
-                IEnumerable<DataTable> tables = ds.Tables.Cast<DataTable>();
-                if (!string.IsNullOrEmpty(member) && ds.Tables.Contains(member))
-                    tables = new[] { ds.Tables[member] }.Concat(tables.Where(t => t.TableName != member));
-                foreach (DataTable t in tables)
+                foreach (DataTable t in ds.Tables)
                     foreach (string l in DescribeTable(t)) yield return l;
             }
             else if (source is DataTable table)
@@ -71,7 +67,7 @@ namespace DevExpress.XtraReports.UI
                 yield return source.ToString();
         }
 
-        private static IEnumerable<string> DescribeTable(DataTable t)
+        private IEnumerable<string> DescribeTable(DataTable t)
         {
             if (t.Rows.Count == 0) yield break;
             yield return t.TableName;
@@ -85,14 +81,24 @@ namespace DevExpress.XtraReports.UI
                 foreach (DataColumn c in t.Columns)
                 {
                     object v = row[c];
-                    if (v == null || v is DBNull || v is byte[]) continue;
-                    string text = Convert.ToString(v, CultureInfo.CurrentCulture);
+                    if (v == null || v is DBNull) continue;
+                    string text = GetText(c, v);
                     if (string.IsNullOrEmpty(text)) continue;
-                    yield return string.Format("  {0}: {1}", c.Caption ?? c.ColumnName, text);
+                    yield return string.Format("  {0}: {1}", GetCaption(c), text);
                 }
             }
             yield return string.Empty;
         }
+
+        /// <summary>The heading of a column's values: its caption.</summary>
+        protected virtual string GetCaption(DataColumn column) => column.Caption;
+
+        /// <summary>
+        /// The text of a filled value; images (and image bytes), which text pages cannot draw,
+        /// are left out.
+        /// </summary>
+        protected virtual string GetText(DataColumn column, object value) =>
+            value is System.Drawing.Image || value is byte[] ? null : Convert.ToString(value, CultureInfo.CurrentCulture);
 
         private void EnsureDocument() { if (!created) CreateDocument(); }
 
