@@ -144,7 +144,8 @@ namespace ProtocolGen.Tests
                     Assert.NotNull(version.GenerateScriptsDate);
                     Assert.Equal(pyc, dlg.Results.Length);
                     Assert.Equal(pyc, estimates.Count);
-                    Assert.True(estimates.Values.Max() > TimeSpan.FromMinutes(1));
+                    // Stain: load 60 s, mix 120 s and its 10 min incubation at 37 °C.
+                    Assert.True(estimates.Single(x => x.Key.Contains(" Stain v1")).Value >= TimeSpan.FromSeconds(60 + 120 + 600));
                 }
             }
             finally

@@ -16,10 +16,11 @@ LICENSED_SYSTEMS = [
 
 def info():
     script.CommonScriptNames.Add("#####LIBRARY_NAME#####")
+    for mac in LICENSED_SYSTEMS:
+        script.Macs.Add(mac)
 
 
 def main():
-    check_license(LICENSE_TEXT, LICENSED_SYSTEMS)
     check_barcode(SUPPORTED_BARCODES)
     prime()
     finish()

@@ -26,10 +26,11 @@ REQUIRED_FILES = [
 
 def info():
     script.CommonScriptNames.Add("#####LIBRARY_NAME#####")
+    for mac in LICENSED_SYSTEMS:
+        script.Macs.Add(mac)
 
 
 def main():
-    check_license(LICENSE_TEXT, LICENSED_SYSTEMS)
     check_barcode(SUPPORTED_BARCODES)
     <!EXECBLOCK_CAPTUREFLOWTHROUGH!>
     <!EXECBLOCK_MIXBACKLOAD!>
