@@ -270,6 +270,7 @@ namespace ProtocolGen.Tests
                     var editor = Find<ViewStepPropertiesMix>(page, "viewStepPropertiesMix1");
                     var step = editor.Step;
                     Assert.Equal("Stain Cells", step.Name);
+                    Assert.Equal("Stain Cells", Find<DevExpress.XtraEditors.TextEdit>(editor, "textEditStepName").Text);
 
                     // Reagent: the library mix chosen in the reagent dialog, confirmed.
                     string mixName = form.ProtocolControl.SystemReagentLibrary.ReagentMixes.First(m => m.Name != step.Reagent.Name).Name;
