@@ -8,7 +8,6 @@ using System.ComponentModel;
 using System.Data;
 using System.Globalization;
 using System.IO;
-using System.Linq;
 using System.Windows.Forms;
 using DevExpress.XtraPrinting;
 
