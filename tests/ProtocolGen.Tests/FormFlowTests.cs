@@ -105,6 +105,10 @@ namespace ProtocolGen.Tests
                     var text = string.Join("\n", report.PrintingSystem.Pages.SelectMany(p => p));
                     Assert.Contains("Staining Mix", text);
                     Assert.Contains("Protocol Worksheet Staining v1", text);
+                    // Kit columns under the kit's part number, colours as colours, images left out.
+                    Assert.Contains("PMX-100: True", text);
+                    Assert.Contains("Color: #32CD32", text);
+                    Assert.DoesNotContain("System.Drawing", text);
                     using (new DialogAnswers((f, n) => { if (n == 0) f.Close(); }))
                     {
                         report.ShowPreviewDialog();
@@ -140,7 +144,8 @@ namespace ProtocolGen.Tests
                     Assert.NotNull(version.GenerateScriptsDate);
                     Assert.Equal(pyc, dlg.Results.Length);
                     Assert.Equal(pyc, estimates.Count);
-                    Assert.True(estimates.Values.Max() > TimeSpan.FromMinutes(1));
+                    // Stain: load 60 s, mix 120 s and its 10 min incubation at 37 °C.
+                    Assert.True(estimates.Single(x => x.Key.Contains(" Stain v1")).Value >= TimeSpan.FromSeconds(60 + 120 + 600));
                 }
             }
             finally
