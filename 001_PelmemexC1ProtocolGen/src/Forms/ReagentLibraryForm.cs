@@ -122,7 +122,7 @@ namespace Pelmemex.C1.ProtocolGen.Forms
         {
             using (Form pick = new Form())
             {
-                ListBox list = new ListBox { Dock = DockStyle.Fill };
+                ListBox list = new ListBox { Dock = DockStyle.Fill, DisplayMember = "Name" };
                 foreach (ReagentMix mix in this.protocolControl.SystemReagentLibrary.ReagentMixes.OrderBy(x => x.Name))
                 {
                     list.Items.Add(mix);

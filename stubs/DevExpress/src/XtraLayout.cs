@@ -196,7 +196,6 @@ namespace DevExpress.XtraLayout
             if (control == null) return;
             var cb = new Rectangle(inner.X + cw, inner.Y, Math.Max(0, inner.Width - cw), inner.Height);
             if (!FillControlToClientArea) cb.Height = Math.Min(cb.Height, control.Height);
-            if (control.Parent != Owner && Owner != null) control.Parent = Owner;
             control.Bounds = cb;
             control.Visible = true;
             control.Enabled = EffectiveEnabled;

@@ -89,13 +89,9 @@ namespace DevExpress.XtraTab
         protected override void OnControlRemoved(ControlEventArgs e)
         {
             base.OnControlRemoved(e);
-            if (e.Control == current) PageRemoved();
-        }
-
-        private void PageRemoved()
-        {
-            if (TabPages.Count == 0) { XtraTabPage prev = current; current = null; SelectedPageChanged?.Invoke(this, new TabPageChangedEventArgs(prev, null)); }
-            else RaiseIfChanged();
+            // When the selected page was the last one, Mono's index still points past the end here;
+            // it moves the index after this call and raises SelectedIndexChanged itself.
+            if (e.Control == current && SelectedIndex < TabCount) RaiseIfChanged();
         }
 
         public void BeginInit() { }
