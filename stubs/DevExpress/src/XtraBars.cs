@@ -150,8 +150,6 @@ namespace DevExpress.XtraBars
         public string Name { get; set; }
         public LinksInfo LinksPersistInfo { get; } = new LinksInfo();
 
-        public event EventHandler CloseUp;
-
         internal static void Fill(ToolStripItemCollection target, LinksInfo links)
         {
             foreach (LinkPersistInfo info in links)
@@ -171,7 +169,6 @@ namespace DevExpress.XtraBars
             strip?.Dispose();
             strip = new ContextMenuStrip();
             Fill(strip.Items, LinksPersistInfo);
-            strip.Closed += (s, e) => CloseUp?.Invoke(this, EventArgs.Empty);
             if (strip.Items.Count > 0) strip.Show(screenPoint);
         }
 
@@ -180,8 +177,6 @@ namespace DevExpress.XtraBars
             Manager = manager;
             ShowPopup(screenPoint);
         }
-
-        public void HidePopup() => strip?.Close();
 
         public void BeginInit() { }
         public void EndInit() { }
