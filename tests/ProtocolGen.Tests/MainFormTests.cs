@@ -270,6 +270,9 @@ namespace ProtocolGen.Tests
                     var editor = Find<ViewStepPropertiesMix>(page, "viewStepPropertiesMix1");
                     var step = editor.Step;
                     Assert.Equal("Stain Cells", step.Name);
+                    // The previous step's editors are gone from the panel: a disposed one left
+                    // there made the window's mnemonic walk (a typed Space) loop forever.
+                    Assert.DoesNotContain(All(editor), c => c.IsDisposed);
 
                     // Reagent: the library mix chosen in the reagent dialog, confirmed.
                     string mixName = form.ProtocolControl.SystemReagentLibrary.ReagentMixes.First(m => m.Name != step.Reagent.Name).Name;
@@ -282,7 +285,9 @@ namespace ProtocolGen.Tests
                     using (AnswerMessageBox("Yes"))
                     {
                         var reagentEdit = Find<DevExpress.XtraEditors.ButtonEdit>(editor, "buttonEditReagent");
-                        All(reagentEdit).OfType<Button>().First().PerformClick();
+                        var button = All(reagentEdit).OfType<Button>().First();
+                        Assert.Equal(reagentEdit.Height, button.Height);
+                        button.PerformClick();
                     }
                     Assert.Equal(mixName, step.Reagent.Name);
 
@@ -335,6 +340,8 @@ namespace ProtocolGen.Tests
                     Pump(() => form.Text == "C1 Script Builder - Staining.c1p*", 5000);
                     Menu(form, "saveToolStripMenuItemSave").PerformClick();
 
+                    // Closed from a later tab than the first, as the user leaves it.
+                    Tab(form, "Protocol Recipe");
                     Menu(form, "closeToolStripMenuItem").PerformClick();
                     Assert.Null(form.ProtocolControl.Project);
                     Assert.False(Find<Control>(form, "xtraTabControl1").Visible);
