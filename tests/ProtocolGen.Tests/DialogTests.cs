@@ -138,8 +138,17 @@ namespace ProtocolGen.Tests
                 ctrl.UserReagentLibrary.LibraryPath = Path.Combine(folder, "UserReagentMixLibrary.xml");
                 using (var dlg = new ReagentLibraryForm(ctrl))
                 {
+                    dlg.Show();
                     var mix = dlg.AddMix("Fixative");
-                    mix.ReagentComponents.Add(new ReagentComponent { Name = "Formaldehyde", PartNumber = "F-1", StockConcentration = 4 });
+                    // A component typed into the grid's new row, which is then left.
+                    var grid = DialogAnswers.All(dlg).OfType<DataGridView>().Single();
+                    foreach (var typed in new[] { Tuple.Create("Name", "Formaldehyde"), Tuple.Create("PartNumber", "F-1"), Tuple.Create("StockConcentration", "4") })
+                    {
+                        grid.CurrentCell = grid.Rows[0].Cells[typed.Item1];
+                        grid.BeginEdit(true);
+                        grid.EditingControl.Text = typed.Item2;
+                    }
+                    grid.CurrentCell = grid.Rows[grid.NewRowIndex].Cells[0];
                     Assert.Throws<ArgumentException>(() => dlg.AddMix("fixative"));
                     dlg.SaveLibrary();
                 }
@@ -148,6 +157,7 @@ namespace ProtocolGen.Tests
                 var read = saved.ReagentMixes.Single();
                 Assert.Equal("Fixative", read.Name);
                 Assert.Equal("F-1", read.ReagentComponents.Single().PartNumber);
+                Assert.Equal(4, read.ReagentComponents.Single().StockConcentration);
             }
             finally
             {

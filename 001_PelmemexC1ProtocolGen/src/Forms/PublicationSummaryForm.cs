@@ -75,8 +75,8 @@ namespace Pelmemex.C1.ProtocolGen.Forms
             this.spinEditPrepTime.Value = Math.Max(0, this.data.Performance.PrepTimeHours);
             this.spinEditLevelOfValidation.Value = Math.Max(0, this.data.LevelOfValidation);
             this.memoEditPerformance.Text = this.data.Performance.Description;
-            this.gridTestedCells.DataSource = new BindingList<C1ProtocolVersionSubmissionData.TestedCellData>(this.data.Performance.TestedCells);
-            this.gridPublications.DataSource = new BindingList<HyperlinkData>(this.data.Performance.Publications);
+            ListGrid.Show(this.gridTestedCells, this.data.Performance.TestedCells);
+            ListGrid.Show(this.gridPublications, this.data.Performance.Publications);
             UpdateAttachments();
 
             if ((this.version.ChipDefinition != null) && (this.version.ChipDefinition.PublicationControl != null))

@@ -69,7 +69,7 @@ namespace Pelmemex.C1.ProtocolGen.Forms
             this.textBoxName.Text = (mix != null) ? mix.Name : string.Empty;
             this.comboBoxType.SelectedItem = (mix != null) ? (object)mix.MixType : null;
             this.textBoxInstructions.Text = (mix != null) ? mix.SpecialInstructions : string.Empty;
-            this.dataGridViewComponents.DataSource = (mix != null) ? new BindingList<ReagentComponent>(mix.ReagentComponents) : null;
+            ListGrid.Show(this.dataGridViewComponents, mix?.ReagentComponents);
             this.updating = false;
         }
 
