@@ -33,10 +33,8 @@ namespace ActiproSoftware.Windows.DocumentManagement
         Uri Location { get; }
     }
 
-    /// <summary>The list of recently opened documents (kept in memory here).</summary>
+    /// <summary>The recent documents list of the application menu (holds none here).</summary>
     public class RecentDocumentManager : FrameworkElement
     {
-        private readonly System.Collections.ObjectModel.ObservableCollection<IDocumentReference> documents = new System.Collections.ObjectModel.ObservableCollection<IDocumentReference>();
-        public System.Collections.ObjectModel.ObservableCollection<IDocumentReference> Documents { get { return documents; } }
     }
 }
