@@ -1471,6 +1471,9 @@ namespace Gen2Controller
 		{
 			lock (accessActiveScriptsLock)
 			{
+				// null while this thread rebuilds the list: the ScriptManager refresh it set off calls back here
+				if (activeScripts == null)
+					return;
 				if (forceUpdate || this.currentUser != lastActiveUser || this.LastBarcode != lastActiveBarcode)
 				{
 					// The old list is emptied before it is replaced, so anyone still holding the
@@ -1512,6 +1515,8 @@ namespace Gen2Controller
 		{
 			lock (accessAllScriptsLock)
 			{
+				if (allScripts == null)
+					return;
 				// lastActiveUser is shared with UpdateActiveScripts. Whichever method updates it
 				// first stops the other's unforced call from seeing a user change.
 				if (forceUpdate || this.currentUser != lastActiveUser)

@@ -48,17 +48,7 @@ namespace Gen2Controller.Tests
             FolderManager.RampRatesConfigurationFile = Path.Combine(Root, "RampRates.xml");
             Directory.CreateDirectory(FolderManager.UserFolder);
 
-            // Scripts are stored encoded, as the instrument keeps them.
-            string inputs = Path.Combine(Path.GetDirectoryName(typeof(RuntimeTests).Assembly.Location), "Inputs", "Scripts");
-            foreach (string file in Directory.GetFiles(inputs, "*", SearchOption.AllDirectories))
-            {
-                string dest = Path.Combine(FolderManager.InternalScript, file.Substring(inputs.Length + 1));
-                Directory.CreateDirectory(Path.GetDirectoryName(dest));
-                if (file.EndsWith(".py"))
-                    Cipher.WriteEncodedFile(File.ReadAllText(file), dest + "c", Cipher.Scheme.VelnoriaScheme);
-                else
-                    File.Copy(file, dest);
-            }
+            Directory.CreateDirectory(FolderManager.InternalScript);
 
             var container = Gen2Container.Current;
             container.RegisterType<RuntimeContext>(new ContainerControlledLifetimeManager());
@@ -74,6 +64,19 @@ namespace Gen2Controller.Tests
             Runtime.Startup();
             WaitFor(() => Runtime.State == RuntimeContextStates.Idle, 60);
             CanEjectAfterBoot = Runtime.CanEject;
+
+            // The instrument booted on an empty scripts folder; scripts come afterwards.
+            // Scripts are stored encoded, as the instrument keeps them.
+            string inputs = Path.Combine(Path.GetDirectoryName(typeof(RuntimeTests).Assembly.Location), "Inputs", "Scripts");
+            foreach (string file in Directory.GetFiles(inputs, "*", SearchOption.AllDirectories))
+            {
+                string dest = Path.Combine(FolderManager.InternalScript, file.Substring(inputs.Length + 1));
+                Directory.CreateDirectory(Path.GetDirectoryName(dest));
+                if (file.EndsWith(".py"))
+                    Cipher.WriteEncodedFile(File.ReadAllText(file), dest + "c", Cipher.Scheme.VelnoriaScheme);
+                else
+                    File.Copy(file, dest);
+            }
         }
 
         public static bool WaitFor(Func<bool> condition, int seconds)
@@ -130,6 +133,16 @@ namespace Gen2Controller.Tests
             var noInfo = Runtime.ScriptManager.Scripts.Single(s => s.Script.ShortStorageReference == "no_info");
             Assert.False(noInfo.IsValid);
             Assert.Equal("no_info", noInfo.Name);
+        }
+
+        [Fact]
+        public void BootsOnAnEmptyScriptsFolderAndReadsTheScriptsAddedAfterwards()
+        {
+            // The fixture wrote its scripts into the folder after the boot.
+            Assert.Equal(RuntimeContextStates.Idle, Runtime.State);
+            Runtime.ReadScripts();
+            Assert.True(RuntimeFixture.WaitFor(() => Runtime.AllScripts != null
+                && Runtime.AllScripts.Any(t => t.Scripts.Any(s => s.Name == "Short run")), 30), "not listed");
         }
 
         [Fact]
