@@ -146,5 +146,54 @@ namespace Gen2UI
 			get { return (DeviceVisualizerStates)GetValue(RealStatesProperty); }
 			set { SetValue(RealStatesProperty, value); }
 		}
+
+		/// <summary>
+		/// Each input of the paired visualizer's layout shows the pressure of its state in the upper
+		/// half of its box and the measured (real) pressure over RealBackground in the lower half.
+		/// </summary>
+		protected override void OnRender(DrawingContext drawingContext)
+		{
+			if (currentCarrierVisualizer == null)
+			{
+				return;
+			}
+
+			if (tf == null)
+			{
+				tf = new Typeface(FontFamily, FontStyle, FontWeight, FontStretch);
+			}
+
+			foreach (var info in currentCarrierVisualizer.inputInfoMapping.Values)
+			{
+				PneumaticDeviceState state;
+				Rect upper = new Rect(info.Box.Left, info.Box.Top, info.Box.Width, info.Box.Height / 2);
+
+				if (States != null && States.States.TryGetValue(info.Input, out state))
+				{
+					DrawState(drawingContext, state, upper, Background);
+				}
+
+				// The real state of an input is looked up once per states object.
+				if (RealStates != null && (realStateMappings.TryGetValue(info.Input, out state) || RealStates.States.TryGetValue(info.Input, out state)))
+				{
+					realStateMappings[info.Input] = state;
+					upper.Offset(0, upper.Height);
+					DrawState(drawingContext, state, upper, RealBackground);
+				}
+			}
+		}
+
+		void DrawState(DrawingContext drawingContext, PneumaticDeviceState state, Rect box, Brush background)
+		{
+			var pressureState = state as SingleInputMultipleOutputPneumaticDeviceState;
+			if (pressureState == null)
+			{
+				return;
+			}
+
+			drawingContext.DrawRectangle(background, null, box);
+			var text = new FormattedText(Math.Round(pressureState.PressureState.Pressure, 1).ToString(), System.Globalization.CultureInfo.CurrentCulture, this.FlowDirection, tf, this.FontSize, this.Foreground);
+			drawingContext.DrawText(text, new Point(box.Left + (box.Width - text.Width) / 2, box.Top + (box.Height - text.Height) / 2));
+		}
 	}
 }
