@@ -115,4 +115,29 @@ public class ProtocolEditorDialogTests
             Assert.Equal(60.0, ((ProtocolSliceTemplate)originalCycle.Slices[1]).Temperature);
         }
     }
+
+    [Fact]
+    public void ButtonsBuildAProtocolFromNoneOnTheSegmentAndSliceLastClicked()
+    {
+        using (var dialog = new ProtocolEditorDialog(false))
+        {
+            dialog.Template = null;
+            dialog.Show();
+            Application.DoEvents();
+            var control = Find<ProtocolControl>(dialog, "protocolControl");
+            int y = control.ClientSize.Height / 2;
+            Find<Button>(dialog, "buttonAddSegment").PerformClick();
+            Find<Button>(dialog, "buttonAddSegment").PerformClick();
+
+            Mouse(control, "OnMouseClick", Scan(control, y).First().Item3 + 2, y, 1);
+            Find<Button>(dialog, "buttonAddSlice").PerformClick();
+            Mouse(control, "OnMouseClick", Scan(control, y).Last().Item3 + 2, y, 1);
+            Find<Button>(dialog, "buttonDeleteSegment").PerformClick();
+            Find<Button>(dialog, "buttonOK").PerformClick();
+
+            Assert.Equal(DialogResult.OK, dialog.DialogResult);
+            var segment = (ProtocolSegmentTemplate)dialog.Template.Segments.Single();
+            Assert.Equal("Segment 1: Slice 1, Slice 2", segment.Name + ": " + string.Join(", ", segment.Slices.Cast<ProtocolSliceTemplate>().Select(s => s.Name)));
+        }
+    }
 }
