@@ -70,6 +70,17 @@ namespace ProtocolGen.Tests
             return path;
         }
 
+        /// <summary>
+        /// A controller whose user reagent library is an empty file in the folder.
+        /// </summary>
+        static ControllerProject UserLibraryIn(string folder)
+        {
+            var ctrl = ScriptBuilder.LoadController();
+            ctrl.UserReagentLibrary.LibraryPath = Path.Combine(folder, "UserReagentMixLibrary.xml");
+            ctrl.UserReagentLibrary.WriteXmlFile(null);
+            return ctrl;
+        }
+
         static C1ProtocolVersion AssignedProject(ControllerProject ctrl)
         {
             var version = ScriptBuilder.NewProject(ctrl);
@@ -131,11 +142,10 @@ namespace ProtocolGen.Tests
         [Fact]
         public void ReagentMixLibraryEditorAddsAMixAndSaves()
         {
-            var ctrl = ScriptBuilder.LoadController();
             string folder = TempFolder();
             try
             {
-                ctrl.UserReagentLibrary.LibraryPath = Path.Combine(folder, "UserReagentMixLibrary.xml");
+                var ctrl = UserLibraryIn(folder);
                 using (var dlg = new ReagentLibraryForm(ctrl))
                 {
                     dlg.Show();
@@ -158,6 +168,26 @@ namespace ProtocolGen.Tests
                 Assert.Equal("Fixative", read.Name);
                 Assert.Equal("F-1", read.ReagentComponents.Single().PartNumber);
                 Assert.Equal(4, read.ReagentComponents.Single().StockConcentration);
+            }
+            finally
+            {
+                Directory.Delete(folder, true);
+            }
+        }
+
+        [Fact]
+        public void ReagentMixLibraryCancelLeavesTheLibraryAsItWas()
+        {
+            string folder = TempFolder();
+            try
+            {
+                var ctrl = UserLibraryIn(folder);
+                using (var dlg = new ReagentLibraryForm(ctrl))
+                using (new DialogAnswers((form, n) => { dlg.AddMix("Fixative"); DialogAnswers.Click(dlg, "Cancel"); }))
+                {
+                    Assert.Equal(DialogResult.Cancel, dlg.ShowDialog());
+                }
+                Assert.Empty(ctrl.UserReagentLibrary.ReagentMixes);
             }
             finally
             {

@@ -9,8 +9,9 @@ namespace Pelmemex.C1.ProtocolGen.Forms
 {
     /// <summary>
     /// Edits the user reagent mix library: add, copy from the system library or remove mixes,
-    /// edit a mix's components. Save writes the library file and returns OK (the caller reloads
-    /// the library).
+    /// edit a mix's components. The dialog edits the library as read from its file, so Cancel
+    /// leaves the caller's library as it was; Save writes the file and returns OK (the caller
+    /// reloads the library).
     /// </summary>
     public class ReagentLibraryForm : XtraForm
     {
@@ -31,7 +32,7 @@ namespace Pelmemex.C1.ProtocolGen.Forms
         public ReagentLibraryForm(ControllerProject ctrl)
         {
             this.protocolControl = ctrl;
-            this.library = ctrl.UserReagentLibrary;
+            this.library = ReagentLibrary.ReadXmlFile(ctrl.UserReagentLibrary.LibraryPath);
             InitializeComponent();
             this.comboBoxType.Items.AddRange(new object[] { ReagentMix.ReagentMixType.Primary, ReagentMix.ReagentMixType.Secondary });
             UpdateMixList(null);
