@@ -324,6 +324,27 @@ namespace ProtocolGen.Tests
         }
 
         [Fact]
+        public void ExitWithAProjectOpenAsksOnceAndEndsOnNo()
+        {
+            OnUiThread(() =>
+            {
+                var form = Start();
+                NewFromTemplate(form, "Staining");
+                var asked = new List<string>();
+                // A command that fails shows its error, as Main has it shown.
+                ThreadExceptionEventHandler failed = (s, e) => asked.Add(e.Exception.Message);
+                Application.ThreadException += failed;
+                using (Answer<Form>(dlg => { if (dlg.GetType().Name.Contains("MessageBox")) { asked.Add(dlg.Text); Click(dlg, "No"); } }))
+                {
+                    Menu(form, "exitToolStripMenuItemExit").PerformClick();
+                }
+                Application.ThreadException -= failed;
+                Assert.Equal(new[] { "Save" }, asked);
+                Assert.True(form.IsDisposed);
+            });
+        }
+
+        [Fact]
         public void SavedClosedAndOpenedAgainFromTheRecentListWithTheModifiedMarker()
         {
             OnUiThread(() =>

@@ -634,9 +634,6 @@ namespace Pelmemex.C1.ProtocolGen.Forms
         private void exitToolStripMenuItemExit_Click(object sender,EventArgs e)
         {
             this.CauseFormValidation();
-            if (SaveIfModified() == DialogResult.Cancel)
-                return;
-
             this.Close();
         }		
 
