@@ -190,6 +190,17 @@ namespace ProtocolGen.Tests
             Directory.CreateDirectory(folder);
             return Path.Combine(folder, name);
         }
+
+        /// <summary>The recipe's editor showing Stain Cells, chosen after Load Cells.</summary>
+        static TabPage StainCells(AlternateMainForm form)
+        {
+            NewFromTemplate(form, "Staining");
+            var page = Tab(form, "Protocol Recipe");
+            var chart = Find<ProtocolFlowChartControl>(page, "protocolFlowChartControl1");
+            ClickStep(chart, "Load Cells");
+            ClickStep(chart, "Stain Cells");
+            return page;
+        }
         #endregion
 
         [Fact]
@@ -319,6 +330,20 @@ namespace ProtocolGen.Tests
                     Assert.Equal("3", row.SubItems[3].Text);
                     Tab(form, "Script Review");
                     Assert.Contains("Reagent: " + mixName, Find<Control>(form, "memoEditReview").Text);
+                }
+            });
+        }
+
+        [Fact]
+        public void PointerMovesOverTheRecipeLabels()
+        {
+            OnUiThread(() =>
+            {
+                using (var form = Start())
+                {
+                    foreach (var label in All(StainCells(form)).OfType<DevExpress.XtraEditors.LabelControl>())
+                        typeof(Control).GetMethod("OnMouseMove", BindingFlags.NonPublic | BindingFlags.Instance)
+                            .Invoke(label, new object[] { new MouseEventArgs(MouseButtons.None, 0, 1, 1, 0) });
                 }
             });
         }
