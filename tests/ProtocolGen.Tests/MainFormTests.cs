@@ -302,6 +302,10 @@ namespace ProtocolGen.Tests
                         button.PerformClick();
                     }
                     Assert.Equal(mixName, step.Reagent.Name);
+                    // The focus leaving the reagent box writes it to this step's reagent only.
+                    Find<Control>(editor, "buttonEditReagent").Select();
+                    Find<Control>(editor, "textEditStepName").Select();
+                    Assert.Equal("Cells", ScriptBuilder.Step(form.ProtocolControl.ActiveVersion, "Load Cells").Reagent.Name);
 
                     // Inlet: the chip's inlet 3 clicked, then "Assign to ..." in its popup.
                     var chip = Find<Control>(editor, "inletAssignmentImageControl1");
@@ -330,6 +334,23 @@ namespace ProtocolGen.Tests
                     Assert.Equal("3", row.SubItems[3].Text);
                     Tab(form, "Script Review");
                     Assert.Contains("Reagent: " + mixName, Find<Control>(form, "memoEditReview").Text);
+                }
+            });
+        }
+
+        [Fact]
+        public void LeavingTheStepNameWritesItOnce()
+        {
+            OnUiThread(() =>
+            {
+                using (var form = Start())
+                {
+                    var page = StainCells(form);
+                    int writes = 0;
+                    Find<ViewStepPropertiesMix>(page, "viewStepPropertiesMix1").Step.PropertyChanged += (s, e) => writes += e.PropertyName == "Name" ? 1 : 0;
+                    Find<Control>(page, "textEditStepName").Select();
+                    Find<Control>(page, "buttonEditReagent").Select();
+                    Assert.Equal(1, writes);
                 }
             });
         }
