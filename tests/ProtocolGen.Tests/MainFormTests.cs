@@ -356,6 +356,20 @@ namespace ProtocolGen.Tests
         }
 
         [Fact]
+        public void LoadTimeSetByTheChipDefinitionIsNotEditable()
+        {
+            OnUiThread(() =>
+            {
+                using (var form = Start())
+                {
+                    var page = StainCells(form);
+                    Assert.False(Find<Control>(page, "CustomSpinReagentLoadTime").Enabled);
+                    Assert.True(Find<Control>(page, "CustomSpinMixTime").Enabled);
+                }
+            });
+        }
+
+        [Fact]
         public void PointerMovesOverTheRecipeLabels()
         {
             OnUiThread(() =>

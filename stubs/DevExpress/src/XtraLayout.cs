@@ -152,6 +152,7 @@ namespace DevExpress.XtraLayout
     public class LayoutControlItem : BaseLayoutItem
     {
         private Control control;
+        private bool controlEnabled = true;
 
         public LayoutControlItem() { }
         public LayoutControlItem(LayoutControl layoutControl, Control control) { Control = control; }
@@ -198,7 +199,9 @@ namespace DevExpress.XtraLayout
             if (!FillControlToClientArea) cb.Height = Math.Min(cb.Height, control.Height);
             control.Bounds = cb;
             control.Visible = true;
-            control.Enabled = EffectiveEnabled;
+            // The item's state reaches the control when it changes: a control the program
+            // disabled (a read-only parameter) stays disabled in an enabled group.
+            if (EffectiveEnabled != controlEnabled) control.Enabled = controlEnabled = EffectiveEnabled;
         }
 
         internal override void Hide()
