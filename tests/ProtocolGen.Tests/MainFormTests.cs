@@ -190,6 +190,17 @@ namespace ProtocolGen.Tests
             Directory.CreateDirectory(folder);
             return Path.Combine(folder, name);
         }
+
+        /// <summary>The recipe's editor showing Stain Cells, chosen after Load Cells.</summary>
+        static TabPage StainCells(AlternateMainForm form)
+        {
+            NewFromTemplate(form, "Staining");
+            var page = Tab(form, "Protocol Recipe");
+            var chart = Find<ProtocolFlowChartControl>(page, "protocolFlowChartControl1");
+            ClickStep(chart, "Load Cells");
+            ClickStep(chart, "Stain Cells");
+            return page;
+        }
         #endregion
 
         [Fact]
@@ -291,6 +302,10 @@ namespace ProtocolGen.Tests
                         button.PerformClick();
                     }
                     Assert.Equal(mixName, step.Reagent.Name);
+                    // The focus leaving the reagent box writes it to this step's reagent only.
+                    Find<Control>(editor, "buttonEditReagent").Select();
+                    Find<Control>(editor, "textEditStepName").Select();
+                    Assert.Equal("Cells", ScriptBuilder.Step(form.ProtocolControl.ActiveVersion, "Load Cells").Reagent.Name);
 
                     // Inlet: the chip's inlet 3 clicked, then "Assign to ..." in its popup.
                     var chip = Find<Control>(editor, "inletAssignmentImageControl1");
@@ -320,6 +335,72 @@ namespace ProtocolGen.Tests
                     Tab(form, "Script Review");
                     Assert.Contains("Reagent: " + mixName, Find<Control>(form, "memoEditReview").Text);
                 }
+            });
+        }
+
+        [Fact]
+        public void LeavingTheStepNameWritesItOnce()
+        {
+            OnUiThread(() =>
+            {
+                using (var form = Start())
+                {
+                    var page = StainCells(form);
+                    int writes = 0;
+                    Find<ViewStepPropertiesMix>(page, "viewStepPropertiesMix1").Step.PropertyChanged += (s, e) => writes += e.PropertyName == "Name" ? 1 : 0;
+                    Find<Control>(page, "textEditStepName").Select();
+                    Find<Control>(page, "buttonEditReagent").Select();
+                    Assert.Equal(1, writes);
+                }
+            });
+        }
+
+        [Fact]
+        public void LoadTimeSetByTheChipDefinitionIsNotEditable()
+        {
+            OnUiThread(() =>
+            {
+                using (var form = Start())
+                {
+                    var page = StainCells(form);
+                    Assert.False(Find<Control>(page, "CustomSpinReagentLoadTime").Enabled);
+                    Assert.True(Find<Control>(page, "CustomSpinMixTime").Enabled);
+                }
+            });
+        }
+
+        [Fact]
+        public void PointerMovesOverTheRecipeLabels()
+        {
+            OnUiThread(() =>
+            {
+                using (var form = Start())
+                {
+                    foreach (var label in All(StainCells(form)).OfType<DevExpress.XtraEditors.LabelControl>())
+                        typeof(Control).GetMethod("OnMouseMove", BindingFlags.NonPublic | BindingFlags.Instance)
+                            .Invoke(label, new object[] { new MouseEventArgs(MouseButtons.None, 0, 1, 1, 0) });
+                }
+            });
+        }
+
+        [Fact]
+        public void ExitWithAProjectOpenAsksOnceAndEndsOnNo()
+        {
+            OnUiThread(() =>
+            {
+                var form = Start();
+                NewFromTemplate(form, "Staining");
+                var asked = new List<string>();
+                // A command that fails shows its error, as Main has it shown.
+                ThreadExceptionEventHandler failed = (s, e) => asked.Add(e.Exception.Message);
+                Application.ThreadException += failed;
+                using (Answer<Form>(dlg => { if (dlg.GetType().Name.Contains("MessageBox")) { asked.Add(dlg.Text); Click(dlg, "No"); } }))
+                {
+                    Menu(form, "exitToolStripMenuItemExit").PerformClick();
+                }
+                Application.ThreadException -= failed;
+                Assert.Equal(new[] { "Save" }, asked);
+                Assert.True(form.IsDisposed);
             });
         }
 
