@@ -211,7 +211,7 @@ namespace Pelmemex.C1.ProtocolGen.Views
                 bindingSource1.DataSource = step;
 
             if (step != null)
-                groupControlStepProperties.Text = string.Format("{0} Properties [{1}]", step.Name, step.Script.Name);
+                groupControlStepProperties.Text = string.Format("{0} Properties [{1}]", step.Name, step.Script != null ? step.Script.Name : string.Empty);
 
             ConfigureCustomBindings();
             ConfigureCustomStepParameters();
