@@ -326,6 +326,10 @@ namespace Pelmemex.C1.ProtocolGen.Views
                 {
                     this.buttonEditReagent.Properties.Buttons[0].Enabled = false;
                 }
+                else
+                {
+                    this.buttonEditReagent.Properties.Buttons[0].Enabled = true;
+                }
 
                 if (ControllerSystem.AdvancedMode)
                 {
