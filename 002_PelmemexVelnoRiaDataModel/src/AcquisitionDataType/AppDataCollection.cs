@@ -67,10 +67,11 @@ namespace Pelmemex.VelnoRia.DataModel.AcquisitionDataType
 
         public bool RetrievePreDefinedAppData(bool bRetrieveDyeInformationOnly)
         {
-            // Any non-null DyeArray counts as already loaded. A previous dye-only call therefore
-            // also makes a later full request return true without reading quenchers or probe
-            // types. A load that failed after allocating DyeArray does the same.
-            if (ChemistryData.DyeArray != null)
+            // Any non-null DyeArray counts as already loaded for a dye-only request. A full request
+            // also needs the quencher and probe type arrays. A load that failed after allocating
+            // those arrays is also taken as loaded.
+            if (ChemistryData.DyeArray != null && (bRetrieveDyeInformationOnly ||
+                (ChemistryData.QuencherArray != null && ChemistryData.ProbeTypeArray != null)))
                 return true;
                 
             bool r = m_XmlParser.ParseXMLFile(XML_FILE_PATH.strAppDataXmlfile, XML_FILE_PATH.strAppDataRoot);
