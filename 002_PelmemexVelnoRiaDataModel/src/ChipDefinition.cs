@@ -1493,9 +1493,9 @@ namespace Pelmemex.VelnoRia.DataModel
 
 							if(numBlocksPerSampleRow > 0)
 							{
-								// The grid's column index c, not the row, selects the sample block
-								// here, in groups of numBlocksPerSampleRow.
-								int block_row = c/numBlocksPerSampleRow;
+								// The grid's row index r selects the sample block here, in groups
+								// of numBlocksPerSampleRow.
+								int block_row = r/numBlocksPerSampleRow;
 								SetWellBlockInfo(w, block_row);
 							}
 
