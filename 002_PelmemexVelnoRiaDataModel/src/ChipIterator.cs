@@ -332,8 +332,8 @@ namespace Pelmemex.VelnoRia.DataModel
 
     public class ChipAssaysIterator : ChipIteratorBase
     {
-        private List<AssayChambersIterator> assayChambersIterators;
-        private List<AssayChambersIterator> assayChambersIteratorsByInletOrder;
+        private List<AssayChambersIterator> assayChambersIterators = new List<AssayChambersIterator>();
+        private List<AssayChambersIterator> assayChambersIteratorsByInletOrder = new List<AssayChambersIterator>();
 
         public int NumberOfAssays { get; set; }
         public int NumberOfSamplesPerAssay { get; set; }
