@@ -742,9 +742,10 @@ namespace Pelmemex.VelnoRia.DataModel
             string curReagentReferenceString = "";
             if ((curSampleReferenceName != null) && (curSampleReferenceName.Length > 0))
             {
-                // The cache key joins probe type, reagent name and reference name with "$:$". For
-                // example, "P$:$A01$:$S03".
-                curReagentReferenceString = probeTypeName + "$:$" + curReagentName + "$:$" + curSampleReferenceName;
+                // The cache key joins probe type, reagent name, reference name and the assay scope
+                // with "$:$". For example, "P$:$A01$:$S03$:$all".
+                curReagentReferenceString = probeTypeName + "$:$" + curReagentName + "$:$" + curSampleReferenceName + "$:$" +
+                    (allReagentImageIndex ? "all" : this.GetAssayIndexByChamberOrder(x, y).ToString());
                 if (this.ht_srii == null)
                     this.ht_srii = new Hashtable();
                 if (this.ht_srii[curReagentReferenceString] != null)
