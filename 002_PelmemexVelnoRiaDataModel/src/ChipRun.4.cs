@@ -841,6 +841,7 @@ namespace Pelmemex.VelnoRia.DataModel
             // Plate types are compared case-insensitively: "sbs96", "SBS384" and "Inlets" are
             // accepted, and anything else fails with a message.
             bool retVal = false;
+            SampleContainer origSampleContainer = sampleContainer;
             try
             {
                 PlateReader.ClearPlateReader();
@@ -859,7 +860,7 @@ namespace Pelmemex.VelnoRia.DataModel
                 PlateInfo CurPlateInfo = PlateReader.GetPlateInfo();
 
                 retVal = true;
-                SampleContainer origSampleContainer = sampleContainer;
+                origSampleContainer = sampleContainer;
                 if (string.Compare(CurPlateInfo.PlateType, "SBS96", true) == 0 || string.Compare(CurPlateInfo.PlateType, "SBS384", true) == 0)
                 {
                     if (string.Compare(CurPlateInfo.PlateType, "SBS96", true) == 0)
@@ -1061,6 +1062,7 @@ namespace Pelmemex.VelnoRia.DataModel
             catch (Exception ex)
             {
                 MessageBox.Show("Error in reading the selected file: " + ex.Message, "Import CSV File");
+                sampleContainer = origSampleContainer;
                 retVal = false;
             }
 
