@@ -374,8 +374,8 @@ namespace Pelmemex.VelnoRia.DataModel
 
                 if (fIsValid && _container.ContainerType == eContainerType.FICC)
                 {
-                    if (_container.iNumberOfColumns != this.chipDefinition.sampleContainer.iNumberOfColumns ||
-                        _container.iNumberOfRows != this.chipDefinition.sampleContainer.iNumberOfRows)
+                    if (_container.iNumberOfColumns != this.chipDefinition.reagentContainer.iNumberOfColumns ||
+                        _container.iNumberOfRows != this.chipDefinition.reagentContainer.iNumberOfRows)
                     {
                         fIsValid = false;
                     }
@@ -397,7 +397,7 @@ namespace Pelmemex.VelnoRia.DataModel
             if (fIsValid)
             {
                 ImmunoColumnsContainer = _container;
-                this.IsSampleContentModifiedForAnalysis = true;
+                this.IsReagentContentModifiedForAnalysis = true;
                 this.IsModified = true;
             }
 
