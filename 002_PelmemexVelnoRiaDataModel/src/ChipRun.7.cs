@@ -193,13 +193,18 @@ namespace Pelmemex.VelnoRia.DataModel
                 objChipRun.SystemID = "";
                 objChipRun.StartTime = DateTime.Now;
                 objChipRun.EndTime = DateTime.Now;
-                SaveAs(objChipRun, szFileName);
-
-                objChipRun.iNumOfImageData = iNumOfImageData;
-                objChipRun.ImageDataArrayList = oImageDataArrayList;
-                objChipRun.SystemID = oSystemID;
-                objChipRun.StartTime = oStartTime;
-                objChipRun.EndTime = oEndTime;
+                try
+                {
+                    SaveAs(objChipRun, szFileName);
+                }
+                finally
+                {
+                    objChipRun.iNumOfImageData = iNumOfImageData;
+                    objChipRun.ImageDataArrayList = oImageDataArrayList;
+                    objChipRun.SystemID = oSystemID;
+                    objChipRun.StartTime = oStartTime;
+                    objChipRun.EndTime = oEndTime;
+                }
             }
             return true;
         }
@@ -772,6 +777,11 @@ namespace Pelmemex.VelnoRia.DataModel
         }
         private static void CompareProbeTypeArrays(ProbeType[] probeTypeArray0, ProbeType[] probeTypeArray1, ref string szError)
         {
+            if (probeTypeArray0.Length != probeTypeArray1.Length)
+            {
+                szError = "Inconsistant probe types.";
+                return;
+            }
             for (int dyeIndex = 0; dyeIndex < probeTypeArray0.Length; ++dyeIndex)
             {
                 if (probeTypeArray0[dyeIndex].ReporterDye.Name != probeTypeArray1[dyeIndex].ReporterDye.Name)
