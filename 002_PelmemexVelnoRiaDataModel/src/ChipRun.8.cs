@@ -282,7 +282,7 @@ namespace Pelmemex.VelnoRia.DataModel
         if (null == reagentMix0.ReagentArray &&
             null == reagentMix1.ReagentArray)
         {
-          return;
+          continue;
         }
 
         if ((null == reagentMix0.ReagentArray && 
@@ -952,7 +952,7 @@ namespace Pelmemex.VelnoRia.DataModel
       if (totalSampleWells != blockSampleWells)
       {
         combinedChipRun.chipDefinition.CamberInformation.BlockInfoArray[0].SampeToChamberMapping =
-          new int[totalSampleWells];
+          new int[blockSampleWells * originalNumberOfBlocks];
         for (int idBlock = 0; idBlock < originalNumberOfBlocks; ++idBlock)
         {
           int arrayOffset = idBlock * blockSampleWells;
