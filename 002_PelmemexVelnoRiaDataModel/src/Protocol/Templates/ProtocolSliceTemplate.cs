@@ -123,6 +123,8 @@ namespace Pelmemex.VelnoRia.DataModel.Protocol.Templates
                UpperDuration = slice.UpperDuration;
                LowerDuration = slice.LowerDuration;
                RampRate = slice.RampRate;
+               ProtocolRampRateType = slice.ProtocolRampRateType;
+               PCRCycleIndex = slice.PCRCycleIndex;
                CaptureImage = slice.CaptureImage;
                ImageCaptureMode = slice.ImageCaptureMode;
                CaptureImageType = slice.CaptureImageType;
