@@ -210,7 +210,7 @@ namespace Logger
         public Log()
         {
             tagRegex = new System.Text.RegularExpressions.Regex(
-                string.Format("{0}\\s*([^<>]+)\\s*{1}", tagDelimiters[0], tagDelimiters[1]),
+                string.Format("{0}\\s*([^<>]+?)\\s*{1}", tagDelimiters[0], tagDelimiters[1]),
                 System.Text.RegularExpressions.RegexOptions.Compiled | System.Text.RegularExpressions.RegexOptions.IgnorePatternWhitespace
                 );
         }
@@ -253,7 +253,7 @@ namespace Logger
         /// <param name="path">Location of the configuration file</param>
         public void LoadConfiguration(string path)
         {
-            using (FileStream stream = new FileStream(path, FileMode.Open))
+            using (FileStream stream = new FileStream(path, FileMode.Open, FileAccess.Read))
             {
                 try
                 {
@@ -1057,11 +1057,11 @@ namespace Logger
 
             content.Add("Assembly Loaded Information", HeaderSeparator);
 
-            // Dictionary.Add throws if two loaded assemblies share a FullName. CodeBase can throw
-            // for dynamic assemblies, and that exception is not caught here.
+            // Dictionary.Add throws if two loaded assemblies share a FullName. Dynamic assemblies
+            // have no CodeBase and are listed with an empty one.
             foreach (System.Reflection.Assembly info in System.AppDomain.CurrentDomain.GetAssemblies())
             {
-                content.Add(info.FullName, info.CodeBase);
+                content.Add(info.FullName, info.IsDynamic ? string.Empty : info.CodeBase);
             }
             return content;
         }
