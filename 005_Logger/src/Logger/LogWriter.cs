@@ -170,7 +170,7 @@ namespace Logger
     /// </summary>
     public virtual bool RequiresUpdate(ConfigurationDictionary oldConfig, ConfigurationDictionary newConfig)
     {
-      if (ConfigurationTrigger == LogWriterConfigurationTrigger.None)
+      if (ConfigurationTrigger == LogWriterConfigurationTrigger.Once)
         return false;
 
       // Both passes are needed. This one finds removed or changed keys, and the next finds keys

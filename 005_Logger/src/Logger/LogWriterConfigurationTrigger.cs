@@ -12,6 +12,5 @@ namespace Logger
     {
         Once = 0,             // Configure log once at startup
         Activation = 1,       // Register for configuration triggered by "activations"
-        None = Once,          // Configured once: no later update
     }
 }
