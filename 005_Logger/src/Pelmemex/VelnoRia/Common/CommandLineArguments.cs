@@ -114,7 +114,15 @@ namespace Pelmemex.VelnoRia.Common
             {
               SetOption(option);
             }
-            option = parts[1];
+            if (parts[0].Length == 0)
+            {
+              option = parts[1];
+            }
+            else
+            {
+              SetValue(parts[0], parts[1]);
+              option = null;
+            }
             break;
           case 3:
             if (option != null)
