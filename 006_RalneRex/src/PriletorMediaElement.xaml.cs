@@ -9,13 +9,13 @@ namespace RalneRex
     public partial class PriletorMediaElement : UserControl
     {
         /// <summary>
-        /// The media source is an absolute local path, so the control plays nothing unless that
-        /// file exists.
+        /// The media source is resolved relative to the application base directory, so the control
+        /// plays nothing unless that file exists.
         /// </summary>
         public PriletorMediaElement()
         {
             InitializeComponent();
-            this.mediaElement.Source = new System.Uri(@"D:\Release 1 C1 Protocol Generator\master\img\start.wmv", System.UriKind.Absolute);
+            this.mediaElement.Source = new System.Uri(System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "img", "start.wmv"), System.UriKind.Absolute);
         }
     }
 }
