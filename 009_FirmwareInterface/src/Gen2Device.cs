@@ -772,9 +772,9 @@ namespace FirmwareInterface
         }
         public void StopTest1()
         {
-            // Stops mapped valves 0 and 1. Element 0 stays at its default of 0.
+            // Stops mapped valves 0 and 20. Element 0 stays at its default of 0.
             int[] indexes = new int[2];
-            indexes[1] = 1;
+            indexes[1] = 20;
             this.StopValves(indexes);
         }
 
