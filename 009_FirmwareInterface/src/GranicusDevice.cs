@@ -333,18 +333,17 @@ namespace FirmwareInterface
             // Restores the state recorded in the last* fields after a reset. Each setter records
             // its value before sending its command, so a command that fails and triggers this
             // restart is replayed with its new value.
+            if (isRestarting)
+                return;
             try
             {
-                if (isRestarting)
-                    return;
                 isRestarting = true;
                 lastRestartTime = DateTime.Now;
                 // The reset goes to the main link only. The one-second sleep gives the board time
                 // to come back before the restore commands are sent.
                 messageInterface.Reset(95);
                 Thread.Sleep ( 1000 );
-                if (lastPumpState == false)
-                    SetPump(true);
+                SetPump(lastPumpState);
                 if (lastVacuumState == true)
                     SetVacuum(true);
                 // Values equal to the field initial values (25.0 and 5.0) are not sent again.
@@ -486,6 +485,8 @@ namespace FirmwareInterface
         /// </summary>
         protected override void Cleanup()
         {
+            if (messageHandler == null)
+                return;
             messageHandler.CommunicationError -= new EventHandler(messageHandler_CommunicationError);
             messageHandler.MessageReceived -= new MessageReceivedEventHandler(messageHandler_MessageReceived);
             messageHandler.Dispose();
