@@ -213,6 +213,7 @@ namespace Pelmemex.C1.ProtocolGen
         public bool IsChipInletAssignedPreviousStep(C1ProtocolScript script, string inletID, C1ProtocolScriptStep thisStep, bool includeThisStep)
         {
             bool currentlyAssigned = false;
+            bool scannedThisStep = false;
             var matchingInletAssignments = inletMappings.Where(x => x.Script.GUID == script.GUID).OrderBy(x=>x.StepOrder);
             foreach(ChipInletMap map in matchingInletAssignments)
             {
@@ -225,6 +226,10 @@ namespace Pelmemex.C1.ProtocolGen
                         break;
                     }
                 }
+                if (scannedThisStep && (map.Step == null || map.Step.GUID != thisStep.GUID))
+                {
+                    break;
+                }
                 if(map.InletName == inletID.ToUpper())
                 {
                     currentlyAssigned = true;
@@ -232,9 +237,8 @@ namespace Pelmemex.C1.ProtocolGen
                     break;
                 }
 
-                // In inclusive mode thisStep's inlets have just been checked, so the walk stops
-                // here. Only the first entry for thisStep is examined when that step has several
-                // inlets.
+                // In inclusive mode the walk stops once every entry for thisStep has been
+                // checked, so all of that step's inlets are examined.
                 if (map.Step != null)
                 {
                     if (map.Step.GUID == thisStep.GUID)
@@ -242,7 +246,7 @@ namespace Pelmemex.C1.ProtocolGen
                         //if we are being inclusive, this was the scan step
                         if (includeThisStep)
                         {
-                            break;
+                            scannedThisStep = true;
                         }
                     }
                 }
