@@ -379,8 +379,8 @@ namespace Pelmemex.C1.ProtocolGen
             }
         }
         /// <summary>
-        /// The getter prefers reagent over mix, but the setter writes to every non-null target.
-        /// Renaming a component row therefore also renames its mix and the parent reagent.
+        /// The getter prefers reagent over mix. The setter writes to every non-null target, except
+        /// that a component row renames the component and its own mix but not the parent reagent.
         /// </summary>
         public string ReagentName
         {
@@ -413,7 +413,7 @@ namespace Pelmemex.C1.ProtocolGen
                     reagentMix.Name = value;
                 }
 
-                if (reagent != null)
+                if (reagent != null && reagentComponent == null)
                 {
                     reagent.Name = value;
                 }
