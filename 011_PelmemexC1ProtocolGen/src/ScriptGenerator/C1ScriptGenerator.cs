@@ -262,9 +262,8 @@ namespace Pelmemex.C1.ProtocolGen.ScriptGenerator
                         var barcodeFile = Path.Combine(chipDef.BaseTemplatePath, bc.C1Library);
                         var outputBarcodeFile = Path.Combine(outputCommonPath, bc.C1Library);
 
-                        // Copy failures are ignored; if the delete succeeded and the copy then
-                        // fails, Common ends up with no copy of that library and no error is
-                        // raised.
+                        // Copy failures end the save with an error, so a missing library in
+                        // Common is reported.
                         try
                         {
                             if (File.Exists(outputBarcodeFile)) File.Delete(outputBarcodeFile);
@@ -272,6 +271,7 @@ namespace Pelmemex.C1.ProtocolGen.ScriptGenerator
                         }
                         catch
                         {
+                            throw;
                         }
                     }
                 }
