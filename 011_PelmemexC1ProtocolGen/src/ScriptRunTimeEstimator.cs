@@ -177,13 +177,14 @@ namespace Pelmemex.C1.ProtocolGen
             process.StartInfo.UseShellExecute = false;
 
             process.Start();
-            // Both output streams are read only after the process exits. If the child writes more
-            // than the pipe buffer holds before exiting, it blocks and this wait never returns.
+            // Standard error is drained in the background while standard output is read here, so
+            // neither pipe can fill and block the child before it exits.
+            var errorReader = process.StandardError.ReadToEndAsync();
+            string output = process.StandardOutput.ReadToEnd();
             process.WaitForExit();
 
             //gather output
-            string error = process.StandardError.ReadToEnd();
-            string output = process.StandardOutput.ReadToEnd();
+            string error = errorReader.Result;
 
             // Any non-blank text on standard error is treated as failure, even when standard
             // output holds a time.
