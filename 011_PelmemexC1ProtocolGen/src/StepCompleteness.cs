@@ -120,9 +120,13 @@ namespace Pelmemex.C1.ProtocolGen
                     this.incompleteMessage.AppendLine(MessageStrings.COMPLETENESS_EXPERIMENT_CHAMBERS);
                 }
 
-                // Mix steps, like Capture, accept extra inlets; only an empty assignment marks
-                // them incomplete.
+                // Mix steps, like Capture, accept extra inlets; an empty assignment or too few
+                // inlets marks them incomplete.
                 if (step.Reagent.ChipInletAssigments.Count() == 0)
+                {
+                    this.StepState = ScriptStepState.Incomplete;
+                }
+                else if (step.Reagent.ChipInletAssigments.Count() < numberOfReqInlets)
                 {
                     this.StepState = ScriptStepState.Incomplete;
                 }
