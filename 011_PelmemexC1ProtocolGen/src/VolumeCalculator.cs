@@ -57,16 +57,20 @@ namespace Pelmemex.C1.ProtocolGen
 			clonedStep.Reagent = clonedStepReagent;
 
 			// The backup keeps the script's version and GUID but holds only the cloned step. The
-			// original script is restored afterwards, but only if the calculation returns
-			// normally, because an exception skips the restore.
+			// original script is restored afterwards, even if the calculation throws.
 			var clonedScript = this.script;
 			var backup = new C1ProtocolScript(clonedScript);
 			backup.RemoveAllSteps();
 			backup.AddStep(clonedStep);
 			script = backup;		
-			var value = ReagentRequiredVolume(clonedStepReagent);
-			script = clonedScript;
-			return value;
+			try
+			{
+				return ReagentRequiredVolume(clonedStepReagent);
+			}
+			finally
+			{
+				script = clonedScript;
+			}
 		}
 
         public float? TotalReagentRequiredVolume(C1ProtocolReagent reagent)
@@ -115,11 +119,11 @@ namespace Pelmemex.C1.ProtocolGen
                         int reReq = previousStepCount + (previousWashCount * 2);
 
                         // Once the count passes the reagent's limit, it starts again from zero.
-                        // The steps of the script that triggered the reset are not counted.
+                        // The new count starts with the steps of the script that triggered the reset.
                         if (reReq > foundReagent.ReplenishAfterSteps)
                         {
-                            previousStepCount = 0;
-                            previousWashCount = 0;
+                            previousStepCount = targetScript.Steps.Count();
+                            previousWashCount = targetScript.Steps.Count(x => x.StepType == C1ProtocolStepType.Neutralize);
                         }
                         else
                         {
