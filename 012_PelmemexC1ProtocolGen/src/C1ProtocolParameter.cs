@@ -301,9 +301,9 @@ namespace Pelmemex.C1.ProtocolGen
             get { return paramValue; }
             set 
             {
-                // Every failed conversion lands here and silently resets the value to default(T),
-                // so a bad input such as "abc" for an int parameter stores 0 rather than keeping
-                // the old value or throwing.
+                // A failed conversion of a non-null value is rethrown and the old value is kept,
+                // so a bad input such as "abc" for an int parameter raises an error; a null
+                // that cannot be converted resets the value to default(T).
                 try
                 {
                     // have to do this to avoid complications with conversions
@@ -320,6 +320,8 @@ namespace Pelmemex.C1.ProtocolGen
                 }
                 catch
                 {
+                    if (value != null)
+                        throw;
                     paramValue = default(T);
                 }
             }
