@@ -20,6 +20,7 @@ namespace Pelmemex.C1.ProtocolGen
             this.Name = src.Name;
             this.PartNumber = src.PartNumber;
             this.Description = src.Description;
+            this.URL = src.URL;
             this.Priority = src.Priority;
             foreach (var mixComponent in src.ReagentComponents)
             {
