@@ -155,9 +155,9 @@ namespace Pelmemex.C1.ProtocolGen
 
 			reagentMix.Name = (string)reagentMixElem.Element ("Name");
             reagentMix.SpecialInstructions = (string)reagentMixElem.Element("SpecialInstructions");
-            // Throws NullReferenceException when SpecialInstructions is missing. It also turns an
+            // Leaves SpecialInstructions null when it is missing. It also turns an
             // existing "\r\n" into "\r\r\n".
-            reagentMix.SpecialInstructions = reagentMix.SpecialInstructions.Replace("\n", "\r\n");
+            reagentMix.SpecialInstructions = reagentMix.SpecialInstructions == null ? null : reagentMix.SpecialInstructions.Replace("\n", "\r\n");
             reagentMix.LibraryID = (string)reagentMixElem.Element("LibraryID");
             var reagentComponentElems = from elem in reagentMixElem.Elements("ReagentComponent")
 										select elem;
