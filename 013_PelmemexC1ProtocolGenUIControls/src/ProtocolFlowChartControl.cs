@@ -945,9 +945,9 @@ namespace Pelmemex.C1.ProtocolGen.UI.Controls
                 }
             }
 
-            if (this.selectedStep != null)
+            if (this.hotStep != null)
             {
-                var rCurr = this.hitRectsStep.FirstOrDefault(x => x.Item1 == this.selectedStep);
+                var rCurr = this.hitRectsStep.FirstOrDefault(x => x.Item1 == this.hotStep);
                 if (rCurr != null)
                 {
                     this.InvalidateStepRect(rCurr.Item2);
@@ -1062,7 +1062,7 @@ namespace Pelmemex.C1.ProtocolGen.UI.Controls
             if (dragScriptHit != null)
             {
                 hitScript = dragScriptHit.Item1;
-                if (pt.X > dragScriptHit.Item2.Left + dragScriptHit.Item2.Width / 2)
+                if (pt.X - this.AutoScrollPosition.X > dragScriptHit.Item2.Left + dragScriptHit.Item2.Width / 2)
                 {
                     insertBefore = false;
                 }
@@ -1074,7 +1074,7 @@ namespace Pelmemex.C1.ProtocolGen.UI.Controls
                 if (dragScriptHit != null)
                 {
                     hitScript = dragScriptHit.Item1;
-                    if (pt.X > dragScriptHit.Item2.Left + dragScriptHit.Item2.Width / 2)
+                    if (pt.X - this.AutoScrollPosition.X > dragScriptHit.Item2.Left + dragScriptHit.Item2.Width / 2)
                     {
                         insertBefore = false;
                     }
@@ -1096,7 +1096,7 @@ namespace Pelmemex.C1.ProtocolGen.UI.Controls
             if (dragHit != null)
             {
                 hitStep = dragHit.Item1;
-                if (pt.X > dragHit.Item2.Left + dragHit.Item2.Width / 2)
+                if (pt.X - this.AutoScrollPosition.X > dragHit.Item2.Left + dragHit.Item2.Width / 2)
                 {
                     insertBefore = false;
                 }
@@ -1108,7 +1108,7 @@ namespace Pelmemex.C1.ProtocolGen.UI.Controls
                 if (dragHit != null)
                 {
                     hitStep = dragHit.Item1;
-                    if (pt.X > dragHit.Item2.Left + dragHit.Item2.Width / 2)
+                    if (pt.X - this.AutoScrollPosition.X > dragHit.Item2.Left + dragHit.Item2.Width / 2)
                     {
                         insertBefore = false;
                     }
