@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
@@ -96,9 +97,9 @@ namespace Gen2Controller
                 return;
             
             if (EditTextBox.IsFocused)
-                EditTextBox.RaiseEvent(new TextCompositionEventArgs(InputManager.Current.PrimaryKeyboardDevice, new TextComposition(InputManager.Current, EditTextBox, ".")) { RoutedEvent = TextCompositionManager.TextInputEvent });
+                EditTextBox.RaiseEvent(new TextCompositionEventArgs(InputManager.Current.PrimaryKeyboardDevice, new TextComposition(InputManager.Current, EditTextBox, CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator)) { RoutedEvent = TextCompositionManager.TextInputEvent });
             else
-                EditTextBox.Text += ".";
+                EditTextBox.Text += CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator;
             LastError = null;
         }
 
