@@ -279,6 +279,7 @@ namespace Gen2Controller
                 chipCarrierSetting.BarcodePrefix = chipCarrier.BarcodePrefix;
                 chipCarrierSetting.CommercialName = chipCarrier.CommercialName;
                 chipCarrierSetting.BarcodeIsHidden = chipCarrier.BarcodeIsHidden;
+                chipCarrierSetting.CarrierName = chipCarrier.Carrier.GetType().Name;
                 configuration.ChipCarrierSettings.Add(chipCarrierSetting);
             }
 
@@ -305,7 +306,7 @@ namespace Gen2Controller
 
                 ChipCarrierManagerConfiguration configuration;
                 XmlSerializer serializer = new XmlSerializer(typeof(ChipCarrierManagerConfiguration));
-                using (Stream reader = File.Open(fileName, FileMode.Open))
+                using (Stream reader = File.Open(fileName, FileMode.Open, FileAccess.Read))
                 {
                     // Call the Deserialize method to restore the object's state.
                     configuration = (ChipCarrierManagerConfiguration)serializer.Deserialize(reader);
