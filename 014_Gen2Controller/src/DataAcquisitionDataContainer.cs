@@ -183,7 +183,7 @@ namespace Gen2Controller
 
             foreach (var item in multiFloatDataItems)
             {
-                if (item.Times.Length > 0) // if there is data in this item
+                if (item.Count > 0) // if there is data in this item
                 {
                     startTime = Math.Min(startTime, item.Times[0]);
                     // The last recorded sample is at Count - 1.
@@ -206,12 +206,11 @@ namespace Gen2Controller
                 {
                     foreach (var subItem in multiFloatItem.Subitems)
                     {
-                        if (multiFloatItem.Name.StartsWith("Temperature"))
+                        if (multiFloatItem.Name.StartsWith("Temperature") && multiFloatItem.Count > 0)
                         {
-                            float[] sensItemData = new float[numTicks];
-
                             foreach (int ind in subItem.ParentIndexes)
                             {
+                                float[] sensItemData = new float[numTicks];
                                 int ioff = (int)((multiFloatItem.Times[0] - startTime) / ticks);
 
                                 if (ioff > 0) // if start times don't match
@@ -305,10 +304,9 @@ namespace Gen2Controller
 
                         for (int j = 0; j < 16; j++)
                         {
-                            // Every one of the 16 columns must have been filled by a Temperature
-                            // subitem.
-                            writer.Write("{0:F6}\t", sensData[j][i]);
-                            allData[j] = sensData[j][i];
+                            // Columns not filled by a Temperature subitem are written as zero.
+                            allData[j] = sensData[j] != null ? sensData[j][i] : 0f;
+                            writer.Write("{0:F6}\t", allData[j]);
                         }
 
                         // Statistics are taken across the 16 sensors of this row only. AvgMean and
@@ -346,7 +344,7 @@ namespace Gen2Controller
 
             foreach (var item in multiFloatDataItems)
             {
-                if (item.Times.Length > 0) // if there is data in this item
+                if (item.Count > 0) // if there is data in this item
                 {
                     startTime = Math.Min(startTime, item.Times[0]);
                     endTime = Math.Max(endTime, item.Times[item.Count - 1]);
@@ -365,12 +363,16 @@ namespace Gen2Controller
             {
                 foreach (var item in multiFloatDataItems)
                 {
+                    if (item.Count == 0)
+                    {
+                        continue;
+                    }
+
                     foreach (var subItem in item.Subitems)
                     {
-                        float[] sensItemData = new float[numTicks];
-
                         foreach (int ind in subItem.ParentIndexes)
                         {
+                            float[] sensItemData = new float[numTicks];
                             int ioff = (int)((item.Times[0] - startTime) / tickInterval);
 
                             if (ioff > 0)
