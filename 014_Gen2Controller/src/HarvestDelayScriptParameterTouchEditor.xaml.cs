@@ -192,6 +192,8 @@ namespace Gen2Controller
 
 		private void UpdateHelper()
 		{
+			if (this.ScriptParameter == null)
+				return;
 			// Now is used unless the script has a start time later than DateTime.MinValue.
 			DateTime startDate = DateTime.Now;
 			// 如果脚本有开始时间
@@ -200,12 +202,12 @@ namespace Gen2Controller
 			// For example, a start of 08:00, 120 script minutes and a 600-minute maximum delay
 			// give a minimum of 10:00 and a maximum of 20:00.
 			helper.SetTimes(startDate.AddMinutes(this.ScriptParameter.ScriptTimeInMinutes), startDate.AddMinutes(this.ScriptParameter.ScriptTimeInMinutes + this.ScriptParameter.MaxDelayTimeInMinutes));
-			// SetTimes zeroed the value, so the stored one is restored. If the slider value
-			// changes here, ValueChanged recomputes it while DeltaMinTime is still zero, because
-			// ChangeMinTime runs last.
+			// SetTimes zeroed the value, so the stored one is restored. ChangeMinTime runs
+			// first, so if the slider value changes here, ValueChanged recomputes it with the
+			// current DeltaMinTime.
+			helper.ChangeMinTime();
 			helper.CurrentValue = this.ScriptParameter.CurrentValue;
 			this.TimeSlider.Value = this.ScriptParameter.LastSliderValue;
-			helper.ChangeMinTime();
 		}
 
 		public void RestoreInit(double initSliderValue, double initValue)
