@@ -713,6 +713,19 @@ namespace Gen2Controller
                     }
                     catch (Exception ex)
                     {
+                        if (this.context.DataAcquisitionManager.State != DataAcquisitionStates.Recording)
+                        {
+                            if (this.acquisitionInstrument != null)
+                            {
+                                this.acquisitionInstrument.StatusChanged -= this.targetInstrument_StatusChanged;
+                                this.acquisitionInstrument.PneumaticModule.CurrentStatesChanged -= this.PneumaticModule_CurrentStatesChanged;
+                                this.acquisitionInstrument = null;
+                            }
+
+                            this.context.PressureBoard.PressurePointReceived -= this.PressureBoard_PressurePointReceived;
+                            this.context.TemperatureBoard.TemperaturePointReceived -= this.TemperatureBoard_TemperaturePointReceived;
+                        }
+
                         IDEExceptionMessageBox.ShowException("Unable to start data acquisition", ex);
                     }
 
@@ -2295,9 +2308,7 @@ namespace Gen2Controller
                 if (window != null && this.documentWindowToDataMapping.ContainsKey(window))
                 {
                     DocumentData docData = this.documentWindowToDataMapping[window];
-                    // IsClosePending is set when Yes was chosen on an earlier prompt. Its save is
-                    // already under way, so the document closes without asking again.
-                    if (docData.NeedsSaving && !docData.IsClosePending)
+                    if (docData.NeedsSaving)
                     {
                         string message;
                         if (docData.IsPreviouslySaved)
@@ -2441,7 +2452,7 @@ namespace Gen2Controller
 
             // Completes a close that was deferred until the save, as scheduled by the close
             // prompts.
-            if (this.currentDocumentData != null && this.currentDocumentData.IsClosePending)
+            if (this.currentDocumentData != null && this.currentDocumentData.IsClosePending && !this.currentDocumentData.NeedsSaving)
             {
                 this.CloseDocumentData(this.currentDocumentData);
             }
@@ -2547,7 +2558,7 @@ namespace Gen2Controller
                 }
             }
 
-            if (this.currentDocumentData != null && this.currentDocumentData.IsClosePending)
+            if (this.currentDocumentData != null && this.currentDocumentData.IsClosePending && !this.currentDocumentData.NeedsSaving)
             {
                 this.CloseDocumentData(this.currentDocumentData);
             }
@@ -2941,7 +2952,7 @@ namespace Gen2Controller
                     // Closing the live acquisition view also detaches DataAppended, so later
                     // samples stop updating an editor that no longer exists. This happens only
                     // when no save prompt was needed.
-                    if (this.recordingAcquisitionDocumentData != null && this.documentDataToWindowMapping[this.recordingAcquisitionDocumentData] == e.Window)
+                    if (this.recordingAcquisitionDocumentData != null && this.recordingAcquisitionDocumentData == docData)
                     {
                         this.recordingAcquisitionDocumentData = null;
                         this.context.DataAcquisitionManager.DataAppended -= new EventHandler(this.DataAcquisitionManager_DataAppended);
@@ -2952,8 +2963,8 @@ namespace Gen2Controller
             }
 
             // The pressure read timer is shared by the carrier view and pressure recording.
-            // Closing the carrier view stops it whatever else still uses it.
-            if (window != null && window.Content == this.carrierViewPanel)
+            // Closing the carrier view stops it only while no recording is running.
+            if (window != null && window.Content == this.carrierViewPanel && this.context.DataAcquisitionManager.State != DataAcquisitionStates.Recording)
             {
                 this.context.PressureBoard.StopReadTimer();
             }
