@@ -35,8 +35,8 @@ namespace Gen2Controller
         {
             get
             {
-                // Loaded lazily on first read. Refresh only appends, so this depends on the
-                // collection being empty whenever Refresh runs.
+                // Loaded lazily on first read. Refresh clears the collection before rebuilding
+                // it.
                 if (interfacePlates.Count == 0 ||
                     (storage != null && storage.HasChanged))
                     Refresh();
@@ -49,6 +49,7 @@ namespace Gen2Controller
         {
             // The Granicus plate is always listed; the other four only when SupportMultipleIPs is
             // set.
+            interfacePlates.Clear();
             interfacePlates.Add(new GranicusInterfacePlate());
             if (runtime.SwSettings.SupportMultipleIPs)
             {
@@ -62,9 +63,8 @@ namespace Gen2Controller
         public List<InterfacePlate> GetSupportedIPFromCarrier(string carrierName)
         {
             List<InterfacePlate> plates = new List<InterfacePlate>();
-            // Reads the field directly rather than InterfacePlates, so the result is empty until
-            // plates have been loaded.
-            foreach (var item in interfacePlates)
+            // Reads through InterfacePlates, so plates are loaded on first use.
+            foreach (var item in InterfacePlates)
             {
                 if (item.SupportedCarriers.Contains(carrierName))
                     plates.Add(item);
@@ -73,9 +73,9 @@ namespace Gen2Controller
         }
         public bool IsSupportedInterfacePlate(string name)
         {
-            // The name match ignores case. Like GetSupportedIPFromCarrier, this is false until
-            // plates have been loaded.
-            var result = interfacePlates.FirstOrDefault(item => (0 == string.Compare(item.Name, name, true)));
+            // The name match ignores case. Like GetSupportedIPFromCarrier, this loads plates on
+            // first use.
+            var result = InterfacePlates.FirstOrDefault(item => (0 == string.Compare(item.Name, name, true)));
             if (result == null)
                 return false;
 
