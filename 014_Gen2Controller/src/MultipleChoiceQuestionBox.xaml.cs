@@ -55,8 +55,8 @@ namespace Gen2Controller
 
         private void Button_Click(object sender, RoutedEventArgs e)
         {
-            // Without canCancel, OK with nothing selected returns -1 instead of waiting.
-            if (ChoiceListBox.SelectedIndex < 0 && canCancel)
+            // OK with nothing selected waits for a choice.
+            if (ChoiceListBox.SelectedIndex < 0)
                 return;
 
             returnValue = ChoiceListBox.SelectedIndex;
