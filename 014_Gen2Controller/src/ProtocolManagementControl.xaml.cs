@@ -129,6 +129,11 @@ namespace Gen2Controller
                     syncSteps.Add(syncStep);
                 }
 
+                if (syncSteps.Count == 0)
+                {
+                    return;
+                }
+
                 ui.Runtime.PclManager.OperationMode = ProtocolOperationMode.CopyAll;
                 ui.Runtime.PclManager.DoNotAskAgain = false;
                 ui.Runtime.PclManager.CurrentSynSteps = syncSteps;
