@@ -870,8 +870,9 @@ namespace Gen2Controller
 		public Protocol DuplicateProtocol(Protocol protocol, string newName)
 		{
 			Protocol clonedProtocol = protocol.Clone();
-			// Only Name changes here; the file written is the clone's Filename.
+			// Name and Filename change here; the file written is the clone's new Filename.
 			clonedProtocol.Name = newName;
+			clonedProtocol.Filename = Path.Combine(FolderManager.ProtocolPath, newName + Path.GetExtension(protocol.Filename));
 		    SaveProtocol(clonedProtocol);
 			this.protocols.Add(clonedProtocol);
 
@@ -946,7 +947,7 @@ namespace Gen2Controller
 			// old file.
 			modelTemplate.SaveToFile(protocol.Filename);
 
-			if (newName != oldName)
+			if (!string.Equals(newName, oldName, StringComparison.OrdinalIgnoreCase))
 			{
 				string oldProtocolFileName = Path.Combine(FolderManager.ProtocolPath, oldName + FolderManager.ProtocolFileExtenson);
 				if (File.Exists(oldProtocolFileName))
