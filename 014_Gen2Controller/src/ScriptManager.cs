@@ -421,6 +421,8 @@ namespace Gen2Controller
                 {
                     project.IsValid = false;
                     project.ProjectException = new Exception("Required script missed");
+                    if (scripts == null)
+                        return;
                 }
                 foreach (var script in scripts)
                 {
