@@ -80,6 +80,7 @@ namespace Gen2Controller
         private void HourUpButton_Click(object sender, RoutedEventArgs e)
         {
             helper.CurrentHour = Math.Max(0, Math.Min(12, helper.CurrentHour + 1));
+            UpdateFromHelper();
         }
         /// <summary>
         /// Handles the Click event of the MinuteUpButton control.
@@ -89,6 +90,7 @@ namespace Gen2Controller
         private void MinuteUpButton_Click(object sender, RoutedEventArgs e)
         {
             helper.CurrentMinute = Math.Max(0, Math.Min(59, helper.CurrentMinute + 1));
+            UpdateFromHelper();
         }
         /// <summary>
         /// Handles the Click event of the HourDownButton control.
@@ -99,6 +101,7 @@ namespace Gen2Controller
         {
 
             helper.CurrentHour = Math.Max(0, Math.Min(12, helper.CurrentHour - 1));
+            UpdateFromHelper();
         }
         /// <summary>
         /// Handles the Click event of the MinuteDownButton control.
@@ -109,6 +112,7 @@ namespace Gen2Controller
         {
 
             helper.CurrentMinute = Math.Max(0, Math.Min(59, helper.CurrentMinute - 1));
+            UpdateFromHelper();
 
         }
     }
