@@ -177,7 +177,7 @@ namespace Gen2Controller
         {
             // A message is shown only when synchronized is true; otherwise it is dropped.
             if (synchronized)
-                MessageBox.Show(mainWindow, message, "Simulation message");
+                dispatcher.Invoke(new Action(() => MessageBox.Show(mainWindow, message, "Simulation message")));
         }                        
 
         public int? AskMultipleChoiceQuestion(string[] choices, bool canCancel = false)
@@ -185,9 +185,10 @@ namespace Gen2Controller
             int? returnValue = null;
             // With no window, or a window that is not visible, the question is never asked. The
             // caller gets null, the same result as a cancel.
-            if (mainWindow == null || mainWindow.Visibility != Visibility.Visible) return null;
+            if (mainWindow == null) return null;
             dispatcher.Invoke(new Action(() =>
             {
+                if (mainWindow.Visibility != Visibility.Visible) return;
                 // The box is created on the UI thread the first time it is needed and reused after
                 // that.
                 if (mcBox == null) mcBox = new MultipleChoiceQuestionBox();
