@@ -160,11 +160,12 @@ namespace Gen2Controller
                     }
                     else
                     {
-                        // While paused, wait in 1 s steps and move the baseline to now.
+                        // While paused, wait in 1 s steps and shift the baseline so the remaining time is kept.
                         System.Threading.Thread.Sleep(1000);
 
-                        now = DateTime.Now;
-                        end = now + remained;
+                        now = DateTime.Now - (TimeSpan.FromSeconds(time * timeSpeed) - remained);
+                        end = DateTime.Now + remained;
+                        continue;
                     }
                 }
                 // Each step is at most 2 s, so abort and pause are noticed within about 2 s.
