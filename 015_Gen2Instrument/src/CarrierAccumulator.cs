@@ -53,12 +53,11 @@ namespace Gen2Instrument
                 }
                 else
                 {
-                    // Once accumulated, the value changes only when the input exceeds the held
-                    // value minus 1.5; it is then reset to input minus 1.5, which can be lower
-                    // than before.
+                    // Once accumulated, the value changes only when the input minus 1.5 exceeds
+                    // the held value; it is then raised to input minus 1.5, so it never drops.
                     if (nextState.AccumulatedPressureState.Type == PressureStateTypes.Accumulated)
                     {
-                        if (pressureState.Pressure > nextState.AccumulatedPressureState.Pressure - CheckValveCloseBurpingDrop)
+                        if (pressureState.Pressure - CheckValveCloseBurpingDrop > nextState.AccumulatedPressureState.Pressure)
                             nextState.AccumulatedPressureState = new PressureState()
                             {
                                 Pressure = Math.Max(CheckValveCloseBurpingMinimum, pressureState.Pressure - CheckValveCloseBurpingDrop),
