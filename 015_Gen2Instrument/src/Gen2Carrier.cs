@@ -23,7 +23,7 @@ namespace Gen2Instrument
             acc.BoundingBox = new Rect(new System.Windows.Point(52, 2.26), new System.Windows.Point(76, 15.67));
             // The accumulator's output is created here, outside the table loop, so output indices
             // 32 and 166 are deliberately left out of inputIndexByOutputIndex.
-            CarrierOutput output = new CarrierOutput() { Name = "ACCU1", Index = "166" };
+            CarrierOutput output = new CarrierOutput() { Name = "ACCU1", Index = "32" };
             this.ownedDevices.Add(output);
             output.ParentDevice = acc;
             acc.ChildDevices.Add(output);
@@ -35,7 +35,7 @@ namespace Gen2Instrument
             acc = new CarrierAccumulator() { Name = "ACCU2" };
             this.ownedDevices.Add(acc);
             acc.BoundingBox = new Rect(new System.Windows.Point(52, 69.66), new System.Windows.Point(76, 83.07));
-            output = new CarrierOutput() { Name = "ACCU2", Index = "32" };
+            output = new CarrierOutput() { Name = "ACCU2", Index = "166" };
             this.ownedDevices.Add(output);
             output.ParentDevice = acc;
             acc.ChildDevices.Add(output);
