@@ -766,13 +766,13 @@ namespace Gen2Instrument
            ChipInletIsolationGroup l3Group = new ChipInletIsolationGroup();
            l3Group.Name = "L3";
            foreach (KeyValuePair<int, int> entry in gen1GroupToGen2GroupMap)
-              if (entry.Value == 57) l3Group.Inlets.Add(gen1InletIndexMap[entry.Key]);
+              if (entry.Value == 54) l3Group.Inlets.Add(gen1InletIndexMap[entry.Key]);
            groups.Add(l3Group);
 
            ChipInletIsolationGroup l4Group = new ChipInletIsolationGroup();
            l4Group.Name = "L4";
            foreach (KeyValuePair<int, int> entry in gen1GroupToGen2GroupMap)
-              if (entry.Value == 54) l4Group.Inlets.Add(gen1InletIndexMap[entry.Key]);
+              if (entry.Value == 57) l4Group.Inlets.Add(gen1InletIndexMap[entry.Key]);
            groups.Add(l4Group);
         }
 
