@@ -331,8 +331,8 @@ namespace Gen2Instrument
                 pneumaticBlock.Unmate();
             if (interfacePlate != null)
                 interfacePlate.Unmate();
-            if (cc != null)
-                cc.Unmate();
+            if (chipCarrier != null)
+                chipCarrier.Unmate();
 
             // TestMate runs before the fields are reassigned, so if it throws, the fields still
             // reference the previous block, plate and carrier.
