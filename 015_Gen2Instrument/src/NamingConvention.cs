@@ -46,12 +46,17 @@ namespace Gen2Instrument
             // ReverseMapping builds it with this pair already in it, and the branch below then
             // overwrites it with the same value.
             if (Mapping.ContainsKey(currentName))
+            {
+                string oldName = Mapping[currentName];
+                if (reverseMapping != null && reverseMapping.ContainsKey(oldName) && reverseMapping[oldName] == currentName)
+                    reverseMapping.Remove(oldName);
                 Mapping[currentName] = newName;
+            }
             else
                 Mapping.Add(currentName, newName);
 
-            // Remapping an existing current name leaves its previous new name in the reverse map,
-            // still pointing to that current name.
+            // Remapping an existing current name removes its previous new name from the reverse map
+            // above, so only the current pair points to that current name.
             if (ReverseMapping.ContainsKey(newName))
                 ReverseMapping[newName] = currentName;
             else
