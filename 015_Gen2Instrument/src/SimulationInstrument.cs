@@ -134,6 +134,7 @@ namespace Gen2Instrument
         {
             this.Create();
             pneumaticModule.InstallPneumaticBlock(new GranicusNorgrenPneumaticBlock());
+            device.MessageReceived += this.device_MessageReceived;
         }
         /// <summary>
         /// Device messages only raise a status change here.
