@@ -162,9 +162,9 @@ namespace Gen2Instrument
             RenameValveGroup("B1", "ReagentA");
             RenameValveGroup("B2", "ReagentB");
             RenameValveGroup("B3", "ReagentC");
-            // B4 and B5 are both given the name ProductOutA.
+            // B4 and B5 are given the names ProductOutA and ProductOutB.
             RenameValveGroup("B4", "ProductOutA");
-            RenameValveGroup("B5", "ProductOutA");
+            RenameValveGroup("B5", "ProductOutB");
             RenameValveGroup("B6", "WasteA");
             RenameValveGroup("W2", "WasteB");
         }
