@@ -10,7 +10,7 @@ namespace Gen2UI
 
 	/// <summary>
 	/// Draws a carrier scaled to fit, with inputs as rectangles and the wells of multi-well inputs
-	/// as ellipses. The geometry is cached and only rebuilt during render after a size change.
+	/// as ellipses. The geometry is cached and only rebuilt during render after a size or carrier change.
 	/// </summary>
 	public class CarrierVisualizer : Control
 	{
@@ -49,12 +49,17 @@ namespace Gen2UI
 
 		public static readonly DependencyProperty CarrierProperty
 			= DependencyProperty.Register("Carrier", typeof(Carrier), typeof(CarrierVisualizer),
-				new FrameworkPropertyMetadata((Carrier)null, FrameworkPropertyMetadataOptions.AffectsRender));
+				new FrameworkPropertyMetadata((Carrier)null, FrameworkPropertyMetadataOptions.AffectsRender, OnCarrierChanged));
 
 		public Carrier Carrier
 		{
 			get { return (Carrier)GetValue(CarrierProperty); }
 			set { SetValue(CarrierProperty, value); }
+		}
+
+		private static void OnCarrierChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+		{
+			((CarrierVisualizer)d).needsRebuild = true;
 		}
 
 		public static readonly DependencyProperty InputBrushProperty
