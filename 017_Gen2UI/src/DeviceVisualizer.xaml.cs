@@ -81,7 +81,7 @@ namespace Gen2UI
 			new UIPropertyMetadata(null, null));
 
 		/// <summary>
-		/// Nothing in this class assigns RealDeviceState.
+		/// RealDeviceState is written by OnPropertyChanged from RealDevice and RealStates.
 		/// </summary>
 		public static readonly DependencyProperty RealDeviceStateProperty = DependencyProperty.Register(
 			"RealDeviceState",
@@ -90,15 +90,20 @@ namespace Gen2UI
 			new UIPropertyMetadata(null, null));
 
 		/// <summary>
-		/// Recomputes DeviceState from Device and States. It is shared by all four input
-		/// properties, yet it reads only Device and States, so changing RealDevice or RealStates
-		/// clears or re-reads DeviceState from Device and States.
+		/// Recomputes DeviceState from Device and States, and RealDeviceState from RealDevice
+		/// and RealStates. It is shared by all four input properties.
 		/// </summary>
 		public static void OnPropertyChanged(DependencyObject src, DependencyPropertyChangedEventArgs args)
 		{
 			if (src is DeviceVisualizer)
 			{
 				DeviceVisualizer d = src as DeviceVisualizer;
+				PneumaticDeviceState realVal;
+				if (d.RealDevice is PneumaticDevice && d.RealStates != null && d.RealStates.States != null
+					&& d.RealStates.States.TryGetValue(d.RealDevice as PneumaticDevice, out realVal))
+					d.RealDeviceState = realVal;
+				else
+					d.RealDeviceState = null;
 				// Any missing input, or a Device that is not a PneumaticDevice, clears DeviceState
 				// instead of keeping the last value, so the display never shows a state left over
 				// from an earlier device.
