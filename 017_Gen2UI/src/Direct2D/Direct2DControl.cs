@@ -157,6 +157,14 @@ namespace Direct2D
 
             // The handler runs on every WPF frame and is throttled inside.
             CompositionTarget.Rendering += CompositionTargetRendering;
+            // The handler is detached while the control is out of the tree and attached again when it returns.
+            Loaded += (s, e) =>
+            {
+                CompositionTarget.Rendering -= CompositionTargetRendering;
+                if (!disposed)
+                    CompositionTarget.Rendering += CompositionTargetRendering;
+            };
+            Unloaded += (s, e) => CompositionTarget.Rendering -= CompositionTargetRendering;
 
         }
         #endregion
@@ -539,6 +547,7 @@ namespace Direct2D
             if (disposing)
             {
                 // Release managed only.
+                CompositionTarget.Rendering -= CompositionTargetRendering;
                 factory.Dispose();
                 writeFactory.Dispose();
             }
