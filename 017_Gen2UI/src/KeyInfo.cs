@@ -37,7 +37,7 @@ namespace Gen2UI
         {
             // When shifted, the key shows its alternate label, falling back to the alternate
             // character. Otherwise it shows the plain label, falling back to the plain character.
-            get { return isShifted ? altDisplayString ?? altKeyString : displayString ?? keyString; }
+            get { return isShifted ? altDisplayString ?? AltKeyString : displayString ?? keyString; }
             set { displayString = value; }
         }
 
