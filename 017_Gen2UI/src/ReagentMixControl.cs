@@ -125,7 +125,8 @@ namespace Gen2UI
                         stops.Add(new GradientStop(color, ox));
                         ufrac = 1.0;
                     }
-                    paintBrush = new LinearGradientBrush(stops, new Point(0, 0.5), new Point(1, 0.5));
+                    paintBrush = new LinearGradientBrush(stops, new Point(0, 0.5),
+                        new Point(ufrac > 0.0 && ufrac < 1.0 ? 1.0 / ufrac : 1.0, 0.5));
                     paintBrush.SpreadMethod = GradientSpreadMethod.Pad;
                 }
                 // Repeated because the cached brush skips the block above, and the rectangle must
