@@ -287,7 +287,7 @@ namespace Gen2UI
             // bindings, then UpdateMix sets MediumVolume and the error state from the loaded
             // shares.
             this.DataContext = this;
-            mixErrorDescription = null;
+            MixErrorDescription = null;
             RaisePropertyChanged(null);
             UpdateMix();
         }
