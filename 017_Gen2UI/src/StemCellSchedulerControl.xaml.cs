@@ -67,6 +67,8 @@ namespace Gen2UI
 
             // One edit entry is made for every position, including empty ones; Reagent stays null
             // where no reagent has that Index. Position names are 1-based.
+            this.reagentInfos.Clear();
+            this.mediumInfos.Clear();
             for (int i=0; i<schedule.ReagentCount; ++i)
             {
                 Reagent r = schedule.Reagents.FirstOrDefault(rg => rg.Index == i);
@@ -275,8 +277,8 @@ namespace Gen2UI
 
             if (panelHost != null)
             {
-                // InvalidateMeasure is posted through the panel's Dispatcher because this method
-                // can run on a task-pool thread from StartUpdate.
+                // InvalidateMeasure is posted through the panel's Dispatcher, so it runs once this
+                // update has finished.
                 this.panelHost.Dispatcher.BeginInvoke(new Action(() =>
                     {
                         this.panelHost.InvalidateMeasure();
@@ -576,6 +578,7 @@ namespace Gen2UI
             if(action == EditorAction.Delete)
             {
                 this.DeleteBlock(blockControl.Block);
+                this.UpdateVolumeAndDurations();
             }
             else if (action == EditorAction.Save)
             {
@@ -654,8 +657,8 @@ namespace Gen2UI
         #endregion
 
         /// <summary>
-        /// The token source is created on first use. A running update is cancelled and waited for
-        /// before a fresh source replaces it, so a new task never shares a cancelled token.
+        /// The token source is created on first use. The update runs on the calling thread, as it
+        /// moves the block containers, which only their own (UI) thread may do.
         /// </summary>
         public void StartUpdate(LoadBlock block, LoadBlockInstance instance)
         {
@@ -676,10 +679,6 @@ namespace Gen2UI
                 this.cancellationToken = this.cancellationTokenSource.Token;
             }
 
-            currentUpdateTask = Task.Factory.StartNew(() => 
-                { 
-                    UpdateVolumeAndDurations(block);
-            }, this.cancellationTokenSource.Token);
             UpdateVolumeAndDurations(block);
 
             
