@@ -87,9 +87,9 @@ namespace Gen2UI
             else
             {
                 TimeSpan timeParse;
-                // Accepts h:m:s, h:m, or hours only. Text that does not parse leaves newValue
+                // Accepts d:h:m:s, h:m:s, h:m, or hours only. Text that does not parse leaves newValue
                 // unchanged, which is the value passed in.
-                if (TimeSpan.TryParseExact(EditTextBox.Text, new[] { @"h\:m\:s", @"h\:m", @"%h" }, CultureInfo.CurrentCulture, TimeSpanStyles.None, out timeParse))
+                if (TimeSpan.TryParseExact(EditTextBox.Text, new[] { @"d\:h\:m\:s", @"h\:m\:s", @"h\:m", @"%h" }, CultureInfo.CurrentCulture, TimeSpanStyles.None, out timeParse))
                     newValue = timeParse;
             }
 
@@ -105,9 +105,9 @@ namespace Gen2UI
         {
             newValue = value;
             Title = valueName;
-            // The value is shown zero-padded, for example 1:05:00 is shown as 01:05:00. Whole days
-            // are not displayed.
-            NumericValue = value.ToString(@"hh\:mm\:ss");
+            // The value is shown zero-padded, for example 1:05:00 is shown as 01:05:00. Whole days,
+            // when present, are shown as a leading d: part.
+            NumericValue = value.Days > 0 ? value.ToString(@"d\:hh\:mm\:ss") : value.ToString(@"hh\:mm\:ss");
             ShowDialog();
 
             return newValue;
@@ -144,7 +144,7 @@ namespace Gen2UI
                         TimeSpan timeParse;
                         // This parses the box text, not NumericValue. The two match because the
                         // binding updates on every change.
-                        if (!TimeSpan.TryParseExact(EditTextBox.Text, new[] { @"h\:m\:s", @"h\:m", @"%h" }, CultureInfo.CurrentCulture, TimeSpanStyles.None, out timeParse))
+                        if (!TimeSpan.TryParseExact(EditTextBox.Text, new[] { @"d\:h\:m\:s", @"h\:m\:s", @"h\:m", @"%h" }, CultureInfo.CurrentCulture, TimeSpanStyles.None, out timeParse))
                             return "This is not a valid time";
                         break;
                 }
