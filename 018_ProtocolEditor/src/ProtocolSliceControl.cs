@@ -21,8 +21,8 @@ namespace ProtocolEditor
         public static readonly DependencyProperty SlicenameProperty = DependencyProperty.Register("Slicename", typeof(string), typeof(ProtocolSliceControl), new UIPropertyMetadata(null));
         private double sliceMaxWidth = 300.0;
         private double sliceMinWidth = 10.0;
-        public static readonly DependencyProperty DurationProperty = DependencyProperty.Register("Duration", typeof(int), typeof(ProtocolSliceControl), new UIPropertyMetadata(null));
-        public static readonly DependencyProperty TemperatureProperty = DependencyProperty.Register("Temperature", typeof(double), typeof(ProtocolSliceControl), new UIPropertyMetadata(null));
+        public static readonly DependencyProperty DurationProperty = DependencyProperty.Register("Duration", typeof(int), typeof(ProtocolSliceControl), new UIPropertyMetadata(0));
+        public static readonly DependencyProperty TemperatureProperty = DependencyProperty.Register("Temperature", typeof(double), typeof(ProtocolSliceControl), new UIPropertyMetadata(0.0));
         private double sliceWidth = 200.0;
         private double temperatureLineY1;
         private double temperatureLineY2;
