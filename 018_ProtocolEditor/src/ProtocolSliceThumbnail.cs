@@ -7,7 +7,7 @@ namespace ProtocolEditor
 
     public partial class ProtocolSliceThumbnail : UserControl
     {
-        public static readonly DependencyProperty TemperatureProperty = DependencyProperty.Register("Temperature", typeof(double), typeof(ProtocolSliceThumbnail), new UIPropertyMetadata(null));
+        public static readonly DependencyProperty TemperatureProperty = DependencyProperty.Register("Temperature", typeof(double), typeof(ProtocolSliceThumbnail), new UIPropertyMetadata(0.0));
         private double sliceMinWidth = 10.0;
         private double maxTemp = 120.0;
         private IProtocolThumbnail parentControl;
