@@ -185,6 +185,12 @@ namespace Pelmemex.VelnoRia.UIControls.ProtocolViewerEditor
             case FitTypeEnum.Zoom200:
                 fZoomFactor = 2.0F;
                 break;
+            case FitTypeEnum.Zoom300:
+                fZoomFactor = 3.0F;
+                break;
+            case FitTypeEnum.StaticSegment:
+                fZoomFactor = 1;
+                break;
             case FitTypeEnum.Zoom50:
                 fZoomFactor = 0.5F;
                 break;
@@ -480,8 +486,11 @@ namespace Pelmemex.VelnoRia.UIControls.ProtocolViewerEditor
                 this.Refresh();
             }
 
-            labelMouseOver.Hide();
-            labelMouseOver.Text = "";
+            if (!(bShowHitInfo && sliceHit != null))
+            {
+                labelMouseOver.Hide();
+                labelMouseOver.Text = "";
+            }
         }
 
         /// <summary>
