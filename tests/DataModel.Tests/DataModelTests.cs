@@ -125,6 +125,24 @@ namespace DataModel.Tests
         }
 
         [Fact]
+        public void RunsWithFewerProbeTypesAreRefusedWithAMessage()
+        {
+            string dir = NewTempDir();
+            ChipRun a = NewRun("Test4x4.xml", "A");
+            ChipRun b = NewRun("Test4x4.xml", "B");
+            a.CreateProbeTypes(new string[] { "FAM-MGB", "VIC-MGB" });
+            Annotate(a, "S", "Assay ");
+            Annotate(b, "S", "Assay ");
+            string fa = Path.Combine(dir, "a.bml"), fb = Path.Combine(dir, "b.bml");
+            ChipRun.SaveAs(a, fa);
+            ChipRun.SaveAs(b, fb);
+
+            string err;
+            Assert.Null(ChipRun.CreateCombinedChipRun(new string[] { fa, fb }, out err));
+            Assert.Equal("Inconsistant probe types.", err);
+        }
+
+        [Fact]
         public void PlateCsvAndDispenseMapsFillTheContainersWhichExportToCsv()
         {
             ChipRun run = NewRun("Test4x4.xml", "Plates");
@@ -217,6 +235,20 @@ namespace DataModel.Tests
             string[] lines = File.ReadAllLines(csv);
             Assert.Equal("CHIP1,Ratios,FAM(485-520),ROX(580-610)", lines[0]);
             Assert.Equal("CHIP1,Fitted Ratios,FAM(485-520),ROX(580-610)", lines[5]);
+        }
+
+        [Fact]
+        public void TemplateThatCannotBeWrittenLeavesTheRunsImagesAndSystem()
+        {
+            ChipRun run = NewRun("Test4x4.xml", "Acquired");
+            ArrayList images = new ArrayList { new Pelmemex.VelnoRia.DataModel.Images.BMImage() };
+            run.ImageDataArrayList = images;
+            string file = Path.Combine(NewTempDir(), "Missing", "Template.bml");
+
+            Assert.ThrowsAny<Exception>(() => ChipRun.SaveAsNewTemplate(run, file));
+
+            Assert.Same(images, run.ImageDataArrayList);
+            Assert.Equal("SYS1", run.SystemID);
         }
 
         [Fact]
