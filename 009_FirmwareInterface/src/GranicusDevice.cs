@@ -170,7 +170,7 @@ namespace FirmwareInterface
             {
                 XmlSerializer serializer = new XmlSerializer(typeof(GranicusBoardSettings));
                 GranicusBoardSettings newSettings = null;
-                using ( FileStream stream = File.Open ( path , FileMode.Open ) )
+                using ( FileStream stream = File.Open ( path , FileMode.Open , FileAccess.Read ) )
                 {
                     newSettings = (GranicusBoardSettings) serializer.Deserialize(stream);
                 }

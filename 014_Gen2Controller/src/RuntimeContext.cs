@@ -1958,7 +1958,7 @@ namespace Gen2Controller
 			else
 			{
 				System.Xml.Serialization.XmlSerializer F = new System.Xml.Serialization.XmlSerializer(typeof(HardwareSettings));
-				using (FileStream stream = File.Open(fileName, FileMode.Open))
+				using (FileStream stream = File.Open(fileName, FileMode.Open, FileAccess.Read))
 				{
 					hwSettings = (HardwareSettings)F.Deserialize(stream);
 				}
@@ -2001,7 +2001,7 @@ namespace Gen2Controller
 			else
 			{
 				System.Xml.Serialization.XmlSerializer F = new System.Xml.Serialization.XmlSerializer(typeof(SoftwareSettings));
-				using (FileStream stream = File.Open(fileName, FileMode.Open))
+				using (FileStream stream = File.Open(fileName, FileMode.Open, FileAccess.Read))
 				{
 					swSettings = (SoftwareSettings)F.Deserialize(stream);
 				}

@@ -194,7 +194,7 @@ namespace Gen2Instrument
 
          // DTD processing is prohibited and no resolver is set, so the settings file cannot pull
          // in external entities.
-         using (FileStream fs = File.Open(fileName, FileMode.Open))
+         using (FileStream fs = File.Open(fileName, FileMode.Open, FileAccess.Read))
          using (XmlReader reader = XmlReader.Create(fs, new XmlReaderSettings { DtdProcessing = DtdProcessing.Prohibit, XmlResolver = null }))
             settings = (CameraReaderSettings)serializer.Deserialize(reader);
 

@@ -548,7 +548,7 @@ namespace Gen2Instrument
             }
 
             var serializer = new System.Xml.Serialization.XmlSerializer(typeof(SelfTestSettings));
-            using (var stream = System.IO.File.Open(fileName, System.IO.FileMode.Open))
+            using (var stream = System.IO.File.Open(fileName, System.IO.FileMode.Open, System.IO.FileAccess.Read))
             {
                 selfTestConfig = (SelfTestSettings)serializer.Deserialize(stream);
             }

@@ -146,7 +146,7 @@ namespace Gen2Instrument
 
             XmlSerializer ser = new XmlSerializer(typeof(ThermalSettings));
             ThermalSettings ts = new ThermalSettings();
-            using (FileStream stream = File.Open(fileName, FileMode.Open))
+            using (FileStream stream = File.Open(fileName, FileMode.Open, FileAccess.Read))
             {
                 ts = (ThermalSettings)ser.Deserialize(stream);
             }
