@@ -34,4 +34,25 @@ public class LoggerTests
         Assert.Matches(@"^\[\d{4}-\d\d-\d\d@\d\d:\d\d:\d\d\]; Warning; Main; warn-event; [^;]+; k; 5$", lines[0]);
         Assert.Matches(@"; Error; E42; Main; err-event; ", lines[1]);
     }
+
+    [Fact]
+    public void FileNameWithTwoTagsGetsBothValues()
+    {
+        string dir = Path.Combine(Path.GetTempPath(), "velnoria-log-" + Guid.NewGuid().ToString("N"));
+        string xml =
+            "<LogConfiguration><Level>Information</Level>" +
+            "<Writers><LogWriterConfiguration><WriterType>Logger.FileLogWriter, Pelmemex.VelnoRia</WriterType>" +
+            "<ConfigurationTrigger>Once</ConfigurationTrigger><Configurations>" +
+            "<Entry><Name><string>path</string></Name><Value><string>" + dir + "/run_%%processid%%_%%processid%%.log</string></Value></Entry></Configurations>" +
+            "<ActivationSections><LogActivationConfiguration><Name>None</Name></LogActivationConfiguration></ActivationSections>" +
+            "<ThreadActivations><string>*</string></ThreadActivations></LogWriterConfiguration></Writers></LogConfiguration>";
+
+        Log.ActiveLog.LoadConfigurationFromString(xml);
+        Log.ActiveLog.Start();
+        Log.Append(LogEventLevel.Warning, "warn-event");
+        Log.ActiveLog.Stop();
+
+        int pid = Process.GetCurrentProcess().Id;
+        Assert.True(File.Exists(Path.Combine(dir, "run_" + pid + "_" + pid + ".log")));
+    }
 }
