@@ -90,6 +90,19 @@ namespace ProtocolGen.Tests
         }
 
         [Fact]
+        public void AMixStepWithFewerInletsThanItsChambersNeedIsIncomplete()
+        {
+            var ctrl = ScriptBuilder.LoadController();
+            var version = ScriptBuilder.NewProject(ctrl);
+            ScriptBuilder.AssignAll(version);
+            var stain = ScriptBuilder.Step(version, "Stain Cells");
+
+            stain.SelectExperimentChamber(ExperimentChamberID.c_A6);   // E1-E5: three inlets
+            Assert.Equal(new[] { "3" }, stain.Reagent.ChipInletAssigments);
+            Assert.Equal(ScriptStepState.Incomplete, new StepCompleteness(stain).StepState);
+        }
+
+        [Fact]
         public void NeutralizingAStepAddsAStepOnThePairedInletAndRemovingItTakesItAway()
         {
             var ctrl = ScriptBuilder.LoadController();
@@ -213,6 +226,15 @@ namespace ProtocolGen.Tests
             {
                 File.Delete(file);
             }
+        }
+
+        [Fact]
+        public void AMixSavedWithoutSpecialInstructionsIsRead()
+        {
+            var mix = ReagentMix.ReadXMLTemplate(System.Xml.Linq.XElement.Parse("<ReagentMix><Name>Old Mix</Name></ReagentMix>"), ReagentMix.ReagentMixType.Primary);
+
+            Assert.Equal("Old Mix", mix.Name);
+            Assert.Null(mix.SpecialInstructions);
         }
 
         internal static string MessageText(string key)
