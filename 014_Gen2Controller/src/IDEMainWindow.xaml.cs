@@ -815,7 +815,7 @@ namespace Gen2Controller
         {
             if (this.context.DataAcquisitionManager.State == DataAcquisitionStates.Recording)
             {
-                if (this.recordingAcquisitionDocumentData != null)
+                if (this.recordingAcquisitionDocumentData != null && this.documentDataToWindowMapping.ContainsKey(this.recordingAcquisitionDocumentData))
                 {
                     // Any previous live view is closed first, so only one document follows the
                     // recording at a time.
