@@ -65,8 +65,12 @@ namespace Gen2Controller
                 }
                 // The order matters: steps are built, CopyAll mode is set, DoNotAskAgain is reset
                 // so prompts appear again, and the step list and active step are set before
-                // CopyAllScripts runs. steps[0] assumes at least one step comes back.
+                // CopyAllScripts runs.
                 List<ScriptSyncStep> steps = ScriptSynStepManager.CreateScriptSynStpes(ui, allScripts);
+                if (steps.Count == 0)
+                {
+                    return;
+                }
                 ui.Runtime.ScriptManager.OperationMode = ScriptOperationMode.CopyAll;
                 ui.Runtime.ScriptManager.DoNotAskAgain = false;
                 ui.Runtime.ScriptManager.CurrentSynSteps = steps;

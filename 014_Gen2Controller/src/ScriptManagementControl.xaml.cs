@@ -49,6 +49,8 @@ namespace Gen2Controller
                 {
                     List<ScriptSyncStep> steps;
                     steps = ScriptSynStepManager.CreateAllScriptSynStpes(ui);
+                    if (steps.Count == 0)
+                        return;
                     ui.Runtime.ScriptManager.OperationMode = ScriptOperationMode.CopyAll;
                     // Cleared so that a choice from an earlier copy run does not carry into this
                     // one.
