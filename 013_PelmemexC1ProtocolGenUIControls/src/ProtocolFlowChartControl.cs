@@ -920,9 +920,9 @@ namespace Pelmemex.C1.ProtocolGen.UI.Controls
                 }
             }
 
-            if (this.selectedScript != null)
+            if (this.hotScript != null)
             {
-                var rCurr = this.hitRectsScript.FirstOrDefault(x => x.Item1 == this.selectedScript);
+                var rCurr = this.hitRectsScript.FirstOrDefault(x => x.Item1 == this.hotScript);
                 if (rCurr != null)
                 {
                     this.InvalidateStepRect(rCurr.Item2);
