@@ -9,6 +9,7 @@ using FirmwareInterface;
 using Gen2Controller;
 using Gen2Core;
 using Gen2Instrument;
+using Gen2UI;
 using Pelmemex.C1.Programmability;
 using Unity;
 using Unity.Lifetime;
@@ -308,6 +309,61 @@ namespace Gen2Controller.Tests
             Runtime.ScriptModule.StopDataAcquisition();
             Runtime.ScriptModule.ExportData("CSV", data, csv, 500);
             Assert.True(File.ReadAllLines(csv).Length < lines.Length, File.ReadAllLines(csv).Length + " rows after " + lines.Length);
+        }
+
+        [Fact]
+        public void DuplicatingAProtocolWritesItsOwnFileAndKeepsTheOriginal()
+        {
+            var protocol = Runtime.CreateNewProtocol();
+            protocol.Name = "Original";
+            protocol.Filename = Path.Combine(FolderManager.ProtocolPath, "Original" + FolderManager.ProtocolFileExtenson);
+            Directory.CreateDirectory(FolderManager.ProtocolPath);
+            Runtime.PclManager.SaveProtocol(protocol);
+
+            var copy = Runtime.PclManager.DuplicateProtocol(protocol, "Copy");
+            copy.Segments[0].Slices[0].Temperature = 60;
+            Runtime.PclManager.SaveProtocol(copy);
+
+            Assert.Equal(60.0, Runtime.PclManager.LoadProtocol(copy.Filename, true).Segments[0].Slices[0].Temperature);
+            Assert.Equal(25.0, Runtime.PclManager.LoadProtocol(protocol.Filename, true).Segments[0].Slices[0].Temperature);
+        }
+
+        [Fact]
+        public void ASavedChipCarrierKeepsItsCarrierType()
+        {
+            var carriers = new ChipCarrierManager(Runtime);
+            carriers.AddNewChip("151", "AX", true, "AXCarrier");
+            string file = Path.Combine(f.Root, "ChipCarriers.xml");
+            carriers.SaveConfiguration(file);
+            Assert.Equal("AXCarrier", carriers.LoadConfiguration(file).ChipCarrierSettings.Single().CarrierName);
+        }
+
+        [Fact]
+        public void ExportsARecordingWithAnEmptyStreamAndASeriesOfTwoColumns()
+        {
+            long second = TimeSpan.FromSeconds(1).Ticks;
+            var pressures = new MultiFloatGraphItem(2) { Name = "Pressures" };
+            var series = new MultiFloatSubGraphItem(0) { Name = "P" };
+            series.ParentIndexes.Add(1);
+            pressures.Subitems.Add(series);
+            for (int i = 0; i < 4; i++)
+                pressures.Append(i * second, new float[] { i, 10 + i });
+            // A stream that received no sample.
+            var temperatures = new MultiFloatGraphItem(1) { Name = "Temperature" };
+            temperatures.Subitems.Add(new MultiFloatSubGraphItem(0) { Name = "T" });
+            var container = new DataAcquisitionDataContainer();
+            container.MultiFloatDataItems.Add(pressures);
+            container.MultiFloatDataItems.Add(temperatures);
+
+            string csv = Path.Combine(f.Root, "streams.csv");
+            container.ExportToCSV(csv, second);
+            string[] lines = File.ReadAllLines(csv);
+            Assert.Equal("Pressures [0] | P,Pressures [1] | P", lines[0]);
+            Assert.Equal("2.00,12.00", lines[3]);
+
+            string log = Path.Combine(f.Root, "streams.log");
+            container.ExportToSensarrayCompatible(log);
+            Assert.StartsWith("2.500\t0.000000\t", File.ReadAllLines(log).Last());
         }
 
         [Fact]
