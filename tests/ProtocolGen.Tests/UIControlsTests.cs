@@ -97,6 +97,33 @@ public class UIControlsTests
     }
 
     [Fact]
+    public void FlowChartScrolledSidewaysTellsOnWhichSideOfAStepADropFalls()
+    {
+        var version = new C1ProtocolVersion();
+        for (int i = 0; i < 6; i++)
+            version.AddScript(Script("Script " + i, Step("Cells", C1ProtocolStepType.Capture, Color.Red), Step("Stain", C1ProtocolStepType.Mix, Color.Green)));
+        var chart = new ProtocolFlowChartControl { DisplaySize = ProtocolFlowChartControl.RenderSize.Medium };
+        using (Host(chart, new Size(200, 200)))
+        {
+            chart.Version = version;
+            chart.AutoScrollPosition = new Point(150, 0);
+            chart.Refresh();
+            Assert.True(chart.AutoScrollPosition.X < 0);
+            // The hit rectangles are in content coordinates; the drop point is a client point.
+            var hits = (List<Tuple<C1ProtocolScriptStep, Rectangle>>)typeof(ProtocolFlowChartControl)
+                .GetField("hitRectsStep", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(chart);
+            var hit = hits.First(h => h.Item2.Left + chart.AutoScrollPosition.X > 0);
+            var rc = hit.Item2;
+            rc.Offset(chart.AutoScrollPosition);
+            bool insertBefore;
+            Assert.Same(hit.Item1, chart.GetHitStep(new Point(rc.Left + rc.Width / 4, rc.Top + rc.Height / 2), out insertBefore));
+            Assert.True(insertBefore);
+            Assert.Same(hit.Item1, chart.GetHitStep(new Point(rc.Right - rc.Width / 4, rc.Top + rc.Height / 2), out insertBefore));
+            Assert.False(insertBefore);
+        }
+    }
+
+    [Fact]
     public void ExperimentChamberControlReportsOnlySelectableChambers()
     {
         var chambers = new ExperimentChamberControl { AllowSelection = true };
