@@ -99,6 +99,47 @@ public class TimelessInstrumentTests
     }
 
     [Fact]
+    public void ClosedAccumulatorKeepsItsPressureWhenTheLineDrops()
+    {
+        var module = WithGen2Carrier().PneumaticModule;
+        module.SetStateByNames(new[] { "ACCU1" }, true);
+        module.SetPressureByNames(new[] { "ACCU1" }, 10.0);
+        module.SetAccumulatorByNames(new[] { "ACCU1" }, true);
+        module.SetAccumulatorByNames(new[] { "ACCU1" }, false);
+
+        module.SetPressureByNames(new[] { "ACCU1" }, 9.0);
+
+        Assert.Equal(10.0, StateOf<CarrierAccumulatorState>(module, d => d is CarrierAccumulator && d.Name == "ACCU1").AccumulatedPressureState.Pressure);
+    }
+
+    [Fact]
+    public void StemCellProductOutletsSwitchTheirOwnValves()
+    {
+        var module = NewInstrument().PneumaticModule;
+        module.InstallInterfacePlate(new GranicusInterfacePlate());
+        module.InstallChipCarrier(new StemCellChipCarrier());
+
+        module.SetStateByNames(new[] { "ProductOutB" }, true);
+
+        var active = module.CurrentStates.Where(kv => kv.Key is ThreeWayValve && ((ThreeWayValveState)kv.Value).IsActive).Select(kv => kv.Key).ToList();
+        var b5 = ((Gen2PneumaticModuleBase)module).FindCarrierInputValve("B5");
+        Assert.Equal(new PneumaticDevice[] { b5 }, active);
+    }
+
+    [Fact]
+    public void DeviceStatusMessagesRaiseStatusChanged()
+    {
+        var instrument = NewInstrument();
+        int changes = 0;
+        instrument.StatusChanged += (s, e) => changes++;
+
+        ((SimulatedGen2Device)instrument.Device).SetStatusDisplayMode(1, 0);
+        instrument.Device.SetRegulator(1, 5.0);
+
+        Assert.NotEqual(0, changes);
+    }
+
+    [Fact]
     public void SetTemperatureAdvancesSimulatedTimeByTheRamp()
     {
         var instrument = NewInstrument();
