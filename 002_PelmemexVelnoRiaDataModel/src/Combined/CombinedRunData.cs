@@ -1,6 +1,6 @@
 // Combined chip runs: the lattice the input runs are placed on while combining, and the record
-// a combined run keeps of its input runs. Written from their callers in ChipRun.7/.8/.9 and
-// ChipRunClass.
+// a combined run keeps of its input runs. Written from their callers in ChipRun's combine
+// files (ChipRun.FileIOAndCombine.cs and ChipRun.Combine*.cs).
 using System;
 using System.Collections.Generic;
 using System.Drawing;
