@@ -34,7 +34,7 @@ namespace GranicusCommandLine
                 var svae = new ScriptValidateAndEstimate(SystemFolder, RootFolder);
 
                 // Decode the file
-                string scriptText = Pelmemex.VelnoRia.Common.Cipher.ReadEncodedFile(protocolPath, Pelmemex.VelnoRia.Common.Cipher.Scheme.Scheme1);
+                string scriptText = Pelmemex.VelnoRia.Common.Cipher.ReadEncodedFile(protocolPath, Pelmemex.VelnoRia.Common.Cipher.Scheme.TopazScheme);
 
                 // Run the composition within a task, to impose a timeout on the whole operation.  We'll run it async,
                 // and wait for some amount of time.  If it is impossible to complete in that time, it is abandoned.
@@ -108,7 +108,7 @@ namespace GranicusCommandLine
                             // Encoded file
                             using (var inputStream = new FileStream(rampRatesSource, FileMode.Open, FileAccess.Read))
                             {
-                                string contents = Gen2Controller.Cipher.ReadEncodedFile(inputStream, Gen2Controller.Cipher.Scheme.Scheme1);
+                                string contents = Gen2Controller.Cipher.ReadEncodedFile(inputStream, Gen2Controller.Cipher.Scheme.TopazScheme);
                                 File.WriteAllText(FolderManager.RampRatesConfigurationFile, contents);
                             }
                         }

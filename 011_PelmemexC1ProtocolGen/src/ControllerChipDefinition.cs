@@ -64,7 +64,7 @@ namespace Pelmemex.C1.ProtocolGen
                         // is read as plain text.
                         if (file.Extension.ToUpper() == ".XMX")
                         {
-                            xmlChipDefinition = Cipher.ReadEncodedFile(file.FullName, Cipher.Scheme.Key_0_4_26_Scheme);
+                            xmlChipDefinition = Cipher.ReadEncodedFile(file.FullName, Cipher.Scheme.TopazScheme);
                         }
                         else
                         {

@@ -66,7 +66,7 @@ namespace Pelmemex.C1.ProtocolGen
                 if (file.Extension.ToUpper() == ".XMX")
                 {
                     //read in encoded values
-                    xmlString = Cipher.ReadEncodedFile(file.FullName, Cipher.Scheme.Fishnet);
+                    xmlString = Cipher.ReadEncodedFile(file.FullName, Cipher.Scheme.TopazScheme);
                 }
                 else
                 {

@@ -81,7 +81,7 @@ namespace Pelmemex.C1.ProtocolGen
 
                     //validate the file
                     //assumes script gen spits out encoded files (which will be true)
-                    scriptText = Cipher.ReadEncodedFile(sp, Cipher.Scheme.Fishnet);
+                    scriptText = Cipher.ReadEncodedFile(sp, Cipher.Scheme.TopazScheme);
 
                     validator.ValidateScript(sp);
                     returnValue = validator.LastRun;

@@ -55,7 +55,7 @@ namespace Pelmemex.C1.ProtocolGen
 					{
 						return null;
 					}
-					return path.ToUpper().EndsWith(".PYX") ? Cipher.ReadEncodedFile(path, Cipher.Scheme.RC4) : System.IO.File.ReadAllText(path);
+					return path.ToUpper().EndsWith(".PYX") ? Cipher.ReadEncodedFile(path, Cipher.Scheme.TopazScheme) : System.IO.File.ReadAllText(path);
 				}
 			}
 

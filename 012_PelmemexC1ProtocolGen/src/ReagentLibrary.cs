@@ -195,7 +195,7 @@ namespace Pelmemex.C1.ProtocolGen
 			File.WriteAllText (writePath, root.ToString (SaveOptions.None));
 			if (Path.GetExtension (writePath).ToUpper () == ".XMX") 
 			{
-				Cipher.WriteEncodedFile(root.ToString (SaveOptions.None), writePath, Cipher.Scheme.Version1);
+				Cipher.WriteEncodedFile(root.ToString (SaveOptions.None), writePath, Cipher.Scheme.TopazScheme);
 			} 
 			else 
 			{
@@ -285,7 +285,7 @@ namespace Pelmemex.C1.ProtocolGen
 			string fileContents = String.Empty;
 			if (Path.GetExtension (path).ToUpper () == ".XMX") 
 			{
-				fileContents = Cipher.ReadEncodedFile (path, Cipher.Scheme.Version1);
+				fileContents = Cipher.ReadEncodedFile (path, Cipher.Scheme.TopazScheme);
 			} 
 			else 
 			{

@@ -42,8 +42,7 @@ namespace Gen2Controller
             }
         }
 
-        // Scheme1: the name the estimator (008) reads the ramp rates with; the same as TopazScheme.
-        public enum Scheme { TopazScheme = 0, VelnoriaScheme = 1, Scheme1 = TopazScheme };
+        public enum Scheme { TopazScheme = 0, VelnoriaScheme = 1 };
 
 
         public static void WriteEncodedFile(string input, string outputFilePath, Scheme scheme)

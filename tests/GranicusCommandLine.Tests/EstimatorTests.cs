@@ -26,7 +26,7 @@ namespace GranicusCommandLine.Tests
             Directory.CreateDirectory(Path.Combine(RootFolder, "Scripts", "ThermalProtocols"));
 
             Gen2Controller.Cipher.WriteEncodedFile(File.ReadAllText(Path.Combine(inputs, "System", "C1_RampRates.xml")),
-                Path.Combine(SystemFolder, "C1_RampRates.xmx"), Gen2Controller.Cipher.Scheme.Scheme1);
+                Path.Combine(SystemFolder, "C1_RampRates.xmx"), Gen2Controller.Cipher.Scheme.TopazScheme);
             Gen2Controller.Cipher.WriteEncodedFile(File.ReadAllText(Path.Combine(inputs, "Root", "Scripts", "Common", "steps.py")),
                 Path.Combine(RootFolder, "Scripts", "Common", "steps.pyc"), Gen2Controller.Cipher.Scheme.VelnoriaScheme);
             File.Copy(Path.Combine(inputs, "Root", "Scripts", "ThermalProtocols", "pcr.pclc"),
@@ -34,7 +34,7 @@ namespace GranicusCommandLine.Tests
             foreach (string file in Directory.GetFiles(Path.Combine(inputs, "Scripts"), "*.py"))
             {
                 Pelmemex.VelnoRia.Common.Cipher.WriteEncodedFile(File.ReadAllText(file),
-                    ScriptPath(Path.GetFileNameWithoutExtension(file)), Pelmemex.VelnoRia.Common.Cipher.Scheme.V400);
+                    ScriptPath(Path.GetFileNameWithoutExtension(file)), Pelmemex.VelnoRia.Common.Cipher.Scheme.TopazScheme);
             }
         }
 

@@ -35,7 +35,7 @@ namespace ProtocolGen.Tests
                 Assert.Single(Directory.GetFiles(Path.Combine(scripts, "ThermalProtocols"), "*.pclc"));
                 Assert.True(File.Exists(Path.Combine(scripts, "Common", "C1Library_1772.py")));
 
-                string stain = Cipher.ReadEncodedFile(Directory.GetFiles(scripts, "Staining* Stain v1 (1772x).pyc").Single(), Cipher.Scheme.V400);
+                string stain = Cipher.ReadEncodedFile(Directory.GetFiles(scripts, "Staining* Stain v1 (1772x).pyc").Single(), Cipher.Scheme.TopazScheme);
                 Assert.Contains("mix(name=\"Stain Cells\", config=\"Step0\", inlet=\"3\", reused=False, neutralizer=\"-1\"", stain);
                 Assert.Contains("chamber=\"2\", mix_time=120, load_time=60", stain);
                 Assert.Contains("thermal_protocol=\"ThermalProtocols", stain);

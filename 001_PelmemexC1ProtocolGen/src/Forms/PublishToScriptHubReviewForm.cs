@@ -557,7 +557,7 @@ namespace Pelmemex.C1.ProtocolGen.Forms
             {
                 // Script files are read with the Hex scheme, and read errors are shown in the
                 // viewer instead of raised.
-                memoEditSciptText.Text = Cipher.ReadEncodedFile(scriptfile, Cipher.Scheme.Hex);
+                memoEditSciptText.Text = Cipher.ReadEncodedFile(scriptfile, Cipher.Scheme.TopazScheme);
             }
             catch (Exception ex)
             {

@@ -13,15 +13,7 @@ namespace Pelmemex.VelnoRia.Common
         public enum Scheme
         {
             TopazScheme,
-            VelnoriaScheme,
-            // Names other parts use; every kind of file is written and read with TopazScheme.
-            Scheme1 = TopazScheme,
-            V400 = TopazScheme,
-            Fishnet = TopazScheme,
-            Hex = TopazScheme,
-            RC4 = TopazScheme,
-            Version1 = TopazScheme,
-            Key_0_4_26_Scheme = TopazScheme
+            VelnoriaScheme
         };
 
         public class Scheme1

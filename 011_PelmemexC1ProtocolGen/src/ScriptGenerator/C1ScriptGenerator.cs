@@ -198,7 +198,7 @@ namespace Pelmemex.C1.ProtocolGen.ScriptGenerator
                             var filename = Path.Combine(outputScriptPath, script.Item1) + ".pyc";
                             // Delete first so the encoded output fully replaces any earlier file.
                             if (File.Exists(filename)) File.Delete(filename);
-                            Cipher.WriteEncodedFile(script.Item2, filename, Cipher.Scheme.V400);
+                            Cipher.WriteEncodedFile(script.Item2, filename, Cipher.Scheme.TopazScheme);
 
                             // When a supported-barcodes string was given, the barcode's display
                             // name is derived from it. Otherwise its ToString is used.

@@ -835,7 +835,7 @@ namespace Pelmemex.C1.ProtocolGen.ScriptGenerator
             // All other files are read as plain text.
             if (file.ToUpper().EndsWith(".PYX"))
             {
-                data = Cipher.ReadEncodedFile(file, Cipher.Scheme.RC4);
+                data = Cipher.ReadEncodedFile(file, Cipher.Scheme.TopazScheme);
             }
             else
             {
@@ -872,7 +872,7 @@ namespace Pelmemex.C1.ProtocolGen.ScriptGenerator
             string data = string.Empty;
             if (file.ToUpper().EndsWith(".PYX"))
             {
-                data = Cipher.ReadEncodedFile(file, Cipher.Scheme.RC4);
+                data = Cipher.ReadEncodedFile(file, Cipher.Scheme.TopazScheme);
             }
             else
             {
