@@ -1712,9 +1712,9 @@ namespace FirmwareInterface
             // 0x07). Disabling sends 0. isHeaterEnabled does not affect the mask.
             if (isEnabled)
             {
-                autoMask |= (uint)0x01;//mfc
-                autoMask |= (uint)0x02;//pump
-                autoMask |= (uint)0x04;//heater
+                autoMask |= 0x01;//mfc
+                autoMask |= 0x02;//pump
+                autoMask |= 0x04;//heater
             }
             //RTD.AutoMask
             command.Parameters.Add(new IntParameter((int)autoMask));

@@ -3009,8 +3009,8 @@ namespace Gen2Controller
         if ((instrument != null) && (instrument.Device != null) && instrument.Device.IsOpen)
 				{
 					instrument.Device.AlternateColors(
-						(byte)250, (byte)250, (byte)250,
-						(byte)50, (byte)50, (byte)50,
+						250, 250, 250,
+						50, 50, 50,
 						30);
 				}
 			}

@@ -19,9 +19,9 @@ namespace Gen2Instrument
         {
             this.AllowedEarliestTimeInHour = 0;
             this.AllowedLatestTimeInHour = 5;
-            this.IdlePeriodInHours = (double)1;
+            this.IdlePeriodInHours = 1;
             this.SelfTestPeriodInHours = 7 * (double)24; //every 7 days
-            this.SelfTestMonitorFrequencyInHours = (double)1;
+            this.SelfTestMonitorFrequencyInHours = 1;
         }
     }
 }
