@@ -74,7 +74,7 @@ namespace Pelmemex.C1.ProtocolGen
             // Goes through the Value setter rather than assigning paramValue, so the value is
             // converted to T (for example 3.7 for an int parameter becomes 4, since
             // Convert.ToInt32 rounds to even).
-            this.Value = (object)value;
+            this.Value = value;
             this.ReadOnly = readOnly;
             this.UseRange = false;
         }
@@ -100,7 +100,7 @@ namespace Pelmemex.C1.ProtocolGen
             this.maxValue = max;
             // Value is set after min and max, but the setter does not clamp against them; UseRange
             // only controls whether the bounds are written out.
-            this.Value = (object)value;
+            this.Value = value;
             this.ReadOnly = readOnly;
             this.UseRange = true;
         }
