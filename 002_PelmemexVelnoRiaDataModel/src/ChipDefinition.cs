@@ -1748,7 +1748,7 @@ namespace Pelmemex.VelnoRia.DataModel
 				CreateSampleInletToChamberIndexMapping();
 
 			// The mapping's keys are 0-based.
-			ArrayList list = (ArrayList)SampleInletToChamberIndexMapping[si_index - iPlatformIndex];
+			ArrayList list = SampleInletToChamberIndexMapping[si_index - iPlatformIndex];
 		    return list != null && list.Count > 0 ? (int)list[0] : ChamberIndexForUnset;
 		}
 
@@ -1759,8 +1759,8 @@ namespace Pelmemex.VelnoRia.DataModel
 			
 			// The key here is si_index exactly as given, while the mapping's keys are 0-based
 			// inlet indices.
-			ArrayList list = (ArrayList)SampleInletToChamberIndexMapping[si_index];
-			return list ?? null;
+			ArrayList list = SampleInletToChamberIndexMapping[si_index];
+			return list;
 		}
 
 		/// <summary>

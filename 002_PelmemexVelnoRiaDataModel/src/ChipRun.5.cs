@@ -936,7 +936,7 @@ namespace Pelmemex.VelnoRia.DataModel
 
             for (int i = 0; i < probeTypeArray.Length; i++)
             {
-                ProbeType mt = (ProbeType)probeTypeArray[i];
+                ProbeType mt = probeTypeArray[i];
                 if (mt != null)
                 {
                     CalculateNormalizedDoseMeterValuesPerDye(mt.ReporterDye.Name);

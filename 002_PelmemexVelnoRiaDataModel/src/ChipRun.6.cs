@@ -278,9 +278,9 @@ namespace Pelmemex.VelnoRia.DataModel
             // The zero-based index gets +1 and is padded to three digits when the container has
             // 100 or more wells, otherwise to two. Example: index 4 gives "S005" or "S05".
             if (chipDefinition.sampleContainer.iNumberOfWells >= 100)
-                ID = "S" + ((int)(index + 1)).ToString("000");
+                ID = "S" + (index + 1).ToString("000");
             else
-                ID = "S" + ((int)(index + 1)).ToString("00");
+                ID = "S" + (index + 1).ToString("00");
             return ID;
 
         }//GetSampleID
@@ -296,9 +296,9 @@ namespace Pelmemex.VelnoRia.DataModel
             string ID = "";
             int index = TranslateUnRotatedIndex(x, y, GetReagentMappingMethod());
             if (chipDefinition.reagentContainer.iNumberOfWells >= 100)
-                ID = "R" + ((int)(index + 1)).ToString("000");
+                ID = "R" + (index + 1).ToString("000");
             else
-                ID = "R" + ((int)(index + 1)).ToString("00");
+                ID = "R" + (index + 1).ToString("00");
             return ID;
 
         }//GetReagentID

@@ -357,7 +357,7 @@ namespace Pelmemex.VelnoRia.DataModel
 			{
 				ImmunoAppData iad = this.ApplicationData as ImmunoAppData;
 				if (iad != null)
-					return (iad.ImmunoRowsContainer as ImmunoRowsContainer);
+					return iad.ImmunoRowsContainer;
 				else
 				{
 					return null;
@@ -381,7 +381,7 @@ namespace Pelmemex.VelnoRia.DataModel
 			{
 				ImmunoAppData iad = this.ApplicationData as ImmunoAppData;
 				if (iad != null)
-					return (iad.ImmunoColumnsContainer as ImmunoColumnsContainer);
+					return iad.ImmunoColumnsContainer;
 				else
 					return null;
 			}

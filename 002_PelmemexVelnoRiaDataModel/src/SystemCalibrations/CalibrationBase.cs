@@ -28,8 +28,8 @@ namespace Pelmemex.VelnoRia.DataModel.SystemCalibrations
 			{
 				for(int i=0; i<xn; i++)
 				{
-					prev_loc[i,j].X = (int)cData.m_data[cyc_idx,color_indx].m_data[i,j].wellx;
-					prev_loc[i,j].Y = (int)cData.m_data[cyc_idx,color_indx].m_data[i,j].welly;
+					prev_loc[i,j].X = cData.m_data[cyc_idx,color_indx].m_data[i,j].wellx;
+					prev_loc[i,j].Y = cData.m_data[cyc_idx,color_indx].m_data[i,j].welly;
 				}
 			}
 		}
@@ -51,8 +51,8 @@ namespace Pelmemex.VelnoRia.DataModel.SystemCalibrations
 					int xx = Math.Abs(prev_loc[i,j].X - cData.m_data[cyc_idx,color_indx].m_data[i,j].wellx);
 					int yy = Math.Abs(prev_loc[i,j].Y - cData.m_data[cyc_idx,color_indx].m_data[i,j].welly);
 					MaxScanShift = Math.Max(MaxScanShift, Math.Max(xx,yy));
-					prev_loc[i,j].X = (int)cData.m_data[cyc_idx,color_indx].m_data[i,j].wellx;
-					prev_loc[i,j].Y = (int)cData.m_data[cyc_idx,color_indx].m_data[i,j].welly;
+					prev_loc[i,j].X = cData.m_data[cyc_idx,color_indx].m_data[i,j].wellx;
+					prev_loc[i,j].Y = cData.m_data[cyc_idx,color_indx].m_data[i,j].welly;
 				}
 			}
 			return MaxScanShift;
