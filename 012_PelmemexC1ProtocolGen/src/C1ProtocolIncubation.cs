@@ -106,7 +106,7 @@ namespace Pelmemex.C1.ProtocolGen
 			}
 			if (incubationType == C1ProtocolIncubationType.Protocol && thermalProtocolTemplate != null && thermalProtocolTemplate.Segments.Count > 0)
 			{
-				ProtocolSegmentTemplate last = (ProtocolSegmentTemplate)thermalProtocolTemplate.Segments[thermalProtocolTemplate.Segments.Count - 1];
+				ProtocolSegmentTemplate last = thermalProtocolTemplate.Segments[thermalProtocolTemplate.Segments.Count - 1];
 				if (last.Slices.Count > 0)
 				{
 					return ((ProtocolSliceTemplate)last.Slices[last.Slices.Count - 1]).Temperature;

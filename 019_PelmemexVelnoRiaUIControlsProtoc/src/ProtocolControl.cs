@@ -163,7 +163,7 @@ namespace Pelmemex.VelnoRia.UIControls.ProtocolViewerEditor
             {
                 for (int i = 0; i < this.template.Segments.Count; i++)
                 {
-                    ProtocolSegmentTemplate template = (ProtocolSegmentTemplate)this.template.Segments[i];
+                    ProtocolSegmentTemplate template = this.template.Segments[i];
 
                     SegmentView segView = new SegmentView(this);
                     segView.AllowEdit = bAllowEdit;

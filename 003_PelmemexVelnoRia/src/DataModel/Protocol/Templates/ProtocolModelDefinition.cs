@@ -120,7 +120,7 @@ namespace Pelmemex.VelnoRia.DataModel.Protocol.Templates
             {
                 for (int i = 0; i < source.Segments.Count;i++)
                 {
-                    ProtocolSegmentTemplate segment = (ProtocolSegmentTemplate)source.Segments[i];
+                    ProtocolSegmentTemplate segment = source.Segments[i];
                     // Each segment is cloned through its copy constructor rather than shared with
                     // the source.
                     this.Segments.Add(new ProtocolSegmentTemplate(segment));
@@ -138,7 +138,7 @@ namespace Pelmemex.VelnoRia.DataModel.Protocol.Templates
                 return false;
             for(int i=0; i<arSegments.Count; i++)
             {
-                ProtocolSegmentTemplate segment = (ProtocolSegmentTemplate)arSegments[i];
+                ProtocolSegmentTemplate segment = arSegments[i];
                 for(int j=0; j<segment.Slices.Count; j++)
                 {
                     ProtocolSliceTemplate slice = (ProtocolSliceTemplate)segment.Slices[j];
@@ -159,7 +159,7 @@ namespace Pelmemex.VelnoRia.DataModel.Protocol.Templates
                 return false;
             for (int i = 0; i < arSegments.Count; i++)
             {
-                ProtocolSegmentTemplate segment = (ProtocolSegmentTemplate)arSegments[i];
+                ProtocolSegmentTemplate segment = arSegments[i];
                 // A capture only counts as real-time qPCR when it sits inside a PCR-cycle segment
                 // that repeats more than once and captures every step.
                 if (segment.PCRCycle && segment.Repeat > 1) 
@@ -186,7 +186,7 @@ namespace Pelmemex.VelnoRia.DataModel.Protocol.Templates
                 return false;
             for (int i = 0; i < arSegments.Count; i++)
             {
-                ProtocolSegmentTemplate segment = (ProtocolSegmentTemplate)arSegments[i];
+                ProtocolSegmentTemplate segment = arSegments[i];
 
                 for (int j = 0; j < segment.Slices.Count; j++)
                 {
@@ -210,7 +210,7 @@ namespace Pelmemex.VelnoRia.DataModel.Protocol.Templates
             int nCaptures = 0;
             for (int i = 0; i < arSegments.Count; i++)
             {
-                ProtocolSegmentTemplate segment = (ProtocolSegmentTemplate)arSegments[i];
+                ProtocolSegmentTemplate segment = arSegments[i];
 
                 for (int j = 0; j < segment.Slices.Count; j++)
                 {
@@ -313,7 +313,7 @@ namespace Pelmemex.VelnoRia.DataModel.Protocol.Templates
                 return false;
             for (int i = 0; i < arSegments.Count; i++)
             {
-                ProtocolSegmentTemplate segment = (ProtocolSegmentTemplate)arSegments[i];
+                ProtocolSegmentTemplate segment = arSegments[i];
                 for (int j = 0; j < segment.Slices.Count; j++)
                 {
                     ProtocolSliceTemplate slice = (ProtocolSliceTemplate)segment.Slices[j];
@@ -337,7 +337,7 @@ namespace Pelmemex.VelnoRia.DataModel.Protocol.Templates
 
             for (int i = 0; i < arSegments.Count; i++)
             {
-                ProtocolSegmentTemplate segment = (ProtocolSegmentTemplate)arSegments[i];
+                ProtocolSegmentTemplate segment = arSegments[i];
                 for (int j = 0; j < segment.Slices.Count; j++)
                 {
                     ProtocolSliceTemplate slice = (ProtocolSliceTemplate)segment.Slices[j];
@@ -374,7 +374,7 @@ namespace Pelmemex.VelnoRia.DataModel.Protocol.Templates
                 return;
             for (int i = 0; i < arSegments.Count; i++)
             {
-                ProtocolSegmentTemplate segment = (ProtocolSegmentTemplate)arSegments[i];
+                ProtocolSegmentTemplate segment = arSegments[i];
                 bool bPCRCycle = false;
                 for (int j = 0; j < segment.Slices.Count; j++)
                 {
@@ -402,7 +402,7 @@ namespace Pelmemex.VelnoRia.DataModel.Protocol.Templates
             {
                 // Indexes the copy by the source count. This relies on the copy constructor
                 // keeping one segment for each source segment, in the same order.
-                ProtocolSegmentTemplate segment = (ProtocolSegmentTemplate)expertModel.Segments[i];
+                ProtocolSegmentTemplate segment = expertModel.Segments[i];
                 for (int j = 0; j < segment.Slices.Count; j++)
                 {
                     ProtocolSliceTemplate slice = (ProtocolSliceTemplate)segment.Slices[j];
@@ -430,7 +430,7 @@ namespace Pelmemex.VelnoRia.DataModel.Protocol.Templates
             // arSegments is not checked for null here, unlike the query methods above.
             for (int i = 0; i < arSegments.Count; i++)
             {
-                ProtocolSegmentTemplate segment = (ProtocolSegmentTemplate)arSegments[i];
+                ProtocolSegmentTemplate segment = arSegments[i];
                 for (int j = 0; j < segment.Repeat; j++)
                 {
                     for (int k = 0; k < segment.Slices.Count; k++)
@@ -478,7 +478,7 @@ namespace Pelmemex.VelnoRia.DataModel.Protocol.Templates
 
             for (int i = 0; i < arSegments.Count; i++)
             {
-                ProtocolSegmentTemplate segment = (ProtocolSegmentTemplate)arSegments[i];
+                ProtocolSegmentTemplate segment = arSegments[i];
                 for (int j = 0; j < segment.Repeat; j++)
                 {
                     for (int k = 0; k < segment.Slices.Count; k++)
@@ -521,7 +521,7 @@ namespace Pelmemex.VelnoRia.DataModel.Protocol.Templates
             bool bFoundPCR = false;
             for (int i = 0; i < arSegments.Count; i++)
             {
-                ProtocolSegmentTemplate segment = (ProtocolSegmentTemplate)arSegments[i];
+                ProtocolSegmentTemplate segment = arSegments[i];
                 // Once the first PCR segment has been passed, every later segment is timed in
                 // full, including its repeats and ramps.
                 if (bFoundPCR)
@@ -668,7 +668,7 @@ namespace Pelmemex.VelnoRia.DataModel.Protocol.Templates
         {
             for (int i = 0; i < arSegments.Count; i++)
             {
-                ProtocolSegmentTemplate temp = (ProtocolSegmentTemplate)arSegments[i];
+                ProtocolSegmentTemplate temp = arSegments[i];
                 // Matches by reference, so an equal but separate segment object is not removed.
                 if (temp == segment)
                 {
@@ -791,7 +791,7 @@ namespace Pelmemex.VelnoRia.DataModel.Protocol.Templates
                 // Find where to insert the segment
                 for (int i = 0; i < this.arSegments.Count; i++)
                 {
-                    ProtocolSegmentTemplate tempSegment = (ProtocolSegmentTemplate)this.arSegments[i];
+                    ProtocolSegmentTemplate tempSegment = this.arSegments[i];
                     if (tempSegment == anchorSeg)
                     {
                         if (add == AddSegmentType.Before)
@@ -829,7 +829,7 @@ namespace Pelmemex.VelnoRia.DataModel.Protocol.Templates
         {
             for (int i = 0; i < arSegments.Count; i++)
             {
-                ProtocolSegmentTemplate segment = (ProtocolSegmentTemplate)arSegments[i];
+                ProtocolSegmentTemplate segment = arSegments[i];
                 if (segment.DeleteSlice(slice))
                 {
                     return true;
@@ -1117,7 +1117,7 @@ namespace Pelmemex.VelnoRia.DataModel.Protocol.Templates
         public static ProtocolModelTemplate CompensateModel(ProtocolModelTemplate protocolModel)
         {
             // The copy constructor never returns null, so this check never takes its early return.
-            ProtocolModelTemplate compensatedProtocolModel = new ProtocolModelTemplate((ProtocolModelTemplate)protocolModel);
+            ProtocolModelTemplate compensatedProtocolModel = new ProtocolModelTemplate(protocolModel);
             if (compensatedProtocolModel == null)
                 return null;
                 
@@ -1130,7 +1130,7 @@ namespace Pelmemex.VelnoRia.DataModel.Protocol.Templates
             // Iterate over all segments in the model
             for (int iSegment = 0; iSegment < protocolModel.Segments.Count; iSegment++)
             {
-                ProtocolSegmentTemplate sourceSegment = (ProtocolSegmentTemplate)protocolModel.Segments[iSegment];
+                ProtocolSegmentTemplate sourceSegment = protocolModel.Segments[iSegment];
                 ProtocolSegmentTemplate compensatedSegment = new ProtocolSegmentTemplate(sourceSegment);
 
                 // Clear out the defaults making sure to retain the Name & Flags of the original
@@ -1226,7 +1226,7 @@ namespace Pelmemex.VelnoRia.DataModel.Protocol.Templates
             // we are done with the translation, setup the trace back in the template file
             for (int iSegment = 0; iSegment < compensatedProtocolModel.Segments.Count; iSegment++)
             {
-                ProtocolSegmentTemplate cSegment = compensatedProtocolModel.Segments[iSegment] as ProtocolSegmentTemplate;
+                ProtocolSegmentTemplate cSegment = compensatedProtocolModel.Segments[iSegment];
                 for (int iSlice = 0; iSlice < cSegment.Slices.Count; iSlice++)
                 {
                     ProtocolSliceTemplate cSlice = cSegment.Slices[iSlice] as ProtocolSliceTemplate;
@@ -1260,7 +1260,7 @@ namespace Pelmemex.VelnoRia.DataModel.Protocol.Templates
 
             for (int iSegment = 0; iSegment < protocolModel.Segments.Count; iSegment++)
             {
-                ProtocolSegmentTemplate segment = (ProtocolSegmentTemplate)(protocolModel.Segments[iSegment]);
+                ProtocolSegmentTemplate segment = protocolModel.Segments[iSegment];
 
                 // Copy over the simple stuff
                 protocol[iSegment].Name = segment.Name;
