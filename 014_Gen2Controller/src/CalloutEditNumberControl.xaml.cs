@@ -21,12 +21,12 @@ namespace Gen2Controller
         public string Text
         {
             get { return (string)GetValue(TextProperty); }
-            set { SetValue(TextProperty, (string)value); }
+            set { SetValue(TextProperty, value); }
         }
         public string LastError 
         {
             get { return (string)GetValue(LastErrorProperty); }
-            set { SetValue(LastErrorProperty, (string)value); }
+            set { SetValue(LastErrorProperty, value); }
         }
         UIContext ui;
         bool floating;

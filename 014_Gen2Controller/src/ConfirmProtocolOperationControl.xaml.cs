@@ -35,10 +35,10 @@ namespace Gen2Controller
             switch (ui.Runtime.PclManager.OperationMode)
             {
                 case ProtocolOperationMode.Delete:
-                    psName = "Do you want to delete thermal protocol file " + ((ProtocolEditor.ProtocolInfo)ui.Runtime.PclManager.CurrentProtocol).Filename;
+                    psName = "Do you want to delete thermal protocol file " + ui.Runtime.PclManager.CurrentProtocol.Filename;
                     break;
                 case ProtocolOperationMode.Save:
-                    psName = string.Format("Thermal protocol file {0} exists. Do you want to replace it?",((ProtocolEditor.ProtocolInfo)ui.Runtime.PclManager.CurrentProtocol).Filename);
+                    psName = string.Format("Thermal protocol file {0} exists. Do you want to replace it?",ui.Runtime.PclManager.CurrentProtocol.Filename);
                     break;
             }
             this.NameTextBlock.Text = psName;

@@ -805,9 +805,9 @@ namespace Gen2Controller
 
         private void DataAcquisitionManager_DataAppended(object sender, EventArgs e)
         {
-            if (this.recordingAcquisitionDocumentData != null && this.documentDataToEditorMapping.ContainsKey((DocumentData)this.recordingAcquisitionDocumentData))
+            if (this.recordingAcquisitionDocumentData != null && this.documentDataToEditorMapping.ContainsKey(this.recordingAcquisitionDocumentData))
             {
-                this.documentDataToEditorMapping[(DocumentData)this.recordingAcquisitionDocumentData].Update();
+                this.documentDataToEditorMapping[this.recordingAcquisitionDocumentData].Update();
             }
         }
 
@@ -819,7 +819,7 @@ namespace Gen2Controller
                 {
                     // Any previous live view is closed first, so only one document follows the
                     // recording at a time.
-                    this.documentDataToWindowMapping[(DocumentData)this.recordingAcquisitionDocumentData].Close();
+                    this.documentDataToWindowMapping[this.recordingAcquisitionDocumentData].Close();
                     this.recordingAcquisitionDocumentData = null;
                 }
 

@@ -710,10 +710,10 @@ namespace Gen2Controller
 		#region protocol models
 		public static ProtocolModelTemplate Translate(Protocol p)
 		{
-			ProtocolInfo model = p as ProtocolInfo;
+			ProtocolInfo model = p;
 			if (model == null)
 			{
-				// Anything that is not a ProtocolInfo yields an empty template.
+				// A null protocol yields an empty template.
 				return new ProtocolModelTemplate();
 			}
 

@@ -593,7 +593,7 @@ namespace Gen2Controller
                 // The field is set directly, so no StateChanged or property notifications fire for
                 // Parsing or this Error state.
                 state = ProtocolModuleStates.Error;
-                Gen2Container.CurrentLog.Write(lastError.Exception, (int)lastError.Code);
+                Gen2Container.CurrentLog.Write(lastError.Exception, lastError.Code);
 
                 OnEventTriggered(new ProtocolModuleEventArgs() { Type = ProtocolModuleEvents.Error, Error = lastError });
 
@@ -721,7 +721,7 @@ namespace Gen2Controller
                 {
                     lastError = new ErrorDescription() { Code = 91, Exception = new Exception("Unable to parse protocol: " + ex.Message) };
                     state = ProtocolModuleStates.Error;
-                    Gen2Container.CurrentLog.Write(lastError.Exception, (int)lastError.Code);
+                    Gen2Container.CurrentLog.Write(lastError.Exception, lastError.Code);
                     RaisePropertyChanged("StatusDescription");
                     progressTimer.Change(-1, 1000);
 
@@ -961,7 +961,7 @@ namespace Gen2Controller
                 {
                     lastError = new ErrorDescription() { Code = 92, Exception = ex };
                     state = ProtocolModuleStates.Error;
-                    Gen2Container.CurrentLog.Write(lastError.Exception, (int)lastError.Code);
+                    Gen2Container.CurrentLog.Write(lastError.Exception, lastError.Code);
                     RaisePropertyChanged("StatusDescription");
                     progressTimer.Change(-1, 1000);
 
