@@ -322,7 +322,7 @@ namespace Gen2Controller
                     // its message is logged.
                     instrument.Device.EnableFullOperation();
                     instrument.Device.SetPump(true);
-                    instrument.Device.SetChipIHS((int)Convert.ToInt16(FirmwareInterface.ChipIHSMode.VacuumAssisted));
+                    instrument.Device.SetChipIHS((int)FirmwareInterface.ChipIHSMode.VacuumAssisted);
                     instrument.Device.ScanInterfacePlate();
                     AppendLog("Full operation enabled");
                 }

@@ -2144,7 +2144,7 @@ namespace Gen2Controller
         public void ResetChipIHS()
         {
             // Runs on success, abort and error, and needs TargetInstrument to be set.
-            targetInstrument.Device.SetChipIHS(Convert.ToInt16(ChipIHSMode.Insert));
+            targetInstrument.Device.SetChipIHS((int)ChipIHSMode.Insert);
         }
 
         /// <summary>

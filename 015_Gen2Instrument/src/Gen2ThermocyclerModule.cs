@@ -32,7 +32,7 @@ namespace Gen2Instrument
 
                 this.SetMode(ThermocyclerModes.Off);
 
-                board.SetChipIHS(Convert.ToInt16(ChipIHSMode.CoolRoom));
+                board.SetChipIHS((int)ChipIHSMode.CoolRoom);
                 activity.Progress = 50;
                 Thread.Sleep(1000);
 
