@@ -1840,8 +1840,7 @@ namespace Pelmemex.VelnoRia.DataModel
 			// Experiments are every sample-reagent pair, so the product of the two well counts.
 			int totalExperiments = sampleContainer.iNumberOfWells * reagentContainer.iNumberOfWells;
 			int totalChambers = nImageXDim * nImageYDim;
-			bool bResult = (totalExperiments != totalChambers);
-			return bResult;
+			return (totalExperiments != totalChambers);
 		}
 
 		/// <summary>

@@ -679,8 +679,7 @@ namespace Pelmemex.VelnoRia.DataModel
       {
          int expectedAssays = NumberOfReagentChambersOnAsymmetricalChip();
          int idefinedAssays = chipDefinition.reagentContainer.iNumberOfWells;
-         bool isAsymmetrical = (expectedAssays != idefinedAssays);
-         return isAsymmetrical;
+         return (expectedAssays != idefinedAssays);
       }
 
       private int NumberOfReagentChambersOnAsymmetricalChip()
@@ -731,8 +730,7 @@ namespace Pelmemex.VelnoRia.DataModel
          {
             iUnrotatedAssayIndex = iUnrotatedAssayIndex % iNumberOfAssayChamberPerBlock;
          }
-         int assayInletIndex = reagentChamberMapping[iUnrotatedAssayIndex] - 1;
-         return assayInletIndex;
+         return reagentChamberMapping[iUnrotatedAssayIndex] - 1;
       }
 
       private int GetAssayUnrotatedIndex(int assayImageIndex)
@@ -822,8 +820,7 @@ namespace Pelmemex.VelnoRia.DataModel
          // block and must lie inside its SampeToChamberMapping.
          int blockIndex = GetBlockIndexForAsymmetricalChip(assayImageIndex);
          int[] sampleInletToSampleChamberMapping = chipDefinition.CamberInformation.BlockInfoArray[blockIndex].SampeToChamberMapping;
-         int sampleInletIndex = sampleInletToSampleChamberMapping[unrotatedSampleInletIndex] - 1;
-         return sampleInletIndex;
+         return sampleInletToSampleChamberMapping[unrotatedSampleInletIndex] - 1;
       }
 
       private int GetSampleUnrotatedIndex(int sampleImageIndex)
@@ -878,8 +875,7 @@ namespace Pelmemex.VelnoRia.DataModel
       {
          int assayUnrotatedIndex = GetAssayUnrotatedIndex(assayImageIndex);
          int assaysperblock = GetNumberOfAssayChambersPerBlock();
-         int blockIndex = assayUnrotatedIndex / assaysperblock;
-         return blockIndex;
+         return assayUnrotatedIndex / assaysperblock;
       }
 
       private int GetCameraRotation()
@@ -894,8 +890,7 @@ namespace Pelmemex.VelnoRia.DataModel
          }
          // Rounds the angle to the nearest whole degree. The callers compare against exact
          // multiples of 90.
-         int cameraRotation = (int)(CCDCamera.ImageRotationRelatedToChipDefinition + 0.5);
-         return cameraRotation;
+         return (int)(CCDCamera.ImageRotationRelatedToChipDefinition + 0.5);
       }
 
       /// <summary> Support for DIDs and Multi-Melt. For many probe chips, returns the image block ID.

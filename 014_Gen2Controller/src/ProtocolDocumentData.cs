@@ -88,15 +88,13 @@ namespace Gen2Controller
         {
             isPreviouslySaved = true;
             NeedsSaving = false;
-            Protocol result=  context.PclManager.DuplicateProtocol(ThermalProtocol, newName);
-            return result;
+            return context.PclManager.DuplicateProtocol(ThermalProtocol, newName);
         }
 
         public static ProtocolDocumentData CreateNewProtocol(RuntimeContext runtime)
         {
             Protocol pcl = runtime.CreateNewProtocol();
-            ProtocolDocumentData data = OpenProtocol(pcl, false);
-            return data;
+            return OpenProtocol(pcl, false);
 
         }
     }

@@ -82,8 +82,7 @@ namespace Pelmemex.VelnoRia.Common
         public static string GetDateTime()
         {
             // This joins date and time with "_", while ComposeFileName uses "-".
-            string strDateTime = Utilities.GetDate() + "_" + Utilities.GetTime();
-            return strDateTime;
+            return Utilities.GetDate() + "_" + Utilities.GetTime();
         }
         /// <summary>
         /// Example: prefix "Run", postfix "A", extension "txt" and STAMP_DATETIME give
