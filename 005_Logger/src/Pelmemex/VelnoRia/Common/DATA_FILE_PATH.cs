@@ -339,8 +339,8 @@ namespace Pelmemex.VelnoRia.Common
           get { return ApplicationFolderPath + @"\ApplicationData\HtmlReports\" + m_szChipPreparationMeltingCurveReportTemplate; }
       }
 
-      private static readonly string PREP_PREPORT_TEMPLATE = @"ApplicationData\HtmlReports" + m_szChipPreparationReportTemplate;
-      private static readonly string PREP_PREPORT_CSS = @"ApplicationData\HtmlReports" + m_szChipPreparationReportCss;
+      private static readonly string PREP_PREPORT_TEMPLATE = m_HtmlReportDirectory + m_szChipPreparationReportTemplate;
+      private static readonly string PREP_PREPORT_CSS = m_HtmlReportDirectory + m_szChipPreparationReportCss;
       #endregion
 
       #region Default Directory List 
