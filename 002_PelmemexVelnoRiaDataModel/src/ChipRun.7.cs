@@ -825,7 +825,7 @@ namespace Pelmemex.VelnoRia.DataModel
         {
             AnnotationMatchType annotationMatchType = AnnotationMatchType.None;
 
-            //#4416:prevent to load combined chip runs
+            // combined chip runs are not combined again
             bool bContainsACombinedChipRun = IsChipRunsContainACombinedChipRun(chipRuns);
             if (bContainsACombinedChipRun)
                 return annotationMatchType;

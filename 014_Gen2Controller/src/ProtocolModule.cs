@@ -795,7 +795,7 @@ namespace Gen2Controller
 
         public void CancelAbortRequest()
         {
-            if (State != ProtocolModuleStates.Aborting)//CR1101: if abort command is sent, this request cannot be cancelled.
+            if (State != ProtocolModuleStates.Aborting)//if abort command is sent, this request cannot be cancelled.
             {
                 isAbortRequested = false;
                 
