@@ -264,15 +264,8 @@ namespace Pelmemex.C1.ProtocolGen.ScriptGenerator
 
                         // Copy failures end the save with an error, so a missing library in
                         // Common is reported.
-                        try
-                        {
-                            if (File.Exists(outputBarcodeFile)) File.Delete(outputBarcodeFile);
-                            File.Copy(barcodeFile, outputBarcodeFile);
-                        }
-                        catch
-                        {
-                            throw;
-                        }
+                        if (File.Exists(outputBarcodeFile)) File.Delete(outputBarcodeFile);
+                        File.Copy(barcodeFile, outputBarcodeFile);
                     }
                 }
             }
