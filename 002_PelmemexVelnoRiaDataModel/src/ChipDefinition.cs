@@ -1748,7 +1748,7 @@ namespace Pelmemex.VelnoRia.DataModel
 				CreateSampleInletToChamberIndexMapping();
 
 			// The mapping's keys are 0-based.
-			ArrayList list = (ArrayList)SampleInletToChamberIndexMapping[si_index - iPlatformIndex];
+			ArrayList list = SampleInletToChamberIndexMapping[si_index - iPlatformIndex];
 		    return list != null && list.Count > 0 ? (int)list[0] : ChamberIndexForUnset;
 		}
 
@@ -1759,8 +1759,8 @@ namespace Pelmemex.VelnoRia.DataModel
 			
 			// The key here is si_index exactly as given, while the mapping's keys are 0-based
 			// inlet indices.
-			ArrayList list = (ArrayList)SampleInletToChamberIndexMapping[si_index];
-			return list ?? null;
+			ArrayList list = SampleInletToChamberIndexMapping[si_index];
+			return list;
 		}
 
 		/// <summary>
@@ -1840,8 +1840,7 @@ namespace Pelmemex.VelnoRia.DataModel
 			// Experiments are every sample-reagent pair, so the product of the two well counts.
 			int totalExperiments = sampleContainer.iNumberOfWells * reagentContainer.iNumberOfWells;
 			int totalChambers = nImageXDim * nImageYDim;
-			bool bResult = (totalExperiments != totalChambers);
-			return bResult;
+			return (totalExperiments != totalChambers);
 		}
 
 		/// <summary>
