@@ -85,19 +85,23 @@ namespace DataModel.Tests
         /// <summary>Runs A and B on the chip, with the same assays, saved and combined.</summary>
         static ChipRun SaveAndCombineTwoRuns(string chipFile)
         {
-            string dir = NewTempDir();
             ChipRun a = NewRun(chipFile, "A");
             ChipRun b = NewRun(chipFile, "B");
             Annotate(a, "A", "Assay ");
             Annotate(b, "B", "Assay ");
+            string err;
+            ChipRun combined = SaveAndCombine(a, b, out err);
+            Assert.True(combined != null, err);
+            return combined;
+        }
+
+        static ChipRun SaveAndCombine(ChipRun a, ChipRun b, out string err)
+        {
+            string dir = NewTempDir();
             string fa = Path.Combine(dir, "a.bml"), fb = Path.Combine(dir, "b.bml");
             ChipRun.SaveAs(a, fa);
             ChipRun.SaveAs(b, fb);
-
-            string err;
-            ChipRun combined = ChipRun.CreateCombinedChipRun(new string[] { fa, fb }, out err);
-            Assert.True(combined != null, err);
-            return combined;
+            return ChipRun.CreateCombinedChipRun(new string[] { fa, fb }, out err);
         }
 
         [Fact]
@@ -127,18 +131,13 @@ namespace DataModel.Tests
         [Fact]
         public void RunsWithFewerProbeTypesAreRefusedWithAMessage()
         {
-            string dir = NewTempDir();
             ChipRun a = NewRun("Test4x4.xml", "A");
             ChipRun b = NewRun("Test4x4.xml", "B");
             a.CreateProbeTypes(new string[] { "FAM-MGB", "VIC-MGB" });
             Annotate(a, "S", "Assay ");
             Annotate(b, "S", "Assay ");
-            string fa = Path.Combine(dir, "a.bml"), fb = Path.Combine(dir, "b.bml");
-            ChipRun.SaveAs(a, fa);
-            ChipRun.SaveAs(b, fb);
-
             string err;
-            Assert.Null(ChipRun.CreateCombinedChipRun(new string[] { fa, fb }, out err));
+            Assert.Null(SaveAndCombine(a, b, out err));
             Assert.Equal("Inconsistant probe types.", err);
         }
 
