@@ -8,22 +8,31 @@ public class LoggerTests
 {
     enum TestCode { E42 }
 
-    [Fact]
-    public void ConfiguredFromXml_FileWriterWritesEventsWithLevelAndCode()
+    /// <summary>Configures the log with one file writer into a new folder, starts it and returns the folder.</summary>
+    static string StartFileLog(string contexts, string fileName, string moreEntries)
     {
         string dir = Path.Combine(Path.GetTempPath(), "velnoria-log-" + Guid.NewGuid().ToString("N"));
         string xml =
-            "<LogConfiguration><Level>Information</Level>" +
-            "<Contexts><LogContextConfiguration><Name>Main</Name><ThreadActivations><string>*</string></ThreadActivations></LogContextConfiguration></Contexts>" +
+            "<LogConfiguration><Level>Information</Level>" + contexts +
             "<Writers><LogWriterConfiguration><WriterType>Logger.FileLogWriter, Pelmemex.VelnoRia</WriterType>" +
             "<ConfigurationTrigger>Once</ConfigurationTrigger><Configurations>" +
-            "<Entry><Name><string>path</string></Name><Value><string>" + dir + "/run_%%processid%%.log</string></Value></Entry>" +
-            "<Entry><Name><string>mode</string></Name><Value><string>overwrite</string></Value></Entry></Configurations>" +
+            "<Entry><Name><string>path</string></Name><Value><string>" + dir + "/" + fileName + "</string></Value></Entry>" +
+            moreEntries + "</Configurations>" +
             "<ActivationSections><LogActivationConfiguration><Name>None</Name></LogActivationConfiguration></ActivationSections>" +
             "<ThreadActivations><string>*</string></ThreadActivations></LogWriterConfiguration></Writers></LogConfiguration>";
 
         Log.ActiveLog.LoadConfigurationFromString(xml);
         Log.ActiveLog.Start();
+        return dir;
+    }
+
+    [Fact]
+    public void ConfiguredFromXml_FileWriterWritesEventsWithLevelAndCode()
+    {
+        string dir = StartFileLog(
+            "<Contexts><LogContextConfiguration><Name>Main</Name><ThreadActivations><string>*</string></ThreadActivations></LogContextConfiguration></Contexts>",
+            "run_%%processid%%.log",
+            "<Entry><Name><string>mode</string></Name><Value><string>overwrite</string></Value></Entry>");
         Log.Append(LogEventLevel.Warning, "warn-event", Log.FormatContent("k", 5));
         Log.AppendError(TestCode.E42, "err-event");
         Log.Append(LogEventLevel.Verbose, "verbose-event");
@@ -38,17 +47,7 @@ public class LoggerTests
     [Fact]
     public void FileNameWithTwoTagsGetsBothValues()
     {
-        string dir = Path.Combine(Path.GetTempPath(), "velnoria-log-" + Guid.NewGuid().ToString("N"));
-        string xml =
-            "<LogConfiguration><Level>Information</Level>" +
-            "<Writers><LogWriterConfiguration><WriterType>Logger.FileLogWriter, Pelmemex.VelnoRia</WriterType>" +
-            "<ConfigurationTrigger>Once</ConfigurationTrigger><Configurations>" +
-            "<Entry><Name><string>path</string></Name><Value><string>" + dir + "/run_%%processid%%_%%processid%%.log</string></Value></Entry></Configurations>" +
-            "<ActivationSections><LogActivationConfiguration><Name>None</Name></LogActivationConfiguration></ActivationSections>" +
-            "<ThreadActivations><string>*</string></ThreadActivations></LogWriterConfiguration></Writers></LogConfiguration>";
-
-        Log.ActiveLog.LoadConfigurationFromString(xml);
-        Log.ActiveLog.Start();
+        string dir = StartFileLog("", "run_%%processid%%_%%processid%%.log", "");
         Log.Append(LogEventLevel.Warning, "warn-event");
         Log.ActiveLog.Stop();
 
