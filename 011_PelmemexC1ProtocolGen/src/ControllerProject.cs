@@ -637,9 +637,10 @@ namespace Pelmemex.C1.ProtocolGen
 			FileStream fs = null;
 			try
 			{
-				fs = new FileStream(filename, FileMode.Open);
+				fs = new FileStream(filename, FileMode.Open, FileAccess.Read);
 
 				BinaryFormatter formatter = new BinaryFormatter();
+				formatter.Binder = new ProjectBinder();
 
 				project = (C1ProtocolProject)formatter.Deserialize(fs);
 				project.Deserialize(ControllerSystem.DefaultChipFamily);
@@ -670,9 +671,10 @@ namespace Pelmemex.C1.ProtocolGen
 			FileStream fs = null;
 			try
 			{
-				fs = new FileStream(filename, FileMode.Open);
+				fs = new FileStream(filename, FileMode.Open, FileAccess.Read);
 
 				BinaryFormatter formatter = new BinaryFormatter();
+				formatter.Binder = new ProjectBinder();
 
 				C1ProtocolProject project = (C1ProtocolProject)formatter.Deserialize(fs);
 				project.Deserialize(ControllerSystem.DefaultChipFamily);
@@ -759,6 +761,37 @@ namespace Pelmemex.C1.ProtocolGen
 			}
 		}
 		#endregion
+
+		/// <summary>
+		/// Restricts a project file to the types a project holds: the product's own types, the lists
+		/// that hold them (each item is bound on its own), and the plain values they keep.
+		/// </summary>
+		private sealed class ProjectBinder : SerializationBinder
+		{
+			public override Type BindToType(string assemblyName, string typeName)
+			{
+				Type type = Type.GetType(typeName + ", " + assemblyName);
+				if (type == null || !IsProjectType(type))
+				{
+					throw new SerializationException("Unexpected type in the project file: " + typeName);
+				}
+				return type;
+			}
+
+			private static bool IsProjectType(Type type)
+			{
+				if (type.IsArray)
+				{
+					return IsProjectType(type.GetElementType());
+				}
+				if (type.IsGenericType && (type.GetGenericTypeDefinition() == typeof(List<>) || type.GetGenericTypeDefinition() == typeof(Nullable<>)))
+				{
+					return IsProjectType(type.GetGenericArguments()[0]);
+				}
+				return type.IsPrimitive || type == typeof(string) || type == typeof(DateTime) || type == typeof(Guid) || type == typeof(System.Drawing.Color)
+					|| type == typeof(System.Collections.ArrayList) || type.Assembly.GetName().Name.StartsWith("Pelmemex.");
+			}
+		}
 
 
 		#region ProtocolControlException

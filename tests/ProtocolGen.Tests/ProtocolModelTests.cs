@@ -155,6 +155,10 @@ namespace ProtocolGen.Tests
             ScriptBuilder.AssignAll(version);
             version.Name = "Saved protocol";
             ScriptBuilder.Step(version, "Stain Cells").GetParameterByName("ReagentLoadTime").Value = 120;
+            var heat = new Pelmemex.VelnoRia.DataModel.Protocol.Templates.ProtocolSegmentTemplate { Name = "Heat" };
+            heat.Slices.Add(new Pelmemex.VelnoRia.DataModel.Protocol.Templates.ProtocolSliceTemplate { Name = "Hold", Temperature = 37, Duration = 60 });
+            ScriptBuilder.Step(version, "Stain Cells").Incubation.ThermalProtocolTemplate = new Pelmemex.VelnoRia.DataModel.Protocol.Templates.ProtocolModelTemplate { Name = "Stain heat" };
+            ScriptBuilder.Step(version, "Stain Cells").Incubation.ThermalProtocolTemplate.Segments.Add(heat);
             string file = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".c1p");
             try
             {
@@ -162,7 +166,9 @@ namespace ProtocolGen.Tests
                 Assert.False(ctrl.IsProjectModified());
 
                 var other = ScriptBuilder.LoadController();
-                other.LoadProject(file);
+                // Another program reading the file meanwhile lets it be read, not written.
+                using (new FileStream(file, FileMode.Open, FileAccess.Read, FileShare.Read))
+                    other.LoadProject(file);
 
                 var loaded = other.ActiveVersion;
                 Assert.Equal("Saved protocol", loaded.Name);
@@ -171,6 +177,7 @@ namespace ProtocolGen.Tests
                 var stain = ScriptBuilder.Step(loaded, "Stain Cells");
                 Assert.Same(stain.Script, loaded.Scripts[1]);
                 Assert.Equal(new[] { "3" }, stain.Reagent.ChipInletAssigments);
+                Assert.Equal("Heat", stain.Incubation.ThermalProtocolTemplate.Segments[0].Name);
                 // Load time comes back from the chip definition (ReagentLoadTime 60).
                 Assert.Equal(60, stain.Param_ReagentLoadTime);
                 Assert.Equal(ScriptStepState.Complete, new StepCompleteness(stain).StepState);
@@ -195,6 +202,11 @@ namespace ProtocolGen.Tests
                 File.WriteAllText(bad, "not a project");
                 Assert.ThrowsAny<Exception>(() => ctrl.LoadProject(bad));
                 Assert.Equal(file, ctrl.ProjectFilename);
+
+                // A file holding another kind of object is refused before that object is made.
+                using (var stream = File.Create(bad))
+                    new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter().Serialize(stream, new Version(1, 2));
+                Assert.Throws<System.Runtime.Serialization.SerializationException>(() => ctrl.LoadProject(bad));
             }
             finally
             {
