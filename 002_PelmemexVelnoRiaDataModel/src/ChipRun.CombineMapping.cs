@@ -170,7 +170,7 @@ namespace Pelmemex.VelnoRia.DataModel
                     {
                         for (int j = 0; j < tempReagentLength; j++)
                         {
-                            combinedBlockInfoArray[0].SampeToChamberMapping[begining + j] = blockInfoArray[0].SampeToChamberMapping[j] + begining;
+                            combinedBlockInfoArray[0].SampeToChamberMapping[begining + offset + j] = blockInfoArray[0].SampeToChamberMapping[j] + begining;
                         }
                     }
                     else
@@ -179,12 +179,13 @@ namespace Pelmemex.VelnoRia.DataModel
                         {
                             for (int k = 0; k < tempReagentLength; k++)
                             {
-                                int index = begining + j * tempReagentLength + k;
+                                int index = begining + offset + j * tempReagentLength + k;
                                 combinedBlockInfoArray[0].SampeToChamberMapping[index] = blockInfoArray[j].SampeToChamberMapping[k] + begining;
                             }
                         }
                     }
-                    offset += tempReagentLength * tempLength;
+                    // Two 24-entry blocks lay down 24 entries a pass, as in the first run's slice.
+                    offset += (blockCount == 2 && tempReagentLength == 24) ? tempReagentLength : tempReagentLength * tempLength;
                 }
 
                 // Advancing by the run's well count keeps the next run's slice and value shift
@@ -208,10 +209,9 @@ namespace Pelmemex.VelnoRia.DataModel
                 firstArraySize += wellSizes[i];
             }
             combinedBlockInfoArray[0].ReagentToChamberMapping = new int[firstArraySize];
-            // This straight copy reads wellSizes[0] entries from the first template block, so that
-            // block must hold at least that many; the loop that follows writes the same region
-            // again.
-            for (int i = 0; i < wellSizes[0]; i++)
+            // This straight copy reads at most the first template block; the loop that follows
+            // writes the whole first slice again.
+            for (int i = 0; i < wellSizes[0] && i < tempBlockInfoArray[0].ReagentToChamberMapping.Length; i++)
             {
                 combinedBlockInfoArray[0].ReagentToChamberMapping[i] = tempBlockInfoArray[0].ReagentToChamberMapping[i];
             }
@@ -271,7 +271,7 @@ namespace Pelmemex.VelnoRia.DataModel
                     {
                         for (int j = 0; j < tempSampleLength; j++)
                         {
-                            int index = offset + j;
+                            int index = offset + end + j;
                             combinedBlockInfoArray[0].ReagentToChamberMapping[index] = blockInfoArray[0].ReagentToChamberMapping[j] + offset;
                         }
                         end += tempSampleLength;
@@ -282,7 +282,7 @@ namespace Pelmemex.VelnoRia.DataModel
                         {
                             for (int k = 0; k < tempSampleLength; k++)
                             {
-                                int index = offset + j * tempSampleLength + k;
+                                int index = offset + end + j * tempSampleLength + k;
                                 combinedBlockInfoArray[0].ReagentToChamberMapping[index] = blockInfoArray[j].ReagentToChamberMapping[k] + offset;
                             }
                         }

@@ -129,6 +129,29 @@ namespace DataModel.Tests
         }
 
         [Fact]
+        public void CombiningRunsOfTwoBlocksOfFortyEightWellsMapsEveryWellOfTheLaterRun()
+        {
+            // The same assays: the second run's samples follow the first's.
+            int[] samples = SaveAndCombineTwoRuns("Test48x48TwoBlocks.xml").chipDefinition.CamberInformation.BlockInfoArray[0].SampeToChamberMapping;
+            Assert.Equal(96, samples.Length);
+            Assert.Equal(49, samples[72]);
+            Assert.DoesNotContain(0, samples);
+
+            // The same samples: the second run's assays follow the first's.
+            ChipRun a = NewRun("Test48x48TwoBlocks.xml", "A");
+            ChipRun b = NewRun("Test48x48TwoBlocks.xml", "B");
+            Annotate(a, "S", "A");
+            Annotate(b, "S", "B");
+            string err;
+            ChipRun combined = SaveAndCombine(a, b, out err);
+            Assert.True(combined != null, err);
+            int[] assays = combined.chipDefinition.CamberInformation.BlockInfoArray[0].ReagentToChamberMapping;
+            Assert.Equal(96, assays.Length);
+            Assert.Equal(49, assays[72]);
+            Assert.DoesNotContain(0, assays);
+        }
+
+        [Fact]
         public void RunsWithFewerProbeTypesAreRefusedWithAMessage()
         {
             ChipRun a = NewRun("Test4x4.xml", "A");
@@ -234,6 +257,11 @@ namespace DataModel.Tests
             string[] lines = File.ReadAllLines(csv);
             Assert.Equal("CHIP1,Ratios,FAM(485-520),ROX(580-610)", lines[0]);
             Assert.Equal("CHIP1,Fitted Ratios,FAM(485-520),ROX(580-610)", lines[5]);
+
+            // A database with no calibrations exports no chip and writes no file.
+            string none = Path.Combine(runDir, "none.csv");
+            Assert.False(new SystemCalibrationDB("SYS2", new Rectangle(0, 0, 100, 100)).ExportRatios("ALL", gRox.Name, gFam.Name, none));
+            Assert.False(File.Exists(none));
         }
 
         [Fact]

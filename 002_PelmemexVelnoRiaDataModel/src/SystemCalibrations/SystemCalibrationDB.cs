@@ -189,7 +189,7 @@ namespace Pelmemex.VelnoRia.DataModel.SystemCalibrations
 			{
 				// With "ALL" chips only a single named reporter is exported; "ALL" as reporter is
 				// not honoured in this branch.
-				List<string> chips = GetChipBarcodes();
+				List<string> chips = GetChipBarcodes() ?? new List<string>();
 				double[,,]	locs = null;
 				System.Collections.ArrayList ratios_avg = new System.Collections.ArrayList();
 				List<string> chipbarcodes = new List<string>();
