@@ -132,12 +132,17 @@ namespace Gen2Controller
         }
 
         /// <summary>
-        /// Scheme2, is for use in the Velnoria platform
+        /// Scheme2, is for use in the Velnoria platform. It works modulo 29143: a char of 29143 or
+        /// above is written as it is, and no encoded value reaches 29143.
         /// </summary>
         public static class Scheme2
         {
             public static UInt16 Encode(char ch)
             {
+                if (ch >= 29143)
+                {
+                    return ch;
+                }
                 UInt32 val = 1;
 
                 for (int i = 0; i < 347; ++i)
@@ -151,6 +156,10 @@ namespace Gen2Controller
 
             public static char Decode(UInt16 ch)
             {
+                if (ch >= 29143)
+                {
+                    return (char)ch;
+                }
                 UInt32 val = 1;
                 for (int i = 0; i < 83; ++i)
                 {

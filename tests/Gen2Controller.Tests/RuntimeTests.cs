@@ -123,6 +123,8 @@ namespace Gen2Controller.Tests
             var script = Runtime.ScriptManager.Scripts.Single(s => s.Name == "Short run");
             Assert.True(script.IsValid, script.LoadException == null ? null : script.LoadException.Message);
             Assert.Equal(new[] { "testlib" }, script.Script.CommonScripts.Select(c => c.Name));
+            // The script is stored encoded and reads back with every character it was written with.
+            Assert.EndsWith("(等待三秒).", script.Script.Description);
             Assert.Contains(Runtime.ScriptManager.CommonScripts, s => s.Name == "testlib");
 
             // On a first start (no user file yet) the default user is listed for log in.

@@ -9,7 +9,7 @@ public class CipherTests
     [InlineData(Cipher.Scheme.VelnoriaScheme)]
     public void EncodedFileReadsBackTheTextWritten(Cipher.Scheme scheme)
     {
-        string text = "def main():\r\n    settemp(95.0, True)  # é 中\r\n" + new string('x', 300);
+        string text = "def main():\r\n    settemp(95.0, True)  # é 中 鳥\r\n" + new string('x', 300);
         string path = Path.GetTempFileName();
 
         Cipher.WriteEncodedFile(text, path, scheme);

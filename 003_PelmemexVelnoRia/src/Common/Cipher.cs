@@ -199,10 +199,15 @@ namespace Pelmemex.VelnoRia.Common
 
 
             /// <summary>
-            /// Works modulo 29143, so every result fits in a UInt16.
+            /// Works modulo 29143, so every result fits in a UInt16. A char of 29143 or above has
+            /// no place below the modulus and is written as it is; no encoded value reaches 29143.
             /// </summary>
             public static UInt16 Encode(char ch)
             {
+                if (ch >= 29143)
+                {
+                    return ch;
+                }
                 UInt64 b = 1;
                 UInt64 a = ch;
                 UInt64 p = 29143;
@@ -222,6 +227,10 @@ namespace Pelmemex.VelnoRia.Common
             /// </summary>
             public static char Decode(UInt16 ch)
             {
+                if (ch >= 29143)
+                {
+                    return (char)ch;
+                }
 
                 UInt64 b = 1;
                 UInt64 a = ch;

@@ -1,7 +1,7 @@
 # A short run: a wait from the common library, a sleep and a temperature step.
 def info():
     script.Name = "Short run"
-    script.Description = "Waits three seconds and heats the chip to 50 C."
+    script.Description = "Waits three seconds and heats the chip to 50 C (等待三秒)."
     script.Tags.Add("Test")
     script.CommonScriptNames.Add("testlib")
     script.RequiredFiles.Add("ThermalProtocols/pcr_short.pclc")
