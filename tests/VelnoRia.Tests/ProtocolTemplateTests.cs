@@ -120,5 +120,22 @@ public class ProtocolTemplateTests
         Assert.Equal(0.5, denature.dHoldOffset);
         Assert.Single(denature.arOvershoots);
         Assert.Null(compensations.GetCompensation("Anneal"));
+
+        // Without the default ramp rates, or with one of them missing, the models still load.
+        string xml = File.ReadAllText(Path.Combine(DataDir, "ApplicationData", "Protocols", "ThermoProtocolModel.xml"));
+        Assert.Null(ReadModelWith(System.Text.RegularExpressions.Regex.Replace(xml, "<DefaultRampRates[\\s\\S]*</DefaultRampRates>", "")).RampRates);
+        Assert.Equal(new[] { 9 }, ReadModelWith(xml.Replace("<RampRate1 RampRate=\"6\" Slope=\"1.5\" />", "")).RampRates.Select(r => r.Rate));
+        XML_FILE_PATH.ApplicationFolderPath = DataDir;
+    }
+
+    static ProtocolModelTemplate ReadModelWith(string templatesXml)
+    {
+        string folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
+        Directory.CreateDirectory(Path.Combine(folder, "ApplicationData", "Protocols"));
+        File.WriteAllText(Path.Combine(folder, "ApplicationData", "Protocols", "ThermoProtocolModel.xml"), templatesXml);
+        XML_FILE_PATH.ApplicationFolderPath = folder;
+        ProtocolModelTemplates templates = new ProtocolModelTemplates();
+        Assert.True(templates.ReadProtocolModelFile());
+        return (ProtocolModelTemplate)templates.arModels[0];
     }
 }

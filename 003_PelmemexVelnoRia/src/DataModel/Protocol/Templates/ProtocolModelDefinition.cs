@@ -646,14 +646,14 @@ namespace Pelmemex.VelnoRia.DataModel.Protocol.Templates
         /// <param name="arCopyRates">ramp rates</param>
         public void CopyRampRates(ProtocolModelRampRate[] arCopyRates)
         {
-            // Throws if arCopyRates is null. This is the case when the templates file has no
-            // DefaultRampRates element.
+            // Throws if arCopyRates is null; the templates reader copies no rates when the file
+            // has no DefaultRampRates element.
             arRampRates = new ProtocolModelRampRate[arCopyRates.Length];
 
             for (int i = 0; i < arCopyRates.Length; i++)
             {
-                // Entries that failed to parse are null in the source array, and reading their
-                // fields throws here.
+                // A null entry throws here; the templates reader leaves out the ones that are
+                // missing from the file.
                 arRampRates[i] = new ProtocolModelRampRate();
                 arRampRates[i].Name = arCopyRates[i].Name;
                 arRampRates[i].Rate = arCopyRates[i].Rate;
@@ -1043,8 +1043,8 @@ namespace Pelmemex.VelnoRia.DataModel.Protocol.Templates
                                         XML_FILE_PATH.ThermoProtocolModelTemplatesXmlFile);
                     return false;
                 }
-                // Sized from the count attribute. A RampRate element that is missing leaves a null
-                // entry.
+                // Sized from the count attribute; a RampRate element that is missing is left out
+                // after the loop.
                 arDefaultRampRates = new ProtocolModelRampRate[nNumOfRates];
                 for (int i = 0; i < nNumOfRates; i++)
                 {
@@ -1058,6 +1058,7 @@ namespace Pelmemex.VelnoRia.DataModel.Protocol.Templates
                         }
                     }
                 }
+                arDefaultRampRates = Array.FindAll(arDefaultRampRates, rate => rate != null);
                 XmlParser.StepOut();
             }
 
@@ -1093,8 +1094,12 @@ namespace Pelmemex.VelnoRia.DataModel.Protocol.Templates
                 ProtocolModelTemplate model = new ProtocolModelTemplate();
 
                 // Every model gets its own copy of the default ramp rates before parsing, so a
-                // later change to one model's rates does not reach the others.
-                model.CopyRampRates(arDefaultRampRates);
+                // later change to one model's rates does not reach the others. Without the
+                // optional default section a model has no ramp rates.
+                if (arDefaultRampRates != null)
+                {
+                    model.CopyRampRates(arDefaultRampRates);
+                }
                 if (model.ParseModel(XmlParser, strModelName))
                 {
                     arModels.Add(model);
