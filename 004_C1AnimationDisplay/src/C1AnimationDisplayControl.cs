@@ -42,9 +42,13 @@ namespace C1AnimationDisplay
 						t = new System.Timers.Timer(20.0);
 						t.AutoReset = true;
 						t.Elapsed += new ElapsedEventHandler(OnTimer);
-						// startT is set only when the timer is first created; later resumes rely
-						// on UpdateView having shifted it while paused.
 						startT = DateTime.Now;
+					}
+					else
+					{
+						// The stopped timer drew nothing while paused, so a resume continues
+						// from the last elapsed time instead of jumping ahead by the pause.
+						startT = DateTime.Now.AddSeconds (-this.lastt);
 					}
 					t.Start ();
 				}
