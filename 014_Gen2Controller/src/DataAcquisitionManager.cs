@@ -482,6 +482,10 @@ namespace Gen2Controller
                 StartDateTime = DateTime.Now
             };
 
+            // The last states of an earlier recording are not repeated into this one.
+            lastInstrumentStatus = null;
+            lastCarrierStates = null;
+
             isRecordingInstrument = recordInstrument;
             isRecordingTemperature = recordTemperature;
             isRecordingPressure = recordPressure;

@@ -88,9 +88,9 @@ namespace Gen2Controller
         void ValidateBarcode()
         {
             string barcode = this.BarcodeTextBox.Text.Trim();
-            // A null result from the context means the barcode is valid. OK stays disabled while
-            // any error is returned.
-            this.OKButton.IsEnabled = context.ValidateBarcode(barcode) == null;
+            // A null result from the context means the barcode is valid. While the barcode is used,
+            // OK stays disabled as long as any error is returned.
+            this.OKButton.IsEnabled = this.SkipBarcodeCheckBox.IsChecked != true || context.ValidateBarcode(barcode) == null;
         }
 
         private void BarcodeTextBox_TextChanged(object sender, TextChangedEventArgs e)

@@ -979,17 +979,19 @@ namespace Gen2Controller
                 // RunLineTask formats and writes out.
                 this.source = this.engine.CreateScriptSourceFromString(command, SourceCodeKind.InteractiveCode);
 
-                this.runningTask = Task.Factory.StartNew(() =>
-                {
-                    RunLineTask();
-                });
-
+                // Started and Running come before the task, so a line that ends at once is not
+                // set back to Running after it finished.
                 OnEventTriggered(new ScriptModuleEventArgs()
                 {
                     Type = ScriptModuleEvents.Started
                 });
 
                 State = ScriptModuleStates.Running;
+
+                this.runningTask = Task.Factory.StartNew(() =>
+                {
+                    RunLineTask();
+                });
             }
             catch (Exception e)
             {
@@ -1377,19 +1379,19 @@ namespace Gen2Controller
                 scope.SetVariable("treader", targetTemperatureBoard);
                 scope.SetVariable("pclmanager", protocolManager);
 
-                // Events and state changes raised by RunTask come from this task's thread.
-                runningTask = Task.Factory.StartNew(() =>
-                {
-                    RunTask();
-                });
-
-
+                // Started and Running come before the task, as for a command line.
                 OnEventTriggered(new ScriptModuleEventArgs()
                 {
                     Type = ScriptModuleEvents.Started
                 });
 
                 State = ScriptModuleStates.Running;
+
+                // Events and state changes raised by RunTask come from this task's thread.
+                runningTask = Task.Factory.StartNew(() =>
+                {
+                    RunTask();
+                });
             }
             catch (Exception ex)
             {

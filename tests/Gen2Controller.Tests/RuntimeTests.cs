@@ -203,6 +203,31 @@ namespace Gen2Controller.Tests
         }
 
         [Fact]
+        public void ACommandLineThatEndsAtOnceLeavesTheModuleFinished()
+        {
+            var module = Runtime.ScriptModule;
+            var finished = new ManualResetEventSlim();
+            EventHandler<ScriptModuleEventArgs> onEvent = (s, e) =>
+            {
+                if (e.Type == ScriptModuleEvents.Finished) finished.Set();
+                // A listener of Started that takes a while: the line may end meanwhile.
+                if (e.Type == ScriptModuleEvents.Started && finished.Wait(1000)) Thread.Sleep(200);
+            };
+            module.EventTriggered += onEvent;
+            try
+            {
+                module.RunLine("1 + 1");
+                Assert.True(finished.Wait(10000), "the line did not end");
+                Assert.True(RuntimeFixture.WaitFor(() => module.CanRunLine(), 10));
+                Assert.Equal(ScriptModuleStates.Finished, module.State);
+            }
+            finally
+            {
+                module.EventTriggered -= onEvent;
+            }
+        }
+
+        [Fact]
         public void RefusesAScriptThatBreaksTheRules()
         {
             var module = Runtime.SimulatedScriptModule;
@@ -311,6 +336,15 @@ namespace Gen2Controller.Tests
             Runtime.ScriptModule.StopDataAcquisition();
             Runtime.ScriptModule.ExportData("CSV", data, csv, 500);
             Assert.True(File.ReadAllLines(csv).Length < lines.Length, File.ReadAllLines(csv).Length + " rows after " + lines.Length);
+
+            // After a recording of no instrument state, the next one starts from its own first state.
+            Runtime.ScriptModule.StartDataAcquisition(data, recordCarrierStates: true);
+            Thread.Sleep(2500);
+            Runtime.ScriptModule.StopDataAcquisition();
+            Runtime.ScriptModule.StartDataAcquisition(data, recordInstrument: true);
+            Thread.Sleep(300);
+            Runtime.ScriptModule.StopDataAcquisition();
+            Assert.Equal(0, Runtime.DataAcquisitionManager.OpenFile(data).MultiFloatDataItems[0].Times[0]);
         }
 
         [Fact]
@@ -374,14 +408,25 @@ namespace Gen2Controller.Tests
             var users = Runtime.UserManager;
             string error;
             Assert.True(users.CanAddUser("Operator 1", UserTypes.Normal, out error), error);
-            users.AddUser(new User { Name = "Operator 1", Type = UserTypes.Normal, Password = "1234" });
+            users.AddUser(new User { Name = "Operator 1", Type = UserTypes.Normal, Password = "pin-1234" });
             Assert.False(users.CanAddUser("operator 1", UserTypes.Normal, out error));
 
-            // The user is in the stored list that a new manager reads.
+            // The user is in the stored list that a new manager reads; the password is not.
+            string db = Path.Combine(FolderManager.UserFolder, "db.bin");
+            Assert.DoesNotContain("pin-1234", System.Text.Encoding.UTF8.GetString(File.ReadAllBytes(db)));
             var reread = new UserManager(Runtime);
             reread.Refresh();
             var added = reread.Users.Single(u => u.Name == "Operator 1");
-            Assert.True(reread.VerifyLogin(added, "1234"));
+            Assert.True(reread.VerifyLogin(added, "pin-1234"));
+            Assert.False(reread.VerifyLogin(added, "pin-4321"));
+
+            // A list stored with plain passwords still logs in, and is stored again without them.
+            added.Password = "pin-1234";
+            using (var stream = File.Open(db, FileMode.Create))
+                new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter().Serialize(stream, reread.Users.ToArray());
+            reread.Refresh();
+            Assert.True(reread.VerifyLogin(reread.Users.Single(u => u.Name == "Operator 1"), "pin-1234"));
+            Assert.DoesNotContain("pin-1234", System.Text.Encoding.UTF8.GetString(File.ReadAllBytes(db)));
 
             users.DeleteUser(added.GUID);
             reread.Refresh();

@@ -7,6 +7,7 @@ using Unity;
 using Gen2Controller;
 using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
+using System.Security.Cryptography;
 
 namespace Gen2Core
 {
@@ -178,6 +179,11 @@ namespace Gen2Core
             {
                 users.Add(user);
             }
+            // A list kept with plain passwords is stored again with their hashes.
+            if (users.Any(u => !String.IsNullOrWhiteSpace(u.Password) && !u.Password.StartsWith(HashPrefix)))
+            {
+                Save();
+            }
             GetActiveUsers(false);
         }
         /// <summary>
@@ -292,13 +298,39 @@ namespace Gen2Core
         /// <param name="password">The password.</param>
         public bool VerifyLogin(User user, string password)
         {
+            if (user.Password != null && user.Password.StartsWith(HashPrefix))
+            {
+                return user.Password == HashPassword(password, Convert.FromBase64String(user.Password.Split('$')[1]));
+            }
             return user.Password == password;
+        }
+        /// <summary>
+        /// Passwords are kept as PBKDF2$salt$hash (Base64), never as the password itself.
+        /// </summary>
+        private const string HashPrefix = "PBKDF2$";
+        private static string HashPassword(string password, byte[] salt)
+        {
+            using (var kdf = new Rfc2898DeriveBytes(password, salt, 10000))
+            {
+                return HashPrefix + Convert.ToBase64String(salt) + "$" + Convert.ToBase64String(kdf.GetBytes(32));
+            }
         }
         /// <summary>
         /// Saves this instance.
         /// </summary>
         private void Save()
         {
+            // A password that is set and not yet hashed (new, changed or read from an older list)
+            // is replaced by its hash; an empty one still means no password.
+            foreach (var user in users.Where(u => !String.IsNullOrWhiteSpace(u.Password) && !u.Password.StartsWith(HashPrefix)))
+            {
+                byte[] salt = new byte[16];
+                using (var random = new RNGCryptoServiceProvider())
+                {
+                    random.GetBytes(salt);
+                }
+                user.Password = HashPassword(user.Password, salt);
+            }
             using (var stream = File.Open(filePath, FileMode.Create))
             {
                 BinaryFormatter bin = new BinaryFormatter();
